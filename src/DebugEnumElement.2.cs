@@ -1,0 +1,62 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Debug menu oparator that controls a enum of type T. Uses Func<T> and Action<T> to call data dynamically.
+/// </summary>
+public class DebugEnumElement<T> : DebugEnumElement
+    where T : struct, IConvertible
+{
+    /// <summary>
+    /// Creates a new debug menu element for Enum component.
+    /// </summary>
+    /// <param name="getter">A Func<T> to get current value of variable.</param>
+    /// <param name="setter">A Action<T> that takes in a T and sets the value.</param>
+    /// <param name="fieldName">The Text to store in menu.</param>
+    public DebugEnumElement(Func<T> getter, Action<T> setter, string fieldName)
+    {
+        _getter = getter;
+        _setter = setter;
+        Caption = fieldName;
+    }
+
+    private Func<T> _getter;
+    private Action<T> _setter;
+    /// <summary>
+    /// Sets the enum value. Public method for Debug Menu system.
+    /// </summary>
+    public override void OnSetValue(int value)
+    {
+        // The boxing round trip turns the dropdown index into T; it works only when T's underlying
+        // type is int, for any other T the unbox throws InvalidCastException.
+        _setter((T)(object)value);
+    }
+
+    /// <summary>
+    /// Returns the enum's numeric value, not its position in GetNames, so both agree only for enums
+    /// numbered 0, 1, 2 in declaration order.
+    /// </summary>
+    public override int GetCurrentValue()
+    {
+        var dropdownRange = typeof(T);
+        if (dropdownRange.IsEnum)
+        {
+            // Goes through the name string; a value that is no declared name, such as a flags
+            // combination, is parsed as its number or, if it prints as a comma list, as the
+            // combined flags.
+            Enum currentValue = Enum.Parse(typeof(T), _getter().ToString()) as Enum;
+            int currentValueToInt = Convert.ToInt32(currentValue);
+            return currentValueToInt;
+
+        }
+        Debug.LogError("Getter does not return a valid Enum.");
+        return 0;
+    }
+
+    public override string[] GetNames()
+    {
+        // Names come in order of underlying value, which is the order the dropdown indices follow.
+        return Enum.GetNames(typeof(T));
+    }
+}

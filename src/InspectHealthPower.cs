@@ -1,0 +1,106 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Spawns a health hinter over each object with health in the holder's current room.
+/// </summary>
+public class InspectHealthPower : MonoBehaviour, IPoolableComponent
+{
+	public HealthHinter HealthHinterPrefab;
+
+	private Room _currentRoom;
+	private List<GridObject> _trackedObjects = new List<GridObject>();
+
+	private void Awake()
+	{
+		GetComponent<GridObject>().OnInitialized += OnInit;
+	}
+
+	// Called on first enable hooray
+	private void Start()
+	{}
+
+	/// <summary>
+	/// Objects already in the room are tracked here because the add event only covers later
+	/// arrivals.
+	/// </summary>
+	private void OnInit( GridObject gridObject )
+	{
+		SetRoom( gridObject.room );
+		if( _currentRoom != null )
+			foreach( var testGridObject in _currentRoom.gridObjects )
+				if( testGridObject.health )
+					TryTrackGridObject( testGridObject );
+	}
+
+	private void SetRoom( Room room )
+	{
+		// Unhook the previous room first so events from it stop arriving.
+		if( _currentRoom )
+		{
+			_currentRoom.onAddGridObject -= OnAddGridObject;
+			_currentRoom.onRemoveGridObject -= OnRemoveGridObject;
+		}
+		// Null and DungeonCutout rooms keep the previous room reference, though its events are
+		// already unhooked.
+		if( !room )
+			return;
+		if( room is DungeonCutout )
+			return;
+		_currentRoom = room;
+		if( _currentRoom != null )
+		{
+			_currentRoom.onAddGridObject += OnAddGridObject;
+			_currentRoom.onRemoveGridObject += OnRemoveGridObject;
+		}
+	}
+
+	private void OnAddGridObject( Room room, GridObject gridObject )
+	{
+		TryTrackGridObject( gridObject );
+	}
+
+	private void OnRemoveGridObject( Room room, GridObject gridObject )
+	{
+		StopTracking( gridObject );
+	}
+
+	private void OnTrackedObjectPooled( PoolableObject poolable )
+	{
+		GridObject g = poolable as GridObject;
+		if( g )
+			StopTracking( g );
+	}
+
+	private bool TryTrackGridObject( GridObject gridObject )
+	{
+		if( !gridObject.health )
+			return false;
+		// Blocker health is skipped so blockers get no hinter.
+		if( gridObject.health is BlockerHealth )
+			return false;
+		// Prevents a second hinter for the same object.
+		if( _trackedObjects.Contains( gridObject ) )
+			return false;
+		var hinter = Instantiate<HealthHinter>( HealthHinterPrefab );
+		hinter.Init( gridObject.health );
+		_trackedObjects.Add( gridObject );
+		gridObject.OnBecomePoolable += OnTrackedObjectPooled;
+		return true;
+	}
+
+	private void StopTracking( GridObject gridObject )
+	{
+		// Only the tracking list is updated; the hinter removes itself when the target is pooled.
+		if( _trackedObjects.Contains( gridObject ) )
+			_trackedObjects.Remove( gridObject );
+	}
+
+	public void BecomePoolableAndDisable()
+	{
+		SetRoom( null );
+	}
+
+	public void BecomeActiveFromPool()
+	{}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+public class Particle : MonoBehaviour
+{
+	private void Start () {
+		
+	}
+
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// Makes a variable not editable in the inspector
+public class ReadOnlyAttribute : PropertyAttribute
+{
+
+}

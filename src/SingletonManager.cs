@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+public class SingletonManager : MonoBehaviour
+{
+	public static SingletonManager instance;
+
+	private void Awake()
+	{
+		if (instance == null)
+		{
+			instance = this;
+		}
+		// A second copy destroys its own GameObject; only a root object can be kept across scene
+		// loads.
+		if (instance != this)
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+		}
+		else if (base.transform.root == base.transform)
+		{
+			UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+		}
+	}
+}
