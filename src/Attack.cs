@@ -262,7 +262,7 @@ public class Attack : TieredComponent, IPoolableComponent, IUsesAudioResource
 				IntVector2 attackDirection = attackTrigger.AttackDirection;
 
 				// loop through all victims
-				List<Health> victims = attackTrigger.GetVictimsNow();
+				HashSet<Health> victims = attackTrigger.GetVictimsNow();
 				foreach( Health victim in victims )
 				{
 					// ignore if victim can NOT be attacked

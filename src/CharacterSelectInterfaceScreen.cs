@@ -740,7 +740,7 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 					yield return new WaitForSeconds(.25f);
 					SelectedPlayer.movement.MoveTo(SelectedPlayer.gridPos - currentDirection, true, -currentDirection);
 				}
-				else if (display.characterAction == CharacterSelectAction.None || display.characterAction == CharacterSelectAction.TempTurnBack || display.characterAction == CharacterSelectAction.TempTurnLeft || display.characterAction == CharacterSelectAction.TempTurnRight)
+				else if (display.characterAction == CharacterSelectAction.Nothing || display.characterAction == CharacterSelectAction.TempTurnBack || display.characterAction == CharacterSelectAction.TempTurnLeft || display.characterAction == CharacterSelectAction.TempTurnRight)
 				{
 					yield return new WaitForSeconds(.6f);
 				}

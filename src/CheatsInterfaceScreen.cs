@@ -285,7 +285,7 @@ public class CheatsInterfaceScreen : InterfaceScreen
 					CheatsManager.SetValue(CheatValueType.QuestSequenceIndex, 0);
 				}
 
-				QuestsManager.ResetQuests();
+				QuestsManager.ResetQuests(true);
 				Singleton<InterfaceManager>.Instance.ShowConfirmDialog(
 					Singleton<InterfaceManager>.Instance.GetLocalizedString("quest_dialog_title"),
 					() => 

@@ -131,7 +131,7 @@ public class ContinueInterfaceScreen : InterfaceScreen
 
 			countdownPaused = false;
                        
-			Yodo1Manager.Instance.AnalyticsEvent(watched ? AnalyticsType.EventAdComplete : AnalyticsType.EventAdFail, "revive");
+			Yodo1Manager.Instance.AnalyticsEvent(watched ? AnalyticsType.EventAdFinish : AnalyticsType.EventAdFailed, "revive");
         });
 	}
 

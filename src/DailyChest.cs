@@ -164,7 +164,7 @@ public class DailyChest : MonoBehaviour, IPoolableComponent
         // The first opening unlocks the tutorial knight. Later hero rewards pick a random
         // character.
         var result = count == 0 ? Singleton<SaveManager>.Instance.UnlockSpecificCharacter(Singleton<TutorialManager>.Instance.KnightId) : Singleton<SaveManager>.Instance.UnlockNewRandomCharacter(false);
-        if (result.type == PlayerUnlockResultType.Error)
+        if (result.type == PlayerUnlockResultType.CannotAfford)
         {
             Debug.LogError("Unlock error!");
         }
@@ -292,7 +292,7 @@ public class DailyChest : MonoBehaviour, IPoolableComponent
                     });
                     
                 }
-                Yodo1Manager.Instance.AnalyticsEvent(success? AnalyticsType.EventAdSuccess : AnalyticsType.EventAdFailure, "chest");
+                Yodo1Manager.Instance.AnalyticsEvent(success? AnalyticsType.EventAdFinish : AnalyticsType.EventAdFailed, "chest");
             });
         },
         null,

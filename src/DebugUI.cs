@@ -41,7 +41,7 @@ public class DebugUI : MonoBehaviour
         get
         {
             // Production builds always see null, so callers must handle a missing panel.
-            if (RentenorEnvironment.isProductionBuild)
+            if (LootyEnvironment.isProductionBuild)
             {
                 return null;
             }
@@ -62,7 +62,7 @@ public class DebugUI : MonoBehaviour
     
     void Awake ()
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             Destroy(gameObject);
             return;

@@ -11,7 +11,7 @@ public class DebugUIComponent : MonoBehaviour
 
     void Awake () 
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return;
         }
@@ -30,7 +30,7 @@ public class DebugUIComponent : MonoBehaviour
     
     void OnDisable()
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return;
         }
@@ -41,7 +41,7 @@ public class DebugUIComponent : MonoBehaviour
     
     public DebugUIElement Add(DebugUIElement element)
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return null;
         }
@@ -54,7 +54,7 @@ public class DebugUIComponent : MonoBehaviour
     
     public void Remove(DebugUIElement element)
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return;
         }
@@ -65,7 +65,7 @@ public class DebugUIComponent : MonoBehaviour
 
     public void Clear()
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return;
         }
@@ -86,7 +86,7 @@ public class DebugUIComponent : MonoBehaviour
 //
     public DebugUIElement AddEnum<T>(System.Func<T> getter, System.Action<T> setter, string enumName) where T : struct, System.IConvertible
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return null;
         }
@@ -100,7 +100,7 @@ public class DebugUIComponent : MonoBehaviour
 
     public DebugUIElement AddMethodCall(System.Action action, string nickname)
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return null;
         }
@@ -112,7 +112,7 @@ public class DebugUIComponent : MonoBehaviour
 
     public DebugUIElement AddBool(System.Func<bool> getter, System.Action<bool> setter, string boolName)
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return null;
         }
@@ -124,7 +124,7 @@ public class DebugUIComponent : MonoBehaviour
 
     public DebugUIElement AddFloatSlider(System.Func<float> getter, System.Action<float> setter, string floatName, float min, float max)
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return null;
         }
@@ -137,7 +137,7 @@ public class DebugUIComponent : MonoBehaviour
 
     public DebugUIElement AddIntSlider(System.Func<int> getter, System.Action<int> setter, string intName, int min, int max)
     {
-        if (RentenorEnvironment.isProductionBuild)
+        if (LootyEnvironment.isProductionBuild)
         {
             return null;
         }

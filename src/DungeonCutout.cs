@@ -96,7 +96,7 @@ public class DungeonCutout : Room {
         isVisible = visible;
 
         Vector3 targetPos = visible ? Vector3.zero : Vector3.down * downAmount;
-        CoAnimatorHelper.LerpLocalPositionTo(transform, targetPos, 0.5f, onEase: Ease.EaseInOutCubic);
+        CoAnimatorHelper.LerpLocalPositionTo(transform, targetPos, 0.5f, easing: Ease.EaseInOutCubic);
 
         if (visible) {
             AddGridObject(player, new IntVector2(2, 3), false);
@@ -124,7 +124,7 @@ public class DungeonCutout : Room {
             // For dummy, animate the lunge and then move back 
             if (gridObject.id == dummyID) {
                 IntVector2 startPos = gridObject.gridPos;
-                gridObject.movement.TryMoveTo(gridObject.gridPos + gridObject.facingDirection, sfx: true, blink: true);
+                gridObject.movement.TryMoveTo(gridObject.gridPos + gridObject.facingDirection);
                 CoAnimator.Callback(() => {
                     // Might have died
                     if (gridObject == null)
@@ -188,19 +188,19 @@ public class DungeonCutout : Room {
                 Vector3 offset = new Vector3(dir.x * Mathf.Clamp(enemyDisplay.range, 1, 2), 0, dir.y * Mathf.Clamp(enemyDisplay.range, 1, 3));
                 GridObject enemy = null;
                 if (enemyDisplay.enemy == CharacterSelectEnemy.StaticDummy || enemyDisplay.enemy == CharacterSelectEnemy.MovingDummy) {
-                    enemy = ResourcesManager.InstantiatePoolable(dummyPrefab, gridObjectsContainer, enableComponents: true, modifyMasterList: true, registerForModLoader: true, creditsProperty: "Character Select");
+                    enemy = ResourcesManager.InstantiatePoolable(dummyPrefab, gridObjectsContainer, layer: "Character Select");
 					// Static dummies are never added to activeEnemies, so they never move.
 					if (enemyDisplay.enemy == CharacterSelectEnemy.MovingDummy) {
                     	activeEnemies[dir].Add(enemy);
 					}
                 } else if (enemyDisplay.enemy == CharacterSelectEnemy.SlimeTile) {
-                    enemy = ResourcesManager.InstantiatePoolable(slimeTilePrefab, gridObjectsContainer, enableComponents: true, modifyMasterList: true, registerForModLoader: true, creditsProperty: "Character Select");
+                    enemy = ResourcesManager.InstantiatePoolable(slimeTilePrefab, gridObjectsContainer, layer: "Character Select");
                 } else if (enemyDisplay.enemy == CharacterSelectEnemy.ArrowTrap) {
-                    enemy = ResourcesManager.InstantiatePoolable(arrowTrapPrefab, gridObjectsContainer, enableComponents: true, modifyMasterList: true, registerForModLoader: true, creditsProperty: "Character Select");
+                    enemy = ResourcesManager.InstantiatePoolable(arrowTrapPrefab, gridObjectsContainer, layer: "Character Select");
                     enemy.GetComponent<AttackTimer>().enabled = false;
                     activeEnemies[dir].Add(enemy);
                 } else if (enemyDisplay.enemy == CharacterSelectEnemy.RockBlocker) {
-                    enemy = ResourcesManager.InstantiatePoolable(rockBlockerPrefab, gridObjectsContainer, enableComponents: true, modifyMasterList: true, registerForModLoader: true, creditsProperty: "Character Select");
+                    enemy = ResourcesManager.InstantiatePoolable(rockBlockerPrefab, gridObjectsContainer, layer: "Character Select");
                 }
                 AddGridObject(enemy, offset.ToIntVector2XZ() + new IntVector2(2, 3), false);
                 // Faces back along -dir, toward the player tile.

@@ -97,7 +97,7 @@ public class EffectsManager : MonoBehaviour
                 return MitabexHelper.Instantiate(haloEffectPrefab, transform, dontDestroyOnLoad: false).gameObject;
 
             case EffectType.Alert:
-                return ResourcesManager.InstantiatePoolable<VFXObject>(alertEffectPrefab, transform, dontDestroyOnLoad: false, set: "Default").gameObject;
+                return ResourcesManager.InstantiatePoolable<VFXObject>(alertEffectPrefab, transform, layer: "Default").gameObject;
             default:
                 Debug.LogError("Unknown or obsolete effect type " + type + "!", this);
                 return null;

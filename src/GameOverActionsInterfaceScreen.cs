@@ -218,7 +218,7 @@ public class GameOverActionsInterfaceScreen : InterfaceScreen
                 // can't add them again. For example, 40 earned gives another 40.
                 var coins = SaveManager.Instance.coinsThisRun;
                 _coinText.UnlocalizedTitle = coins + " x 2";
-                SaveManager.Instance.AddCoins(coins, reason:CoinSourceReason.Ad, lineItem:"doubleCoins");
+                SaveManager.Instance.AddCoins(coins, sourceReason:CoinSourceReason.Ad, extraInfo:"doubleCoins");
                 InterfaceManager.Instance.SpawnAnimation(InterfaceSpawnActionType.Frenzy, InterfaceSpawnIconType.Coin, coins, doubleGoldRowGroup.transform);
                 SaveManager.Instance.ResetCoinsThisRun();
                 RefreshGoldToGo(false);
@@ -230,7 +230,7 @@ public class GameOverActionsInterfaceScreen : InterfaceScreen
                 doubleGoldButtonGroup.SetVisibleAndInteractable(CollusionManager.Instance.IsAdReady, MitabexHelper.LayoutElementAction.IgnoreLayoutOnInvisible);
             }
 
-            Yodo1Manager.Instance.AnalyticsEvent(result ? AnalyticsType.AdVideoFinish : AnalyticsType.AdVideoFail, "doubleCoins");
+            Yodo1Manager.Instance.AnalyticsEvent(result ? AnalyticsType.EventAdFinish : AnalyticsType.EventAdFailed, "doubleCoins");
 
         });
     }

@@ -158,7 +158,7 @@ public class GridObject : PoolableObject, IPoolable {
     protected override void Start() {
         base.Start();
 
-        if (type == GridObjectType.None) {
+        if (type == GridObjectType.Undecided) {
             Debug.LogWarning(this + "'s type is currently undecided.", this);
         }
     }
@@ -194,7 +194,7 @@ public class GridObject : PoolableObject, IPoolable {
             return;
         }
 
-        if (deathQuestType != QuestEventType.NONE) {
+        if (deathQuestType != QuestEventType.Unknown) {
             QuestsManager.HandleQuestEvent(new QuestEvent(deathQuestType, this));
         }
 

@@ -2,7 +2,7 @@ public static class GridObjectTypeExtensions {
     public static bool IsSpawnable(this GridObjectType type) {
         // Players, projectiles, effect tiles and untyped objects are placed by the game itself,
         // never chosen for spawning.
-        return type != GridObjectType.None && type != GridObjectType.Player && type != GridObjectType.Projectile && type != GridObjectType.EffectTile;
+        return type != GridObjectType.Undecided && type != GridObjectType.Player && type != GridObjectType.Projectile && type != GridObjectType.EffectTile;
     }
 
     public static bool CanSpawnCustomSpawnable(this GridObjectType type) {

@@ -321,7 +321,7 @@ public class Health : TieredComponent, IPoolableComponent
 
             if (CameraManager.instance)
             {
-                CameraManager.instance.Shake(gridObject is Player ? CameraShakeType.PlayerDeath : CameraShakeType.EnemyDeath);
+                CameraManager.instance.Shake(gridObject is Player ? CameraShakeType.PlayerDied : CameraShakeType.EnemyDied);
             }
 
             // Order: the death event, then removal from the room, then component shutdown after
@@ -426,7 +426,7 @@ public class Health : TieredComponent, IPoolableComponent
             // The original materials are stored before any swap, so RestoreInvincibilityMaterials
             // can put them back.
             CaptureInvincibilityMaterials();
-            Material invincibilityMat = EffectsManager.instance.GetEffectMaterial(gridObject is Player ? EffectMaterialType.PlayerInvincibility : EffectMaterialType.Invincibility);
+            Material invincibilityMat = EffectsManager.instance.GetEffectMaterial(gridObject is Player ? EffectMaterialType.InvincibilityPlayer : EffectMaterialType.InvincibilityEnemy);
             while (t < invincibilityTimer && !cancelInvincibility)
             {
                 t += Time.deltaTime;

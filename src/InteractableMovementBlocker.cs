@@ -82,7 +82,7 @@ public class InteractableMovementBlocker : MovementBlocker, IPoolableComponent, 
 				animator.SetBool("repeatable", Repeatable);
 			}
 		}
-		if (fireQuestEvent != QuestEventType.None)
+		if (fireQuestEvent != QuestEventType.Unknown)
 		{
 			QuestsManager.HandleQuestEvent(new QuestEvent(fireQuestEvent, GetComponent<GridObject>()));
 		}

@@ -1208,7 +1208,7 @@ public class InterfaceManager : Singleton<InterfaceManager>
                 yield return null;
             }
         }
-        if (actionType == InterfaceSpawnActionType.Spread)
+        if (actionType == InterfaceSpawnActionType.Frenzy)
         {
             displays.ForEach(display =>
             {
@@ -1422,8 +1422,8 @@ public class InterfaceManager : Singleton<InterfaceManager>
         {
             backButton.disabledAndHidden = false;
         }
-        if (reallyDisplay) backButtonAnimator.Enter();
-        else backButtonAnimator.Exit();
+        if (reallyDisplay) backButtonAnimator.Enter(null);
+        else backButtonAnimator.Exit(null);
         if (!reallyDisplay)
         {
             CoAnimator.Callback(() =>
@@ -1591,7 +1591,7 @@ public class InterfaceManager : Singleton<InterfaceManager>
         TransitionToScreenType(InterfaceScreenType.LevelUp);
     }
 
-    public void TransitionToCharacterUnlock(string unlockedHero, bool newlyUnlocked, bool skipIntro)
+    public void TransitionToCharacterUnlock(string unlockedHero, bool newlyUnlocked = true, bool skipIntro = false)
     {
         screens.SelectNotNull(x => x.GetComponent<CharacterUnlockedInterfaceScreen>()).First().PrepareToDisplayPlayer(unlockedHero, newlyUnlocked, skipIntro);
 

@@ -62,7 +62,7 @@ public class LanguageSelectInterfaceScreen : InterfaceScreen
             {
                 CoAnimator.Callback(
                     () => LanguageButtonClicked(languageTranslation.Key, button),
-                    afterDuration: 0.1f
+                    duration: 0.1f
                 );
             }
         });

@@ -85,7 +85,7 @@ public class LightMagePassivePower : MonoBehaviour, IPoolableComponent
 		if( vfx == null )
 			_loopingVFX = null;
 		else
-			_loopingVFX = ResourcesManager.InstantiatePoolable<VFXObject>( vfx, this.transform, setDefaultLayer:true );
+			_loopingVFX = ResourcesManager.InstantiatePoolable<VFXObject>( vfx, this.transform, layer:"Default" );
 	}
 
 	public void BecomePoolableAndDisable()

@@ -24,7 +24,7 @@ public class LobLauncher : ProjectileLauncher
 		}
 
 		if( launchVFX )
-			ResourcesManager.InstantiatePoolable<VFXObject>( launchVFX, transform, isChild:true, setDefaultLayer:true );
+			ResourcesManager.InstantiatePoolable<VFXObject>( launchVFX, transform, layer:"Default" );
 
 		Projectile p = ResourcesManager.InstantiatePoolable<Projectile>( ProjectilePrefab );
 		p.SetPosition( transform, domino:true );

@@ -66,7 +66,7 @@ public class OptionsInterfaceScreen : InterfaceScreen
 		var setting = Singleton<SaveManager>.Instance.optionSettings.quality;
 		// A saved auto resolves to the level QualityManager is running, so callers never see auto
 		// and the switches need no case for it.
-		return setting == QualityOptionSetting.auto ? GetQualityOption(QualityManager.QualityLevel) : setting;
+		return setting == QualityOptionSetting.Unspecified ? GetQualityOption(QualityManager.QualityLevel) : setting;
 	}
 
 	private QualityOptionSetting GetQualityOption (LootyDungeon.QualityLevel qualityLevel)

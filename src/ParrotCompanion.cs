@@ -124,7 +124,7 @@ public class ParrotCompanion : CompanionBase, IPoolable
         bool success = false;
         if (_allPickups == null || _allPickups.Count == 0)
         {
-            _allPickups = _owner.room.GetPickups(retreiveAll: true);
+            _allPickups = _owner.room.GetPickups(cullUnobtainable: false);
             if (_allPickups.Count == 0)
             {
                 success = false;

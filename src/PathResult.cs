@@ -27,7 +27,7 @@ public static class PathResultTypeExtensions
     {
         // && binds tighter than ||, so StartIsGoal always counts as success; PartiallyReachedGoal
         // counts only when includePartiallySuccessful is true.
-        return result == PathResultType.GoalReached || includePartiallySuccessful && result == PathResultType.PartiallyReachedGoal || result == PathResultType.StartIsGoal;
+        return result == PathResultType.ReachedGoal || includePartiallySuccessful && result == PathResultType.PartiallyReachedGoal || result == PathResultType.StartIsGoal;
     }
 
     public static bool IsSuccessful(this PathResult result, bool includePartiallySuccessful = false)

@@ -22,7 +22,7 @@ public class PitfallAttack : Attack {
     	// you dont need to fall to damage
     	if (attackTriggers.Count > 0) {
     		foreach (AttackTrigger attackTrigger in attackTriggers) {
-		    	List<Health> victimsNow = attackTrigger.GetVictimsNow();
+		    	HashSet<Health> victimsNow = attackTrigger.GetVictimsNow();
 		    	foreach (Health victim in victimsNow) {
 					victim.DamageHealth(this, damage, Knockback, false);
 		    	}

@@ -388,7 +388,7 @@ public class Player : GridObject
 			ClearQueuedTouch();
 			PowerActivateProgress = 0f;
 			_attackReady = false;
-			if (scheme == ControlScheme.TAP)
+			if (scheme == ControlScheme.TAP_TO_SCOOT_FORWARD)
 			{
 				// On TAP the direction is fixed when the touch begins.
 				_currentTouch.ActionDirection = GetDefaultMoveDirection();
@@ -542,7 +542,7 @@ public class Player : GridObject
 					movement.TryRotateTo(moveVector, true);
 				}
 
-				if (scheme == ControlScheme.TAP)
+				if (scheme == ControlScheme.TAP_TO_SCOOT_FORWARD)
 				{
 					// A failed tap counts as a bad move, anything else resets the count.
 					if (result == MovementResult.Failed && !touch.IsSwipe)
@@ -617,7 +617,7 @@ public class Player : GridObject
 		}
 	}
 	
-	private void UpdateChargeUpPowers(ControlScheme scheme = ControlScheme.TAP, TouchData specificTouch = null)
+	private void UpdateChargeUpPowers(ControlScheme scheme = ControlScheme.TAP_TO_SCOOT_FORWARD, TouchData specificTouch = null)
 	{
 		if (_powerReady)
 		{

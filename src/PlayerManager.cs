@@ -621,7 +621,7 @@ public class PlayerManager : Singleton<PlayerManager>
         {
 
             // The null attacker makes PlayerDied report the killer as "unknown".
-            CurrentPlayer.health.DamageHealth(null, 100);
+            CurrentPlayer.health.DamageHealth(null, 100, false);
         }
     }
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using GameAnalyticsSDK;
-using MitabexCore;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -106,7 +105,7 @@ public class PrizeMachineInterfaceScreen : InterfaceScreen
 		else
 		{
             GameAnalytics.NewDesignEvent("RaffleHeroPurchased");
-			var result = Singleton<SaveManager>.Instance.UnlockNewRandomCharacter(overrideCost: true);
+			var result = Singleton<SaveManager>.Instance.UnlockNewRandomCharacter(useCoins: false);
 			unlockedHeroIsNew = true;
 			switch (result.type)
 			{
@@ -127,7 +126,7 @@ public class PrizeMachineInterfaceScreen : InterfaceScreen
 			// other screen.
 			string method = "unknown";
 
-			if (Singleton<InterfaceManager>.Instance.PreviousScreen.type == InterfaceScreenType.None)
+			if (Singleton<InterfaceManager>.Instance.PreviousScreen.type == InterfaceScreenType.Unknown)
 			{
 				method = "start";		
 			}

@@ -272,11 +272,11 @@ public class Projectile : GridObject, IPoolable, IUsesAudioResource
         SpawnOnEvent spawnOnEvent = GetComponent<SpawnOnEvent>();
         if (spawnOnEvent != null)
         {
-            if (spawnOnEvent.spawnOnEvent == SpawnEvent.Death)
+            if (spawnOnEvent.spawnOnEvent == SpawnOnEvent.SpawnEvent.Death)
             {
                 spawnOnEvent.Spawn();
             }
-            else if (spawnOnEvent.spawnOnEvent == SpawnEvent.ProjectileDiedWithoutHittingAnything && spawnDeathVFX)
+            else if (spawnOnEvent.spawnOnEvent == SpawnOnEvent.SpawnEvent.ProjectileDiedWithoutHittingAnything && spawnDeathVFX)
             {
                 IntVector2 spawnPos = gridPos;
                 // Clamped because a projectile that ran out of range may be outside the room grid.

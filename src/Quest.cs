@@ -96,7 +96,7 @@ public class Quest
         {
             if (Data != null && this.target != string.Empty)
             {
-                if (Data.PlayerType == QuestPlayerType.Normal)
+                if (Data.PlayerType == QuestPlayerType.None)
                 {
                     string trg = this.target.Trim().ToLower().Replace(" ", "_");
                     if (trg.EndsWith("_boss"))

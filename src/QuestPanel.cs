@@ -51,9 +51,9 @@ public class QuestPanel : MonoBehaviour
         if (useAnimation) {
             skip.interactable = false;
             RectTransform transform = GetComponent<RectTransform>();
-            CoAnimator.SetCallbackAfter(CoAnimatorHelper.LerpLocalScaleTo(transform, new Vector3(1, 0, 1), 0.5f, onEase: Ease.EaseInOutCubic), () => {
+            CoAnimator.SetCallbackAfter(CoAnimatorHelper.LerpLocalScaleTo(transform, new Vector3(1, 0, 1), 0.5f, easing: Ease.EaseInOutCubic), () => {
                 SetQuest(quest, showSkip);
-                CoAnimatorHelper.LerpLocalScaleTo(transform, new Vector3(1, 1, 1), 0.5f, onEase: Ease.EaseInOutCubic);
+                CoAnimatorHelper.LerpLocalScaleTo(transform, new Vector3(1, 1, 1), 0.5f, easing: Ease.EaseInOutCubic);
             });
             return;
         }
@@ -229,7 +229,7 @@ public class QuestPanel : MonoBehaviour
                     InterfaceManager.Instance.ShowNoticeDialog(InterfaceManager.Instance.GetLocalizedString("video_unavailable_text"));
                 }
                 // Send analytics event with success as parameter
-                Yodo1Manager.Instance.AnalyticsEvent(success ? AnalyticsType.EventAdStart : AnalyticsType.EventAdCompleteFail, "replaceQuest");
+                Yodo1Manager.Instance.AnalyticsEvent(success ? AnalyticsType.EventAdFinish : AnalyticsType.EventAdFailed, "replaceQuest");
             });
         });
     }

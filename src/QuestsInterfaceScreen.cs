@@ -376,7 +376,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 				Singleton<InterfaceManager>.Instance.ShowNoticeDialog (Singleton<InterfaceManager>.Instance.GetLocalizedString ("video_unavailable_text"));
 				Debug.LogWarning ("Not currently handling failed adverts quest watching!");
 			}
-			Yodo1Manager.Instance.AnalyticsEvent (completed ? AnalyticsType.EventAdSuccess : AnalyticsType.EventAdFail, "quest");
+			Yodo1Manager.Instance.AnalyticsEvent (completed ? AnalyticsType.EventAdFinish : AnalyticsType.EventAdFailed, "quest");
 		});
 	}
 
@@ -398,7 +398,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 						Singleton<InterfaceManager>.Instance.ScheduleQuestNotifications ();
 						Singleton<InterfaceManager>.Instance.HideDialog (false);
 						NextScreen ();
-					}, Singleton<InterfaceManager>.Instance.GetLocalizedString ("quest_notifications_body"), denyAction: () => {
+					}, Singleton<InterfaceManager>.Instance.GetLocalizedString ("quest_notifications_body"), cancelCallback: () => {
 						Singleton<InterfaceManager>.Instance.HideDialog (false);
 						NextScreen ();
 					});

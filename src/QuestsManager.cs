@@ -538,6 +538,6 @@ public class QuestsManager : Singleton<QuestsManager> {
 
 	public static QuestSaveDataV2 GetQuestsSaveData()
 	{
-		return new QuestSaveDataV2("1.0", Singleton<QuestsManager>.Instance.Quests, NewQuestsTime == null ? 0 : NewQuestsTime.Value.ToBinary());
+		return new QuestSaveDataV2("1.0", Singleton<QuestsManager>.Instance.Quests, NewQuestsTime == null ? 0 : NewQuestsTime.Value.ToBinary(), 0);
 	}
 }

@@ -1,7 +1,4 @@
-using ADParray;
 using AOT;
-using DungeonRandomizer;
-using LootyUtils;
 using System;
 using UnityEngine;
 

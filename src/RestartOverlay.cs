@@ -1,6 +1,4 @@
 using System;
-using Brarorix;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

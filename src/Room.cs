@@ -569,7 +569,7 @@ public class Room : MonoBehaviour {
 	public PathResult GetPathToGridPos(IntVector2 startPos, IntVector2 goalPos, GridObject gridObject, bool ignoreDynamicBlockers=false) {
 
 		if (startPos == goalPos) {
-			return new PathResult(PathResultType.StartIsGoal);
+			return new PathResult(PathResultType.StartIsGoal, new List<IntVector2>(), 0);
 		}
 
 		// Both ends must lie in the main grid. Row -1 and the spawn position are rejected here,

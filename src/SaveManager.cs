@@ -407,7 +407,7 @@ public class SaveManager : Singleton<SaveManager>
         SaveData();
     }
 
-	public void AddCoins(int coinsToAdd, CoinSourceReason sourceReason, string extraInfo)
+	public void AddCoins(int coinsToAdd, CoinSourceReason sourceReason, string extraInfo = null)
 	{
 		if (coinsToAdd <= 0)
 		{
@@ -849,7 +849,7 @@ public class SaveManager : Singleton<SaveManager>
 		if(startTimeout)
 		{
 			SyncDataCallback = callback;
-			this.CoAnimator.Callback(() =>
+			CoAnimator.Callback(() =>
 			{
 				if(SyncDataCallback != null)
 				{
@@ -1254,7 +1254,7 @@ public class SaveManager : Singleton<SaveManager>
 				}
                 this.ReissueRewardedLevel();
 				this.LoadSettings();
-				this.CoAnimator.Callback(() =>
+				CoAnimator.Callback(() =>
 				{
 					if (!TutorialManager.IsTutorialInProgress)
 					{

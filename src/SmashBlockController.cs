@@ -41,7 +41,7 @@ public class SmashBlockController : MonoBehaviour, IPoolableComponent {
 		// pick from.
 		Direction randomDirection = PossibleStartDirections.Random();
 		IntVector2 pos = gridObject.gridPos + CardinalDirections.ToIntVector2(randomDirection);
-		movement.TryMoveTo(pos, ignoreRotateDuration: true);
+		movement.TryMoveTo(pos);
 	}
 
 	void OnMoveStart(Movement movement, IntVector2 startPos, IntVector2 endPos) {
@@ -51,11 +51,11 @@ public class SmashBlockController : MonoBehaviour, IPoolableComponent {
 	void OnMoveEnd(Movement movement, IntVector2 startPos, IntVector2 endPos) {
 		// Chains the next roll straight away; if this move is refused, the cooldown-ended callback
 		// tries again.
-		movement.TryMoveTo(gridObject.facingGridPos, ignoreRotateDuration: true);
+		movement.TryMoveTo(gridObject.facingGridPos);
 	}
 
 	void OnMoveReady() {
-		movement.TryMoveTo(gridObject.facingGridPos, ignoreRotateDuration: true);
+		movement.TryMoveTo(gridObject.facingGridPos);
 	}
 
 	void OnSetFacingDirection(IntVector2 direction) {

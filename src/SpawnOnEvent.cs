@@ -189,7 +189,7 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 		}
 		else if (vfxToSpawn)
 		{
-			VFXObject vFXObject = ResourcesManager.InstantiatePoolable(vfxToSpawn, gridObject: false, relativeRoomTransform: false, layer: "Default");
+			VFXObject vFXObject = ResourcesManager.InstantiatePoolable(vfxToSpawn, layer: "Default");
 			// Without an override this uses deathPos, which is only recorded in Die, so other
 			// events place the VFX at the zero vector unless a death came first.
 			vFXObject.transform.position = overridePosition ?? deathPos;

@@ -49,7 +49,7 @@ public class TutorialUITrigger : MonoBehaviour, IPoolableComponent
 			Trigger();
 		}
 		// Uses the first quest with a matching type; First throws if no quest matches.
-		if (DisableAfterQuestEvent != QuestEventType.None)
+		if (DisableAfterQuestEvent != QuestEventType.Unknown)
 		{
 			var quest = Singleton<QuestsManager>.Instance.SortedQuests.Where(x => Singleton<QuestsManager>.Instance.GetQuestData(x).Type == DisableAfterQuestEvent).First();
 			quest.onProgress += OnQuestProgress;

@@ -1,0 +1,71 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the player's mute choices. Sounds off silences every effect and the ambience with it;
+/// music off silences only the ambience loop of the current theme.
+/// </summary>
+public class AudioManager : Singleton<AudioManager>
+{
+	// The options record of the loaded save; a change is written back into it so the next save
+	// keeps it.
+	private OptionsSaveDataV2 settings;
+
+	public bool MutedByUser { get; private set; }
+
+	public bool MutedAmbience { get; private set; }
+
+	/// <summary>
+	/// Checked by SoundEffectManager before any effect or UI sound plays.
+	/// </summary>
+	public bool MutedMaster
+	{
+		get
+		{
+			return MutedByUser;
+		}
+	}
+
+	public void LoadSettings(OptionsSaveDataV2 settings)
+	{
+		this.settings = settings;
+		SetMutedByUser(settings.mutedSounds);
+		SetMutedAmbience(settings.mutedMusic);
+	}
+
+	public void SetMutedByUser(bool muted)
+	{
+		MutedByUser = muted;
+		if (settings != null)
+		{
+			settings.mutedSounds = muted;
+		}
+		RefreshAmbience();
+	}
+
+	public void SetMutedAmbience(bool muted)
+	{
+		MutedAmbience = muted;
+		if (settings != null)
+		{
+			settings.mutedMusic = muted;
+		}
+		RefreshAmbience();
+	}
+
+	/// <summary>
+	/// Stops the ambience loop while muted and brings back the current theme's loop once both
+	/// mutes are off. Before any theme is set there is nothing to bring back.
+	/// </summary>
+	private void RefreshAmbience()
+	{
+		EnvironmentTheme theme = Singleton<AmbientEffectsManager>.Instance.CurrentTheme;
+		if (MutedByUser || MutedAmbience)
+		{
+			Singleton<SoundEffectManager>.Instance.PlayAmbientLoop(null);
+		}
+		else if (theme != null)
+		{
+			Singleton<SoundEffectManager>.Instance.PlayAmbientLoop(theme.AmbienceLoop);
+		}
+	}
+}
