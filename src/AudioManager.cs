@@ -25,11 +25,15 @@ public class AudioManager : Singleton<AudioManager>
 		}
 	}
 
+	/// <summary>
+	/// Runs while the save loads, before any theme has started its ambience, so it only takes the
+	/// values; the first theme applied checks them before playing.
+	/// </summary>
 	public void LoadSettings(OptionsSaveDataV2 settings)
 	{
 		this.settings = settings;
-		SetMutedByUser(settings.mutedSounds);
-		SetMutedAmbience(settings.mutedMusic);
+		MutedByUser = settings.mutedSounds;
+		MutedAmbience = settings.mutedMusic;
 	}
 
 	public void SetMutedByUser(bool muted)

@@ -17,7 +17,7 @@ public partial class LevelDirector
     // Rooms sit side by side, one column apart, so a queued room never overlaps the current one.
     private const float roomColumnSpacing = 20f;
     // How much of a fragment's recent-use penalty wears off with each room built. A generic
-    // fragment (0.75) is left out of the next two normal rooms, any other (1.0) of the next three.
+    // fragment (0.75) is left out of the next two rooms, any other (1.0) of the next three.
     private const float recentFragmentPenaltyDecay = 0.25f;
 
     private IEnumerator CreateRoomCoroutine(Action<Room> callback)

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// A text that shows the localized string of its LocalizationID in the current language, or its
 /// UnlocalizedTitle as given when it has no id, between Prefix and Suffix. ReplaceNumber100 goes
-/// where the localized string has its {0} placeholder. The font follows the current language
+/// where the localized string has its placeholder, the number 100. The font follows the current language
 /// unless OverrideFontAsset is set.
 /// </summary>
 public class LootyText : MonoBehaviour
@@ -140,20 +140,23 @@ public class LootyText : MonoBehaviour
 	private void Refresh(bool updateText = true)
 	{
 		InterfaceManager interfaceManager = InterfaceManager.Instance;
-		if (interfaceManager == null)
-		{
-			return;
-		}
-
+		// Until the InterfaceManager has loaded its languages nothing can be localized; loading ends
+		// with onLanguageChange, which refreshes every enabled text.
+		bool languagesLoaded = interfaceManager != null && interfaceManager.SupportedLanguages != null;
 		if (updateText)
 		{
-			string text = unlocalizedTitle;
-			if (!string.IsNullOrEmpty(localizationID))
+			if (string.IsNullOrEmpty(localizationID))
 			{
-				text = interfaceManager.GetLocalizedString(localizationID).Replace("{0}", replaceNumber100);
+				TextMesh.text = prefix + unlocalizedTitle + suffix;
 			}
-			TextMesh.text = prefix + text + suffix;
+			else if (languagesLoaded)
+			{
+				TextMesh.text = prefix + interfaceManager.GetLocalizedString(localizationID).Replace("100", replaceNumber100 ?? "100") + suffix;
+			}
 		}
-		TextMesh.font = overrideFontAsset != null ? overrideFontAsset : interfaceManager.GetCurrentLanguageFont();
+		if (languagesLoaded)
+		{
+			TextMesh.font = overrideFontAsset != null ? overrideFontAsset : interfaceManager.GetCurrentLanguageFont();
+		}
 	}
 }

@@ -51,7 +51,8 @@ public class SaveDataV2
         this.ratedTheGame = ratedTheGame;
         this.currentCharacter = currentCharacter;
         this.characters = characters;
-        this.optionSettings = optionSettings;
+        // A first save has no options yet: it starts from the current defaults.
+        this.optionSettings = optionSettings ?? new OptionsSaveDataV2(QualityOptionSetting.Unspecified, 2, true, false, false);
         this.quests = quests;
         this.stats = stats;
         this.preferredLanguage = preferredLanguage;

@@ -153,6 +153,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			logMessageReceived = null;
+			s_Dispatching = false;
 			isEditor = false;
 			platform = RuntimePlatform.Android;
 			systemLanguage = SystemLanguage.English;

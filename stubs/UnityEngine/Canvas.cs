@@ -23,6 +23,7 @@ namespace UnityEngine
 		LowerRight = 8
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public sealed class Canvas : Behaviour
 	{
 		[field: SerializeField] public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;

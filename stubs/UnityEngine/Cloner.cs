@@ -135,6 +135,12 @@ namespace UnityEngine
 			return clone;
 		}
 
+		/// <summary>A new component's serialized fields as Unity's serializer leaves them: no null string, list, array or serializable class.</summary>
+		internal static void FillSerializedDefaults(Component component)
+		{
+			CopyFields(component, component, component.GetType(), new Map(), 0);
+		}
+
 		private static void CopyComponent(Component from, Component to, Map map)
 		{
 			to.hideFlags = from.hideFlags;

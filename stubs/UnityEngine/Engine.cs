@@ -109,6 +109,7 @@ namespace UnityEngine
 			Resources.Reset();
 			Application.Reset();
 			Screen.Reset();
+			SystemInfo.Reset();
 			QualitySettings.Reset();
 		}
 
@@ -211,6 +212,11 @@ namespace UnityEngine
 			catch (TargetInvocationException e)
 			{
 				ReportException(e.InnerException ?? e, owner);
+				return null;
+			}
+			catch (MissingMethodException e)
+			{
+				ReportException(e, owner);
 				return null;
 			}
 			finally

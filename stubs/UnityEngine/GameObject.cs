@@ -127,18 +127,21 @@ namespace UnityEngine
 				return null;
 			}
 
+			Component component = Engine.CreateComponent(componentType, this);
+			if ((object)component == null)
+			{
+				return null;
+			}
+			Cloner.FillSerializedDefaults(component);
+			// The new component counts for the requirements of those it requires (a Player is the GridObject its Attack needs).
+			m_Components.Add(component);
 			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				AddRequired(require.m_Type0);
 				AddRequired(require.m_Type1);
 				AddRequired(require.m_Type2);
 			}
-
-			Component component = Engine.CreateComponent(componentType, this);
-			if ((object)component == null)
-			{
-				return null;
-			}
+			m_Components.Remove(component);
 			m_Components.Add(component);
 			if (activeInHierarchy)
 			{

@@ -82,6 +82,12 @@ namespace UnityEngine
 		public static DeviceType deviceType { get; set; } = DeviceType.Handheld;
 
 		public static GraphicsDeviceType graphicsDeviceType { get; set; } = GraphicsDeviceType.Null;
+
+		internal static void Reset()
+		{
+			deviceType = DeviceType.Handheld;
+			graphicsDeviceType = GraphicsDeviceType.Null;
+		}
 	}
 
 	public static class QualitySettings
