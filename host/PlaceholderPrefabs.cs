@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -14,6 +15,7 @@ public static class PlaceholderPrefabs
 
 	public static EnvironmentTheme Dungeon { get; private set; }
 	public static GridObject Boss { get; private set; }
+	public static Player RandomHero { get; private set; }
 
 	static Transform root;
 
@@ -32,9 +34,30 @@ public static class PlaceholderPrefabs
 		Make<GridObject>("Prefabs/EffectTiles/SlimeTile", "Slime Tile", "slime_tile", GridObjectType.EffectTile, typeof(BoxCollider), typeof(Rigidbody), typeof(EffectTile));
 		Make<GridObject>("Prefabs/Traps/ArrowTrap", "Arrow Trap", "arrow_trap", GridObjectType.Trap, typeof(Attack), typeof(AttackTimer));
 		Make<GridObject>("Prefabs/Props/VendingMachine", "Vending Machine", "vending_machine", GridObjectType.VendingMachine, typeof(Animator), typeof(VendingMachine));
+		// Job 14: the starting room's daily chest and mailbox, opened by bumping into them.
+		Make<GridObject>("Prefabs/Props/DailyChest", "Daily Chest", "daily_chest", GridObjectType.Decoration, typeof(Animator), typeof(InteractableMovementBlocker), typeof(DailyChest));
+		Make<GridObject>("Prefabs/Props/MailBox", "Mail Box", "mail_box", GridObjectType.Decoration, typeof(Animator), typeof(InteractableMovementBlocker), typeof(MailBox));
 		GridObject floor = Make<GridObject>("Prefabs/Environment/FloorTile", "Floor Tile", "floor", GridObjectType.Structure);
 		GridObject wall = Make<GridObject>("Prefabs/Environment/Wall", "Wall", "wall", GridObjectType.Structure);
 		GridObject door = Make<GridObject>("Prefabs/Environment/Door", "Door", "door", GridObjectType.Structure, typeof(RoomDoor));
+		// The heroes of jobs 10-12, 15 and 16: one sold in a package, a secret one freed from its cage, one unlocked by
+		// defeating slimes, and two with a companion (a duck that pecks monsters, a parrot that fetches coins).
+		RandomHero = Make<Player>("Prefabs/Heroes/Random", "Random", RandomHeroId, GridObjectType.Player, typeof(BoxCollider));
+		RandomHero.localizationID = "player_random";
+		Hero("Prefabs/Heroes/Pirate", "Pirate", "pirate").availableInVendingMachine = false;
+		GridObject cage = Make<GridObject>("Prefabs/Decoration/SecretCage", "Secret Cage", "secret_cage", GridObjectType.Decoration, typeof(Health), typeof(BoxCollider));
+		cage.deathQuestType = QuestEventType.DestroyBox;
+		Make<GridObject>("Prefabs/Decoration/Crate", "Crate", "crate", GridObjectType.Decoration, typeof(SecretCharacterBlockerSwapout));
+		Player ninja = Hero("Prefabs/Heroes/Ninja", "Ninja", "ninja", typeof(SecretHeroBlocker), typeof(CustomHeroUnlock));
+		ninja.availableInVendingMachine = ninja.availableForPurchase = false;
+		ninja.isSecretUnlockable = true;
+		ninja.GetComponent<SecretHeroBlocker>().blocker = cage;
+		Unlock(ninja, QuestEventType.DestroyBox, cage, 1);
+		Player slimeLord = Hero("Prefabs/Heroes/SlimeLord", "Slime Lord", "slime_lord", typeof(CustomHeroUnlock));
+		slimeLord.availableInVendingMachine = slimeLord.availableForPurchase = false;
+		Unlock(slimeLord, QuestEventType.DefeatMonster, slime, 3);
+		Companion(Hero("Prefabs/Heroes/Farmer", "Farmer", "farmer", typeof(CompanionAbility)), Make<DuckCompanion>("Prefabs/Companions/Duck", "Duck", "duck", GridObjectType.AmbientProp, typeof(Animator)));
+		Companion(Hero("Prefabs/Heroes/Captain", "Captain", "captain", typeof(CompanionAbility)), Make<ParrotCompanion>("Prefabs/Companions/Parrot", "Parrot", "parrot", GridObjectType.AmbientProp, typeof(Animator)));
 
 		Dungeon = new EnvironmentTheme();
 		Dungeon.name = "Dungeon";
@@ -45,11 +68,55 @@ public static class PlaceholderPrefabs
 		Dungeon.door = door.GetComponent<RoomDoor>();
 		List("Lists/Treasure Chests", "Treasure Chests", chest.gameObject);
 		Resources.Register("Environments/Dungeon", Dungeon);
+
+		// Jobs 2-6 (a run): a hero's blow lands on the tile ahead of it; a pressure pad, and a lever
+		// tile whose signal opens a wireless door.
+		foreach (Player hero in root.GetComponentsInChildren<Player>(true))
+		{
+			GameObject strike = new GameObject("Attack Trigger");
+			strike.transform.SetParent(hero.transform, false);
+			strike.transform.localPosition = Vector3.forward;
+			GameHost.Set(strike.AddComponent<AttackTrigger>(), "_hitBox", new Bounds(Vector3.zero, Vector3.one * 0.5f));
+		}
+		ShieldPower shield = Resources.Load<GameObject>("Prefabs/Heroes/Knight").AddComponent<ShieldPower>();
+		shield.Health = shield.GetComponent<Health>();
+		shield.BlockMeleeFront = true;
+		Resources.Load<GameObject>("Prefabs/EffectTiles/SlimeTile").GetComponent<EffectTile>().type = EffectTileType.Sticky;
+		Make<GridObject>("Prefabs/Props/PressurePad", "Pressure Pad", "pressure_pad", GridObjectType.Decoration, typeof(PlayerPressurePad));
+		Make<GridObject>("Prefabs/Props/Lever", "Lever", "lever", GridObjectType.Decoration, typeof(WirelessSignalBroadcaster)).GetComponent<WirelessSignalBroadcaster>().listenToQuestEvent = QuestEventType.MoveForward;
+		RuntimeAnimatorController opens = new RuntimeAnimatorController();
+		opens.parameters = new[] { new AnimatorControllerParameter { name = "activate", type = AnimatorControllerParameterType.Trigger } };
+		Make<GridObject>("Prefabs/Props/WirelessDoor", "Wireless Door", "wireless_door", GridObjectType.Decoration, typeof(Animator), typeof(WirelessSignalReceiver), typeof(MovementBlocker)).GetComponent<Animator>().runtimeAnimatorController = opens;
 	}
 
-	static void Hero(string path, string name, string id)
+	// A hero with two costumes (its idle displays, the base one first); the second comes as the level 2 reward.
+	static Player Hero(string path, string name, string id, params Type[] components)
 	{
-		Make<Player>(path, name, id, GridObjectType.Player, typeof(BoxCollider));
+		GameObject costumes = new GameObject(name + " Costumes");
+		costumes.transform.SetParent(root, false);
+		Transform[] idles = { new GameObject("Idle").transform, new GameObject("Idle Costume").transform };
+		Array.ForEach(idles, x => x.SetParent(costumes.transform, false));
+		Player hero = Make<Player>(path, name, id, GridObjectType.Player, new[] { typeof(BoxCollider) }.Concat(components).ToArray());
+		new GameObject("Mesh", typeof(MeshAnimator)).transform.SetParent(hero.transform, false);
+		hero.localizationID = "player_" + id;
+		GameHost.Set(hero, "_levelRewards", new[] { LevelUpRewardType.Costume, LevelUpRewardType.Health });
+		GameHost.Set(hero, "_costumeIdleDisplays", idles);
+		return hero;
+	}
+
+	static void Unlock(Player hero, QuestEventType type, GridObject target, int times)
+	{
+		CustomHeroUnlock unlock = hero.GetComponent<CustomHeroUnlock>();
+		unlock.questEventType = type;
+		unlock.questGridObject = target;
+		GameHost.Set(unlock, "totalTimesNeeded", times);
+	}
+
+	static void Companion(Player hero, CompanionBase companion)
+	{
+		hero.GetComponent<CompanionAbility>().CompanionPrefab = companion;
+		GameHost.Set(companion, "_flySpeed", 8f);
+		GameHost.Set(companion, "_lerpSpeed", 5f);
 	}
 
 	static T Make<T>(string path, string name, string id, GridObjectType type, params Type[] components) where T : GridObject

@@ -797,9 +797,9 @@ public class InterfaceManager : Singleton<InterfaceManager>
             Yodo1Manager.Instance.AnalyticsEvent(AnalyticsType.EventTutorialGet);
         }
 
-        if (previousScreen != null)
+        if (currentScreen != null)
         {
-            switch (previousScreen.type)
+            switch (currentScreen.type)
             {
                 case InterfaceScreenType.StartOfRun:
 
@@ -820,15 +820,15 @@ public class InterfaceManager : Singleton<InterfaceManager>
                 case InterfaceScreenType.PrizeMachine:
 
                     string gachaInto = "unknown";
-                    if (previousScreen.type == InterfaceScreenType.StartOfRun)
+                    if (currentScreen.type == InterfaceScreenType.StartOfRun)
                     {
                         gachaInto = "start";
                     }
-                    else if (previousScreen.type == InterfaceScreenType.CharacterUnlocked)
+                    else if (currentScreen.type == InterfaceScreenType.CharacterUnlocked)
                     {
                         gachaInto = "again";
                     }
-                    else if (previousScreen.type == InterfaceScreenType.GameOverActions)
+                    else if (currentScreen.type == InterfaceScreenType.GameOverActions)
                     {
                         gachaInto = "end";
                     }
@@ -941,6 +941,12 @@ public class InterfaceManager : Singleton<InterfaceManager>
             }
             
             currentScreen.Exit(true);  // Make sure we happen fast
+        }
+
+        // Every run starts in a new dungeon, built while the logo covers the screen.
+        if (screen.type == InterfaceScreenType.StartOfRun)
+        {
+            StartupManager.instance.Reset();
         }
 
         transitioning = true;

@@ -229,6 +229,12 @@ public partial class LevelDirector
         {
             onFirstRoomInitialized();
         }
+        // The hero stands in the first room: the logo leaves the screen (or waits at the top of
+        // the start screen).
+        if (roomNumber == 0)
+        {
+            InterfaceManager.Instance.RoomsReady();
+        }
         if (callback != null)
         {
             callback(room);

@@ -42,8 +42,8 @@ public class OptionsInterfaceScreen : InterfaceScreen
 	{
 		base.Awake();
 		
-		// Subscribed in Awake, so the label follows language changes even while the screen is
-		// inactive.
+		// Subscribed in Awake, so the label takes language changes even while the screen is
+		// inactive; a button does not redraw while inactive, so Refresh sets it again on Enter.
 		Singleton<InterfaceManager>.Instance.onLanguageChange += LanguageChanged;
 	}
 
@@ -86,6 +86,7 @@ public class OptionsInterfaceScreen : InterfaceScreen
 
 	private void Refresh ()
 	{
+		LanguageChanged(Singleton<InterfaceManager>.Instance.CurrentLanguage);
 		switch (GetActiveQualitySetting()) {
 			case QualityOptionSetting.Fast:
 				qualityButton.IconSprite = qualityFast;

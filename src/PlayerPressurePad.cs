@@ -88,7 +88,9 @@ public class PlayerPressurePad : MonoBehaviour, IPoolableComponent {
 
 	public void BecomeActiveFromPool ()
 	{
-		// The pad only learns of a player when one spawns after activation.
+		// The pad follows the hero already in the run (its room may be built after the spawn), and
+		// each one spawned after activation.
+		SetPlayer(Singleton<PlayerManager>.Instance.CurrentPlayer);
 		Singleton<PlayerManager>.Instance.onPlayerSpawned += SetPlayer;
 	}
 

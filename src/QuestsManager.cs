@@ -303,7 +303,7 @@ public class QuestsManager : Singleton<QuestsManager> {
 			level = 1;
 		}
 		else if (level > Singleton<QuestsManager>.Instance.levelData.Count) {
-			new QuestLevelData(level, Singleton<QuestsManager>.Instance.levelData[Singleton<QuestsManager>.Instance.levelData.Count - 1].LocalizationId, Singleton<QuestsManager>.Instance.levelData[((level - 1) % Singleton<QuestsManager>.Instance.levelData.Count) + 1]);
+			return new QuestLevelData(level, Singleton<QuestsManager>.Instance.levelData[Singleton<QuestsManager>.Instance.levelData.Count - 1].LocalizationId, Singleton<QuestsManager>.Instance.levelData[(level - 1) % Singleton<QuestsManager>.Instance.levelData.Count]);
 		}
 		else {
 			// Level 1 maps to index 0.
@@ -316,6 +316,13 @@ public class QuestsManager : Singleton<QuestsManager> {
 	// private functions
 	private void HandleQuestEventInternal(QuestEvent qe)
 	{
+		// The hero's room hears every event too, for its wireless broadcasters.
+		Player hero = Singleton<PlayerManager>.Instance.CurrentPlayer;
+		if (hero != null && hero.room != null)
+		{
+			hero.room.HandleQuestEvent(qe);
+		}
+
 		// While a tutorial runs, events reach only the tutorial, not quests, stats or hero
 		// unlocks.
 		if (TutorialManager.IsTutorialInProgress) 

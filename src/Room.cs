@@ -164,6 +164,10 @@ public class Room : MonoBehaviour {
 			// Handling one object per frame spreads the cost over several frames.
 			yield return null;
 		}
+		// Then the room itself goes, so it does not stay standing where a later room is laid out.
+		if (pool) {
+			Destroy(gameObject);
+		}
 	}
 
 	private IEnumerator SpawnEnvironmentRoutine() {

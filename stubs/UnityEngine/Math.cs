@@ -728,7 +728,7 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
-		public Keyframe[] keys { get; set; }
+		[field: SerializeField] public Keyframe[] keys { get; set; }
 
 		public AnimationCurve(params Keyframe[] keys)
 		{

@@ -14,6 +14,8 @@ namespace UnityEngine
 		internal bool m_StartQueued;
 		// True between OnEnable and OnDisable: awake, enabled and active in the hierarchy.
 		internal bool m_EnabledState;
+		// True during Awake, where an active and enabled script already counts as active and enabled.
+		private bool m_Awaking;
 		internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
 		public MonoBehaviour()
@@ -24,7 +26,7 @@ namespace UnityEngine
 
 		internal override bool IsActiveAndEnabled()
 		{
-			return m_EnabledState;
+			return m_EnabledState || (m_Awaking && m_Enabled);
 		}
 
 		internal override void OnActivated()
@@ -36,7 +38,9 @@ namespace UnityEngine
 			if (!m_Awoken)
 			{
 				m_Awoken = true;
+				m_Awaking = true;
 				Engine.Call(this, m_Callbacks.awake);
+				m_Awaking = false;
 				if (m_Destroyed || !m_GameObject.activeInHierarchy)
 				{
 					return;

@@ -274,6 +274,7 @@ namespace UnityEngine.UI
 		[field: SerializeField] public string text { get; set; } = string.Empty;
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public class LayoutElement : UIBehaviour
 	{
 		[field: SerializeField] public virtual bool ignoreLayout { get; set; }

@@ -1,0 +1,256 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Jobs 10-12, 15 and 16: heroes, their unlocks and levels, and their companions.
+public class HeroJobsTests : GameTest
+{
+	void BootPastTutorial()
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		Frames(5);
+	}
+
+	static T Field<T>(object target, string name)
+	{
+		for (System.Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				return (T)field.GetValue(target);
+			}
+		}
+		throw new System.MissingFieldException(name);
+	}
+
+	static void ShowsScreen(InterfaceScreenType type)
+	{
+		Assert.True(GameHost.RunUntil(() => Screen == type && InterfaceManager.Instance.CurrentScreen.Group.interactable, 150), "no " + type + " screen");
+	}
+
+	// A blank placeholder prefab of the host's.
+	static GridObject Prefab(string path)
+	{
+		return Resources.Load<GameObject>(path).GetComponent<GridObject>();
+	}
+
+	// The arrow key held for a frame scrolls the line of heroes by one.
+	static void Scroll(float direction)
+	{
+		Input.SetAxis("Horizontal", direction);
+		Frames(1);
+		Input.SetAxis("Horizontal", 0f);
+		Frames(20);
+	}
+
+	[Fact]
+	public void CharacterSelectScrollsShowsCostumesSelectsAndTheSpecialHeroPurchaseAnswersUnpaid()
+	{
+		BootPastTutorial();
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.CharacterSelect);
+		Frames(30);
+		CharacterSelectInterfaceScreen screen = (CharacterSelectInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
+		Assert.Equal("random", screen.SelectedPlayer.id);
+
+		// Left of the random hero: the knight, then the pirate sold in a package.
+		Scroll(-1f);
+		Assert.Equal("knight", screen.SelectedPlayer.id);
+		Scroll(-1f);
+		Assert.Equal("pirate", screen.SelectedPlayer.id);
+		screen.Select();
+		Frames(5);
+		Assert.Equal(1f, Field<CanvasGroup>(screen, "specialGroup").alpha);
+		Assert.Equal("Pirate + Gold", Field<LootyText>(screen, "specialTitle").TextMesh.text);
+		screen.BuySpecialHero();
+		Frames(5);
+		Assert.Contains("Purchase pirate_package unpaid", Yodo1Manager.requests);
+		Assert.False(SaveManager.Instance.IsHeroUnlocked("pirate"));
+		Assert.Equal(InterfaceScreenType.CharacterSelect, Screen);
+		screen.CloseSpecialOverlay();
+		Frames(25);
+
+		// The knight's costumes: the base one, and one that his level 2 brings.
+		Scroll(1f);
+		Assert.Equal("knight", screen.SelectedPlayer.id);
+		screen.OpenCostumes();
+		Frames(5);
+		CostumeSelectRow[] rows = Field<Transform>(screen, "costumesRowContainer").GetComponentsInChildren<CostumeSelectRow>();
+		Assert.Equal(2, rows.Length);
+		Assert.False(Field<LootyButton>(rows[0], "_selectButton").disabledAndHidden);
+		Assert.True(Field<LootyButton>(rows[1], "_selectButton").disabledAndHidden);
+		rows[0].SelectButtonClicked();
+		Frames(25);
+		for (int i = 0; i < 10; i++) { Frames(15); System.Console.WriteLine("DEMO " + screen.SelectedPlayer.transform.localPosition + " " + screen.SelectedPlayer.facingDirection + " " + Engine.exceptions.Count); }
+
+		screen.Select();
+		Frames(30);
+		Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
+		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ThePrizeMachineRefusesWithoutEnoughCoinsAndOtherwiseGivesARandomHero()
+	{
+		BootPastTutorial();
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
+		ShowsScreen(InterfaceScreenType.PrizeMachine);
+		Assert.Equal(300, SaveManager.Instance.Coins);
+		Assert.False(Field<LootyButton>(InterfaceManager.Instance.CurrentScreen, "useMachineButton").interactable);
+
+		// Back later with 500 coins.
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+		ShowsScreen(InterfaceScreenType.StartOfRun);
+		CharacterUnlockedInterfaceScreen unlocked = Pull(1);
+		Assert.Equal("character_unlocked_title", Field<LootyText>(unlocked, "title").LocalizationID);
+		Assert.Equal("Archer", Field<LootyText>(unlocked, "heroName").TextMesh.text);
+		Assert.True(SaveManager.Instance.IsHeroUnlocked("archer"));
+		Assert.Equal("archer", SaveManager.Instance.CurrentCharacterID);
+		AssertNoExceptions();
+	}
+
+	// With enough coins, pulls the prize machine (seeded to give the hero at that place in the draw) and waits for the hero shown.
+	static CharacterUnlockedInterfaceScreen Pull(int draw)
+	{
+		if (!SaveManager.Instance.CanAffordToUnlockCharacter)
+		{
+			SaveManager.Instance.AddCoins(SaveManager.Instance.CostToUnlockNewCharacter - SaveManager.Instance.Coins, CoinSourceReason.Quest);
+		}
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
+		ShowsScreen(InterfaceScreenType.PrizeMachine);
+		PrizeMachineInterfaceScreen machine = (PrizeMachineInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
+		Assert.True(Field<LootyButton>(machine, "useMachineButton").interactable);
+		int seed = 0;
+		int heroes = ResourcesManager.GetAllPlayers().Count(x => x.availableInVendingMachine || SaveManager.Instance.IsHeroUnlocked(x));
+		do
+		{
+			Random.InitState(++seed);
+		}
+		while (Random.Range(0, heroes) != draw);
+		Random.InitState(seed);
+		machine.UseMachineButton();
+		ShowsScreen(InterfaceScreenType.CharacterUnlocked);
+		return (CharacterUnlockedInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
+	}
+
+	[Fact]
+	public void ADuplicateHeroGivesExperienceAndItsLevelUpBringsTheLevelReward()
+	{
+		BootPastTutorial();
+		Player knight = ResourcesManager.GetAllPlayers().First(x => x.id == "knight");
+		CharacterUnlockedInterfaceScreen unlocked = Pull(0);
+		Assert.Equal("character_level_max", Field<LootyText>(unlocked, "title").LocalizationID);
+		Assert.Equal(2, SaveManager.Instance.GetHeroLevel(knight));
+		Assert.Equal(0, SaveManager.Instance.GetHeroExperience(knight));
+		Assert.Equal(1f, Field<CanvasGroup>(unlocked, "levelUpButtonsGroup").alpha);
+
+		// The player watches the bar fill up to the new level, then goes on.
+		Frames(30);
+		Assert.Equal("2", Field<LootyText>(unlocked, "_levelText").TextMesh.text);
+		unlocked.LevelUpTransitionButtonClicked();
+		ShowsScreen(InterfaceScreenType.LevelUp);
+		LevelUpInterfaceScreen levelUp = (LevelUpInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
+		Assert.Equal("2", Field<LootyText>(levelUp, "_levelText").TextMesh.text);
+		Assert.Equal("costume_unlocked", Field<LootyText>(levelUp, "_upgradeText").LocalizationID);
+		Assert.Equal(1, SaveManager.Instance.GetHeroCostumeIndex(knight));
+		Assert.Equal(1, Field<Player>(levelUp, "hero").GetComponentInChildren<MeshAnimator>().SkinIndex);
+		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
+		AssertNoExceptions();
+	}
+
+	// From the start of a run, plays it: the hero stands in the first room, free to move.
+	static Player Play()
+	{
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+		ShowsScreen(InterfaceScreenType.StartOfRun);
+		Assert.True(GameHost.RunUntil(() => InterfaceManager.Instance.RestartOverlay.CurrentState == RestartOverlayState.WaitAtTop, 120));
+		InterfaceManager.Instance.CurrentScreen.transform.Find("Play Button").GetComponent<LootyButton>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => InterfaceManager.Instance.PlayerCanMove, 60));
+		return PlayerManager.Instance.CurrentPlayer;
+	}
+
+	[Fact]
+	public void TheParrotFetchesCoinsForItsHeroAndTheDuckPecksAMonster()
+	{
+		BootPastTutorial();
+		Pull(3);
+		Player captain = Play();
+		Assert.Equal("captain", captain.id);
+		Assert.NotNull(Object.FindObjectOfType<ParrotCompanion>());
+		int coins = SaveManager.Instance.Coins;
+		IntVector2 stands = captain.gridPos;
+		captain.room.AddGridObject(Prefab("Prefabs/Treasure/Coin"), new IntVector2(0, 5), true);
+		List<Pickup> pickups = captain.room.GetPickups();
+		Assert.True(GameHost.RunUntil(() => pickups.All(x => x.PickedUp), 240));
+		Assert.Equal(coins + pickups.Count, SaveManager.Instance.Coins);
+		Assert.Equal(stands, captain.gridPos);
+
+		// The next day the player pulls the farmer, whose duck pecks the monster in his room once, then flies off.
+		Engine.Reset();
+		Boot();
+		Pull(2);
+		Player farmer = Play();
+		Assert.Equal("farmer", farmer.id);
+		DuckCompanion duck = Object.FindObjectOfType<DuckCompanion>();
+		GridObject slime = farmer.room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(0, 5), true);
+		int hearts = slime.health.hearts;
+		Assert.True(GameHost.RunUntil(() => slime.health.hearts < hearts, 150));
+		Assert.True(GameHost.RunUntil(() => duck.poolable, 90));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void SlainSlimesAndAFreedCageUnlockTheirHeroesAtTheRunsEnd()
+	{
+		BootPastTutorial();
+		Player knight = Play();
+		// On through the first room (the game's E key), to where a crate may hide the secret hero's cage instead (here it
+		// always does); the knight breaks the cage and slays three slimes.
+		Input.Press(KeyCode.E);
+		Assert.True(GameHost.RunUntil(() => knight.room != null && knight.room.roomNumber == 1 && !knight.TransitioningRooms && !CameraManager.instance.IsTransitioningToRoom, 150));
+		PlayerManager.Instance.secretBlockerSpawnChance = 1f;
+		GridObject crate = knight.room.AddGridObject(Prefab("Prefabs/Decoration/Crate"), new IntVector2(4, 5), true);
+		Assert.True(crate.poolable);
+		Assert.True(PlayerManager.Instance.SecretHeroBlockerSpawnedThisRun);
+		GridObject cage = knight.room.gridObjects.Single(x => x.id == "secret_cage");
+		Assert.Equal(new IntVector2(4, 5), cage.gridPos);
+		cage.health.DamageHealth(knight.attack, cage.health.hearts, false);
+		for (int i = 0; i < 3; i++)
+		{
+			GridObject slime = knight.room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(i, 5), true);
+			slime.health.DamageHealth(knight.attack, slime.health.hearts, false);
+		}
+		Frames(5);
+		Assert.Equal(3, SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster, "slime"));
+		Assert.Equal(new[] { "ninja", "slime_lord" }, InterfaceManager.Instance.PlayersToUnlockAtEndOfRun.OrderBy(x => x));
+		Assert.False(SaveManager.Instance.IsHeroUnlocked("slime_lord"));
+
+		// The run ends: after the score (a highscore, any quests), the game over unlocks one of them and shows it.
+		PlayerManager.Instance.Kill();
+		Assert.True(GameHost.RunUntil(() => Screen == InterfaceScreenType.ScoreResults, 120));
+		Frames(95);
+		InterfaceManager.Instance.CurrentScreen.transform.Find("Next Button").GetComponent<LootyButton>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() =>
+		{
+			if (InterfaceManager.Instance.CurrentScreen.Group.interactable && Screen == InterfaceScreenType.Highscore)
+			{
+				InterfaceManager.Instance.CurrentScreen.GetComponent<HighscoreInterfaceScreen>().ContinueButtonClicked();
+			}
+			if (InterfaceManager.Instance.CurrentScreen.Group.interactable && Screen == InterfaceScreenType.Quests)
+			{
+				InterfaceManager.Instance.CurrentScreen.GetComponent<QuestsInterfaceScreen>().ContinueToStartOfRun();
+			}
+			return Screen == InterfaceScreenType.CharacterUnlocked;
+		}, 300));
+		ShowsScreen(InterfaceScreenType.CharacterUnlocked);
+		string hero = SaveManager.Instance.CurrentCharacterID;
+		Assert.Contains(hero, new[] { "ninja", "slime_lord" });
+		Assert.True(SaveManager.Instance.IsHeroUnlocked(hero));
+		Assert.DoesNotContain(hero, InterfaceManager.Instance.PlayersToUnlockAtEndOfRun);
+		AssertNoExceptions();
+	}
+}

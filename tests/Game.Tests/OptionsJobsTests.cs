@@ -1,0 +1,279 @@
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using GameAnalyticsSDK;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Jobs 19-21 and 23-26: options, language, cheats and debug UI, analytics, sharing and recording,
+/// graphics settings, the SDK sample panel.
+/// </summary>
+public class OptionsJobsTests : GameTest
+{
+	internal static T Get<T>(object target, string field)
+	{
+		for (System.Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (info != null)
+			{
+				return (T)info.GetValue(target);
+			}
+		}
+		throw new System.MissingFieldException(target.GetType().Name, field);
+	}
+
+	internal static T Part<T>() where T : Component
+	{
+		return InterfaceManager.Instance.GetComponentsInChildren<T>(true).First();
+	}
+
+	/// <summary>Boots a fresh save, finishes its tutorial and opens a screen as its button does.</summary>
+	internal void BootTo(InterfaceScreenType type)
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+		Frames(30);
+		GameAnalytics.events.Clear();
+		Yodo1Manager.analytics.Clear();
+		Yodo1Manager.requests.Clear();
+		Yodo1Manager.toasts.Clear();
+		InterfaceManager.Instance.TransitionToScreenType(type);
+		Frames(30);
+		Assert.Equal(type, Screen);
+	}
+
+	void Restart()
+	{
+		Engine.Reset();
+		Boot();
+		Frames(10);
+	}
+
+	[Fact]
+	public void OptionsSetQualityMutesRecordingSignInRestoreHelpCreditsAndCheats()
+	{
+		BootTo(InterfaceScreenType.Options);
+		OptionsInterfaceScreen options = Part<OptionsInterfaceScreen>();
+
+		options.ToggleQuality();
+		Assert.Same(Get<Sprite>(options, "qualityExtra"), Get<LootyButton>(options, "qualityButton").IconSprite);
+		options.ToggleMuteMusic();
+		options.ToggleMuteSounds();
+		Assert.Same(Get<Sprite>(options, "playSoundsOff"), Get<LootyButton>(options, "playSoundsButton").IconSprite);
+		Assert.Same(Get<Sprite>(options, "playMusicOff"), Get<LootyButton>(options, "playMusicButton").IconSprite);
+		Assert.False(Get<LootyButton>(options, "playMusicButton").interactable);
+
+		// Recording asks the player to sign in first; the stand-in refuses, and recording stays off.
+		options.ToggleRecording();
+		DialogOverlay dialog = Part<DialogOverlay>();
+		Assert.True(dialog.IsActive);
+		Assert.Equal("Sign in to use this feature?", Get<LootyText>(dialog, "title").TextMesh.text);
+		dialog.Confirm();
+		options.UserLoginOrLogout();
+		Frames(2);
+		Assert.Equal(new[] { "Sign-in failed.", "Sign-in failed." }, Yodo1Manager.toasts);
+		Assert.False(RecordingManager.EnabledRecording);
+		Assert.Equal("Sign in", Get<LootyButton>(options, "loginButton").LootyText.TextMesh.text);
+
+		options.RestorePurchases();
+		Assert.Contains("RestorePurchases none", Yodo1Manager.requests);
+
+		options.ShowHelp();
+		Frames(30);
+		Assert.Equal(InterfaceScreenType.GameTip, Screen);
+		Assert.Equal("Help", Get<LootyText>(Part<TipInterfaceScreen>(), "title").TextMesh.text);
+		InterfaceManager.Instance.CurrentScreen.HandleEscape();
+		Frames(30);
+		options.CreditsButtonClicked();
+		Frames(30);
+		Assert.Equal(InterfaceScreenType.Credits, Screen);
+		Part<CreditsInterfaceScreen>().CloseButtonClicked();
+		Frames(30);
+		options.ToggleCheat();
+		Frames(30);
+		Assert.Equal(InterfaceScreenType.Cheat, Screen);
+		AssertNoExceptions();
+
+		// The choices are in the save: the next start loads them.
+		Restart();
+		Assert.Equal(LootyDungeon.QualityLevel.Extra, QualityManager.QualityLevel);
+		Assert.True(AudioManager.Instance.MutedByUser);
+		Assert.True(AudioManager.Instance.MutedAmbience);
+	}
+
+	[Fact]
+	public void ChosenLanguageShowsItsTextsAndIsKept()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			BootTo(InterfaceScreenType.LanguageSelect);
+			LanguageSelectInterfaceScreen screen = Part<LanguageSelectInterfaceScreen>();
+			TogglableLootyButton[] buttons = screen.GetComponentsInChildren<TogglableLootyButton>();
+			Assert.Equal(12, buttons.Length);
+			Frames(5);
+			TogglableLootyButtonContainer container = Get<TogglableLootyButtonContainer>(screen, "buttonContainer");
+			Assert.Equal("English button", container.selectedButton.name);
+
+			buttons.Single(x => x.name == "French button").onClick.Invoke();
+			Assert.Equal(SystemLanguage.French, InterfaceManager.Instance.CurrentLanguage);
+			Assert.Equal("French button", container.selectedButton.name);
+			Assert.Contains("Design ButtonClicked:Languages:French", GameAnalytics.events);
+			screen.CloseButtonClicked();
+			Frames(30);
+			Assert.Equal("Français", Get<LootyButton>(Part<OptionsInterfaceScreen>(), "languageButton").LootyText.TextMesh.text);
+			Part<OptionsInterfaceScreen>().ShowHelp();
+			Frames(30);
+			Assert.Equal("Aide", Get<LootyText>(Part<TipInterfaceScreen>(), "title").TextMesh.text);
+
+			Restart();
+			Assert.Equal(SystemLanguage.French, InterfaceManager.Instance.CurrentLanguage);
+			Assert.Equal("Oui", InterfaceManager.Instance.GetLocalizedString("dialog_confirm"));
+			AssertNoExceptions();
+		}
+		finally
+		{
+			// The game sets the thread's culture to the chosen language.
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
+	public void ProductionFlagsLeaveCheatsInertAndRemoveTheDebugPanel()
+	{
+		BootTo(InterfaceScreenType.Options);
+		Part<OptionsInterfaceScreen>().ToggleCheat();
+		Frames(30);
+		CheatsInterfaceScreen cheats = Part<CheatsInterfaceScreen>();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(new[] { "DataModify", "Game", "Room", "Quest", "AD&Store", "Others" }, Get<Transform>(cheats, "tabContainer").GetChildren().Select(x => x.name));
+
+		// A switch does not turn on: cheats are off in this build.
+		Get<Transform>(cheats, "tabContainer").Find("Game").GetComponent<LootyButton>().onClick.Invoke();
+		Frames(1);
+		LootyButton noDamage = Get<Transform>(cheats, "buttonContainer").Find("NoDamage").GetComponent<LootyButton>();
+		noDamage.onClick.Invoke();
+		Assert.False(CheatsManager.GetSwitch(CheatSwitchType.NoDamage));
+		Assert.Same(Get<Sprite>(cheats, "unselectedSprite"), noDamage.IconSprite);
+		Get<Transform>(cheats, "tabContainer").Find("DataModify").GetComponent<LootyButton>().onClick.Invoke();
+		Frames(1);
+		Get<Transform>(cheats, "buttonContainer").Find("AddDifficulty").GetComponent<LootyButton>().onClick.Invoke();
+		Assert.Equal("Current Difficulty : 0", Yodo1Manager.toasts.Last());
+		cheats.CloseButtonClicked();
+		Frames(30);
+		Assert.Equal(InterfaceScreenType.Options, Screen);
+		Assert.Equal(1f, Time.timeScale);
+
+		// The debug panel removes itself, and nothing registers on it.
+		GameObject panel = new GameObject("Debug UI", typeof(CanvasGroup), typeof(DebugUI));
+		Frames(1);
+		Assert.True(panel == null);
+		Assert.Null(DebugUI.instance);
+		Assert.Null(RecordingManager.Instance.GetComponent<DebugUIComponent>().AddMethodCall(() => { }, "Nothing"));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnalyticsEventsCarryTheValuesTheCodeComputed()
+	{
+		BootTo(InterfaceScreenType.Options);
+		OptionsInterfaceScreen options = Part<OptionsInterfaceScreen>();
+		options.ToggleQuality();
+		options.ToggleQuality();
+		options.ToggleMuteSounds();
+		options.ToggleRecording();
+		Assert.Equal(new[] { "Design ButtonClicked:Options:SetQuality:Extra", "Design ButtonClicked:Options:SetQuality:Fast", "Design ButtonClicked:Options:SetMuted:True", "Design ButtonClicked:Options:SetRecording:False" }, GameAnalytics.events);
+
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+		Frames(30);
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
+		Frames(30);
+		Assert.Contains("Event EventGachaInto start", Yodo1Manager.analytics);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void DeathSnapshotIsSharedWithItsScoreAndRecordingIsUnsupported()
+	{
+		BootTo(InterfaceScreenType.StartOfRun);
+		Player hero = PlayerManager.Instance.CurrentPlayer;
+		InterfaceManager.Instance.CaptureSnapshotOfHeroDeath(hero, false);
+		Frames(10);
+		Assert.NotNull(CollusionManager.Instance.GetShareTexture(ShareTextureType.Death));
+
+		InterfaceManager.Instance.OpenShareDeathOverlay();
+		ShareOverlay overlay = Part<ShareOverlay>();
+		Assert.True(overlay.IsActive);
+		Assert.NotNull(Get<Image>(overlay, "snapshotImage").sprite);
+		InterfaceManager.Instance.ShareSnapshotOfHeroDeath();
+		Assert.Contains("Share I scored " + PlayerManager.Instance.GetTotalScoreForAllTypes() + " points in the dungeon! with image", Yodo1Manager.requests);
+
+		Assert.False(RecordingManager.StartRecording(true));
+		Assert.False(RecordingManager.IsRecordingInProgess);
+		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.Options);
+		Frames(30);
+		Assert.Equal(0f, Get<CanvasGroup>(Part<OptionsInterfaceScreen>(), "recordingGroup").alpha);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void QualityLevelSetsShadowsMaterialsFrameRateAndResolution()
+	{
+		BootTo(InterfaceScreenType.Options);
+		MaterialManager materials = QualityManager.Instance.GetComponent<MaterialManager>();
+		Material material = materials.Materials[0].GetMaterial();
+		UnityEngine.Screen.SetResolution(1280, 720, true);
+
+		// Extra -> Fast, as the options button cycles.
+		Part<OptionsInterfaceScreen>().ToggleQuality();
+		Part<OptionsInterfaceScreen>().ToggleQuality();
+		Frames(2);
+		Assert.Equal((int)LootyDungeon.QualityLevel.Fast, QualitySettings.GetQualityLevel());
+		Assert.Equal(ShadowMode.Off, ShadowManager.Instance.Mode);
+		Assert.False(FS_ShadowManager.Manager().Enabled);
+		Assert.Equal("Fast", material.shader.name);
+		Assert.Equal(30, Application.targetFrameRate);
+		Assert.Equal(640, UnityEngine.Screen.width);
+		Assert.Equal(360, UnityEngine.Screen.height);
+
+		Part<OptionsInterfaceScreen>().ToggleQuality();
+		Frames(2);
+		Assert.Equal(ShadowMode.Fast, ShadowManager.Instance.Mode);
+		Assert.Equal("Normal", material.shader.name);
+		Assert.Equal(1280, UnityEngine.Screen.width);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void SamplePanelButtonsReachThePublisherStandIn()
+	{
+		Boot();
+		Yodo1Manager.requests.Clear();
+		Yodo1Manager.analytics.Clear();
+		GameObject go = new GameObject("Yodo1 Sample", typeof(Yodo1SampleDemo));
+		Yodo1SampleDemo demo = go.GetComponent<Yodo1SampleDemo>();
+		Text log = go.AddComponent<Text>();
+		InputField purchase = new GameObject("Purchase Id", typeof(InputField)).GetComponent<InputField>();
+		purchase.text = "hero_pack";
+		Dropdown dropdown = new GameObject("Analytics", typeof(Dropdown)).GetComponent<Dropdown>();
+		dropdown.captionText = new GameObject("Caption", typeof(Text)).GetComponent<Text>();
+		dropdown.captionText.text = "level_start";
+		GameHost.Set(demo, "logText", log);
+		GameHost.Set(demo, "purchaseID", purchase);
+		GameHost.Set(demo, "analyticsDropdown", dropdown);
+		Frames(1);
+
+		demo.ShowVideoButton();
+		demo.UserLoginButton();
+		demo.PurchaseButton();
+		demo.AnalyticsEvent();
+		Assert.Equal(new[] { "ShowVideoAd not ready", "UserLogin refused", "Purchase hero_pack unpaid" }, Yodo1Manager.requests);
+		Assert.Equal(new[] { "Event level_start" }, Yodo1Manager.analytics);
+		Assert.Equal("Debug Log:\n[Yodo1SampleDemo] Show Video\n[Yodo1SampleDemo] video failed\n[Yodo1SampleDemo] User Login\n[Yodo1SampleDemo] User Login failure\n[Yodo1SampleDemo] purchaseId==hero_pack\n[Yodo1SampleDemo] AnalyticsEvent\n[Yodo1SampleDemo] AnalyticsEvent:level_start", log.text);
+		AssertNoExceptions();
+	}
+}

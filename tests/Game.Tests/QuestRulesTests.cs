@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class QuestRulesTests : GameTest
+{
+	[Fact]
+	public void LevelKeysFollowTheLevelTableRepeatItPastTheEndAndMissedChestsAreReissuedOnLoad()
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		SaveManager save = SaveManager.Instance;
+		Assert.Equal(-1, save.AddLevelKeys(0));
+		Assert.Equal(-1, save.AddLevelKeys(2));
+		Assert.Equal(2, save.LevelKeys);
+		// Level 1 needs 3 keys: the fourth spills over, and the new level starts from none.
+		Assert.Equal(1, save.AddLevelKeys(2));
+		Assert.Equal(2, save.Level);
+		Assert.Equal(0, save.LevelKeys);
+		foreach (int needed in new[] { 4, 5, 6, 7, 8 })
+		{
+			int level = save.Level;
+			Assert.Equal(-1, save.AddLevelKeys(needed - 1));
+			Assert.Equal(0, save.AddLevelKeys(1));
+			Assert.Equal(level + 1, save.Level);
+		}
+
+		// Past the six levels of the table, the table repeats under the last level's title.
+		QuestLevelData seventh = QuestsManager.GetQuestLevelData(7);
+		Assert.Equal(7, seventh.Level);
+		Assert.Equal(3, seventh.NeedKeys);
+		Assert.Equal(50, seventh.RewardCoins);
+		Assert.Equal("quest_level_6", seventh.LocalizationId);
+		Assert.Equal(8, QuestsManager.GetQuestLevelData(12).NeedKeys);
+		Assert.Equal(0, save.AddLevelKeys(3));
+		Assert.Equal(8, save.Level);
+
+		// The player quit before opening any level chest: the next start pays levels 1 to 7.
+		int coins = save.Coins;
+		save.SetRewardedLevel(0);
+		Engine.Reset();
+		Boot();
+		Assert.Equal(8, SaveManager.Instance.Level);
+		Assert.Equal(7, SaveManager.Instance.RewardedLevel);
+		Assert.Equal(coins + 50 + 100 + 150 + 200 + 300 + 400 + 50, SaveManager.Instance.Coins);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AQuestCountsTheStepsOfItsOwnEventAndTargetUpToItsGoalOnly()
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		QuestData slimes = QuestsManager.Instance.GetQuestData(QuestEventType.DefeatMonster);
+		Quest quest = new Quest("q", slimes.Id, false, 2, 0, 5, "Slime");
+		GridObject slime = Resources.Load<GameObject>("Prefabs/Monsters/Slime").GetComponent<GridObject>();
+		GridObject boss = Resources.Load<GameObject>("Prefabs/Monsters/Boss").GetComponent<GridObject>();
+		int progressed = 0;
+		quest.onProgress += x => progressed++;
+
+		quest.HandleQuestEvent(new QuestEvent(QuestEventType.DefeatMonster, boss), null);
+		quest.HandleQuestEvent(new QuestEvent(QuestEventType.DefeatBoss, slime), null);
+		quest.HandleQuestEvent(new QuestEvent(QuestEventType.DefeatMonster), null);
+		Assert.Equal(0, quest.currentProgress);
+		Assert.Equal(0, progressed);
+		Assert.False(quest.ShouldRewardPlayer(false));
+
+		quest.HandleQuestEvent(new QuestEvent(QuestEventType.DefeatMonster, slime), null);
+		quest.HandleQuestEvent(new QuestEvent(QuestEventType.DefeatMonster, slime, 3), null);
+		Assert.Equal(4, quest.currentProgress);
+		Assert.False(quest.completed);
+		Assert.Equal(0.8f, quest.TotalProgressPercent);
+
+		// The goal caps the count, and a completed quest takes no more.
+		quest.HandleQuestEvent(new QuestEvent(QuestEventType.DefeatMonster, slime, 3), null);
+		Assert.Equal(5, quest.currentProgress);
+		Assert.True(quest.completed);
+		quest.HandleQuestEvent(new QuestEvent(QuestEventType.DefeatMonster, slime), null);
+		Assert.Equal(3, progressed);
+
+		// Its two keys are paid one at a time; then it is rewarded and pays no more.
+		Assert.True(quest.ShouldRewardPlayer(true));
+		Assert.False(quest.rewarded);
+		Assert.True(quest.ShouldRewardPlayer(true));
+		Assert.True(quest.rewarded);
+		Assert.False(quest.ShouldRewardPlayer(true));
+		Assert.Equal(2, SaveManager.Instance.LevelKeys);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheDailyChestWaitsLongerAfterEachOpening()
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		Engine.Reset();
+		Boot();
+		Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<DailyChest>() != null, 120));
+		DailyChest chest = Object.FindObjectOfType<DailyChest>();
+		SaveManager save = SaveManager.Instance;
+		double[] minutes = { 0, 3, 6, 30, 60, 360, 360 };
+		for (int opened = 0; opened < minutes.Length; opened++)
+		{
+			// A chest that comes out of the pool with no timer saved sets one by the openings so far.
+			save.Stats.SetStatAmount(QuestEventType._OpenDailyChest, null, opened);
+			save.DailyChestTimer = null;
+			chest.BecomeActiveFromPool();
+			Assert.InRange((save.DailyChestTimer.Value - UnbiasedTime.Instance.Now()).TotalMinutes, minutes[opened] - 0.1, minutes[opened]);
+		}
+		// A saved timer is kept: the wait goes on across runs.
+		System.DateTime timer = save.DailyChestTimer.Value;
+		save.Stats.SetStatAmount(QuestEventType._OpenDailyChest, null, 1);
+		chest.BecomeActiveFromPool();
+		Assert.Equal(timer, save.DailyChestTimer.Value);
+		AssertNoExceptions();
+	}
+
+	static T Field<T>(object owner, string name)
+	{
+		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+	}
+
+	[Fact]
+	public void AQuestIsSkippedOnlyForAWatchedAd()
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		QuestsManager.Instance.SortedQuests.ForEach(x => x.runCount = 3);
+		DialogOverlay dialog = Object.FindObjectOfType<DialogOverlay>();
+		try
+		{
+			foreach (bool adWatched in new[] { false, true })
+			{
+				Yodo1Manager.adsAvailableForTests = adWatched;
+				InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+				Frames(60);
+				InterfaceManager.Instance.OpenQuests();
+				Frames(60);
+				QuestPanel panel = Field<List<QuestPanel>>(InterfaceManager.Instance.CurrentScreen, "questPanels")[0];
+				// With no ad to watch, the skip is not offered at all.
+				Assert.Equal(!adWatched, Field<LootyButton>(panel, "skip").disabledAndHidden);
+				Quest quest = panel.quest;
+				panel.SkipButtonClicked();
+				dialog.Confirm();
+				Frames(40);
+				Assert.Equal(!adWatched, QuestsManager.Instance.SortedQuests.Contains(quest));
+				Assert.Equal(adWatched, panel.quest != quest);
+				Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count);
+			}
+		}
+		finally
+		{
+			Yodo1Manager.adsAvailableForTests = false;
+		}
+		AssertNoExceptions();
+	}
+}

@@ -1,0 +1,247 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RunJobsTests : GameTest
+{
+	static Player Hero { get { return PlayerManager.Instance.CurrentPlayer; } }
+
+	/// <summary>A player who has finished the tutorial opens the game: the first rooms are built and the hero stands in them.</summary>
+	void OpenGameAfterTutorial(int seed)
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		Engine.Reset();
+		Random.InitState(seed);
+		Boot();
+		Assert.True(GameHost.RunUntil(() => Hero != null && InterfaceManager.Instance.RestartOverlay.CurrentState == RestartOverlayState.WaitAtTop, 120));
+	}
+
+	void Play()
+	{
+		InterfaceManager.Instance.CurrentScreen.transform.Find("Play Button").GetComponent<LootyButton>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => InterfaceManager.Instance.PlayerCanMove, 60));
+		Frames(10);
+	}
+
+	static Touch Finger(Vector2 position, TouchPhase phase)
+	{
+		return new Touch { fingerId = 1, position = position, phase = phase };
+	}
+
+	/// <summary>A finger drags across the screen the given way and lifts; the hero gets time to step.</summary>
+	static void Swipe(IntVector2 direction)
+	{
+		Vector2 start = new Vector2(300, 500);
+		Vector2 end = start + new Vector2(direction.x, direction.y) * 80;
+		Input.SetTouches(Finger(start, TouchPhase.Began));
+		Frames(1);
+		Input.SetTouches(Finger(end, TouchPhase.Moved));
+		Frames(1);
+		Input.SetTouches(Finger(end, TouchPhase.Ended));
+		Frames(12);
+	}
+
+	static void Tap()
+	{
+		Vector2 start = new Vector2(300, 500);
+		Input.SetTouches(Finger(start, TouchPhase.Began));
+		Frames(1);
+		Input.SetTouches(Finger(start, TouchPhase.Ended));
+		Frames(20);
+	}
+
+	/// <summary>Swipes along the room's own path to the tile.</summary>
+	static void WalkTo(IntVector2 goal)
+	{
+		foreach (IntVector2 step in Hero.room.GetPathToGridPos(Hero.gridPos, goal, null).positions)
+		{
+			// A swipe the hero is still turning for is swiped again.
+			for (int i = 0; i < 2 && Hero.gridPos != step; i++)
+			{
+				Swipe(step - Hero.gridPos);
+			}
+			Assert.Equal(step, Hero.gridPos);
+		}
+	}
+
+	/// <summary>Walks out through the current room's door, and waits for the camera to reach the next room.</summary>
+	void LeaveRoom()
+	{
+		Room room = Hero.room;
+		WalkTo(room.door.gridObject.gridPos);
+		Swipe(IntVector2.up);
+		Assert.True(GameHost.RunUntil(() => Hero.room != room && InterfaceManager.Instance.PlayerCanMove, 150));
+		// In through the next room's entrance.
+		Swipe(IntVector2.up);
+		Assert.Equal(Hero.room.entrance - IntVector2.up, Hero.gridPos - IntVector2.up);
+	}
+
+	/// <summary>The attack animation plays: its event lands the blow on the tile ahead, its state's exit ends the attack.</summary>
+	static void LandBlow(GridObject attacker)
+	{
+		Assert.True(attacker.animator.GetBool("attack"));
+		attacker.animator.ResetTrigger("attack");
+		attacker.attack.DoDamageFromAnimation();
+		attacker.attack.AttackFinished();
+		Frames(12);
+	}
+
+	[Fact]
+	public void StartingARunBuildsTheFirstRoomsFromFragmentsAndSpawnsTheHero()
+	{
+		OpenGameAfterTutorial(1);
+
+		Room first = Hero.room;
+		Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
+		Assert.Equal(RoomFragmentType.StartingRoom, first.fragments.Single().type);
+		Assert.Equal(new[] { new IntVector2(0, 4), new IntVector2(4, 4) }, first.gridObjects.Where(x => x.id == "rock").Select(x => x.gridPos));
+		Assert.Equal(first.spawnPos, Hero.gridPos);
+		Assert.False(first.door.locked);
+		Room next = Resources.FindObjectsOfTypeAll<Room>().Single(x => x.roomNumber == 1);
+		Assert.Contains(next.gridObjects, x => x.type == GridObjectType.Monster);
+		Assert.Contains(next.gridObjects, x => x.id == "coin");
+		Assert.True(next.door.locked);
+
+		Play();
+		Assert.Equal(InterfaceScreenType.Gameplay, Screen);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheHeroMovesByTouchAndKeysAroundBlockersOntoPadsAndLevers()
+	{
+		OpenGameAfterTutorial(1);
+		Play();
+		Room room = Hero.room;
+
+		Tap();
+		Assert.Equal(IntVector2.up, Hero.facingDirection);
+		Tap();
+		Assert.Equal(new IntVector2(2, 1), Hero.gridPos);
+		Swipe(IntVector2.right);
+		Assert.Equal(new IntVector2(3, 1), Hero.gridPos);
+		// In the editor the keys steer.
+		Application.isEditor = true;
+		Input.PressButton("Up");
+		Input.SetAxis("Vertical", 1);
+		Frames(12);
+		Input.SetAxis("Vertical", 0);
+		Frames(12);
+		Application.isEditor = false;
+		Assert.Equal(new IntVector2(3, 2), Hero.gridPos);
+
+		// A rock stops the hero; a pad feels him; a lever under his step opens the wireless door.
+		GridObject pad = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Props/PressurePad").GetComponent<GridObject>(), new IntVector2(4, 2), true);
+		GridObject lever = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Props/Lever").GetComponent<GridObject>(), new IntVector2(4, 3), true);
+		GridObject door = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Props/WirelessDoor").GetComponent<GridObject>(), new IntVector2(1, 6), true);
+		Swipe(IntVector2.right);
+		Assert.True(pad.GetComponent<PlayerPressurePad>().OccupiedByPlayer);
+		Swipe(IntVector2.up);
+		Assert.Equal(new IntVector2(4, 3), Hero.gridPos);
+		Assert.True(door.animator.GetBool("activate"));
+		Assert.False(pad.GetComponent<PlayerPressurePad>().OccupiedByPlayer);
+		Swipe(IntVector2.up);
+		Swipe(IntVector2.up);
+		Assert.Equal(new IntVector2(4, 3), Hero.gridPos);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheHeroShieldsSlaysMonstersGetsStuckAndFallsWhenTheFloorCollapses()
+	{
+		OpenGameAfterTutorial(1);
+		Play();
+		Player hero = Hero;
+
+		// Holding the finger down readies the knight's shield power; lifting it uses it up.
+		Vector2 at = new Vector2(300, 500);
+		Input.SetTouches(Finger(at, TouchPhase.Began));
+		Frames(1);
+		for (int i = 0; i < 6; i++)
+		{
+			Input.SetTouches(Finger(at, TouchPhase.Stationary));
+			Frames(1);
+		}
+		Assert.True(hero.health.InvincibleFromFront);
+		Input.SetTouches(Finger(at, TouchPhase.Ended));
+		Frames(12);
+		Assert.False(hero.health.InvincibleFromFront);
+
+		LeaveRoom();
+		Room room = hero.room;
+		GridObject slime = room.gridObjects.Single(x => x.type == GridObjectType.Monster && x.gridPos == new IntVector2(0, 3));
+		int slain = SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster);
+
+		// A slime tile holds the hero that steps in: the next swipe only shakes it off.
+		GridObject sticky = room.AddGridObject(Resources.Load<GameObject>("Prefabs/EffectTiles/SlimeTile").GetComponent<GridObject>(), hero.gridPos + IntVector2.up, true);
+		Swipe(IntVector2.up);
+		typeof(EffectTile).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(sticky.GetComponent<EffectTile>(), new object[] { hero.GetComponent<Collider>() });
+		Assert.Equal(sticky.gridPos, hero.gridPos);
+		Assert.Same(sticky.GetComponent<EffectTile>(), hero.movement.stuckInTile);
+		Swipe(IntVector2.left);
+		Assert.Equal(sticky.gridPos, hero.gridPos);
+		Assert.Null(hero.movement.stuckInTile);
+
+		// A blow at the slime ahead slays it.
+		WalkTo(new IntVector2(0, 2));
+		Swipe(IntVector2.up);
+		LandBlow(hero);
+		Assert.True(slime.health.dead);
+		Frames(30);
+		Assert.DoesNotContain(slime, room.gridObjects);
+		Assert.Equal(slain + 1, SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster));
+
+		// The floor collapses row by row behind the hero; standing still, he falls.
+		Assert.True(GameHost.RunUntil(() => hero.health.dead, 300));
+		Assert.Equal(0, hero.health.hearts);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void LeavingAClearedRoomMovesTheCameraOnAndCountsTheDoor()
+	{
+		OpenGameAfterTutorial(1);
+		Play();
+		Room first = Hero.room;
+		Assert.False(first.door.locked);
+
+		LeaveRoom();
+		Room second = Hero.room;
+		Assert.Equal(1, second.roomNumber);
+		Assert.Equal(1, PlayerManager.Instance.RoomsCompleted);
+		Assert.Equal("1", ((TMPro.TextMeshProUGUI)typeof(GameplayInterface).GetField("doorsText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<GameplayInterface>())).text);
+		Assert.Equal(second.transform.position.x + 2, CameraManager.instance.transform.position.x, 1);
+		Assert.True(second.door.locked);
+		// The room after it is built, and the one left behind is cleared away.
+		Assert.Contains(Resources.FindObjectsOfTypeAll<Room>(), x => x.roomNumber == 2);
+		Frames(150);
+		Assert.True(first == null);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void CoinsAndChestsPayTheHero()
+	{
+		OpenGameAfterTutorial(7);
+		Play();
+		int saved = SaveManager.Instance.Coins;
+		GridObject coin = Hero.room.gridObjects.Single(x => x.id == "coin");
+		WalkTo(coin.gridPos);
+		// The hero's collider meets the coin's trigger.
+		typeof(Pickup).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(coin.GetComponent<Pickup>(), new object[] { Hero.GetComponent<Collider>() });
+		Assert.Equal(saved + 1, SaveManager.Instance.Coins);
+		Assert.Equal(1, SaveManager.Instance.coinsThisRun);
+
+		// The next room's chest opens when the hero bumps into it, and pays out 5 to 10 coins.
+		LeaveRoom();
+		GridObject chest = Hero.room.gridObjects.Single(x => x.id == "chest");
+		WalkTo(chest.gridPos + IntVector2.down);
+		Swipe(IntVector2.up);
+		Frames(80);
+		Assert.InRange(SaveManager.Instance.coinsThisRun, 6, 11);
+		Assert.Equal(saved + SaveManager.Instance.coinsThisRun, SaveManager.Instance.Coins);
+		Assert.DoesNotContain(chest, Hero.room.gridObjects);
+		AssertNoExceptions();
+	}
+}

@@ -1,0 +1,99 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The rules a run rests on: spawn chances, path finding through a room, and health.
+public class RunRulesTests : GameTest
+{
+	static Player Hero { get { return PlayerManager.Instance.CurrentPlayer; } }
+
+	void OpenGameAfterTutorial()
+	{
+		Boot();
+		TutorialManager.FinishTutorial();
+		Engine.Reset();
+		Random.InitState(1);
+		Boot();
+		Assert.True(GameHost.RunUntil(() => Hero != null, 120));
+	}
+
+	[Fact]
+	public void SpawnChancesFollowTheRoomNumberCurveUnlessAlwaysAllowed()
+	{
+		ChanceToSpawn chance = new GameObject("Monster").AddComponent<ChanceToSpawn>();
+		chance.ChancePerRoomNumber = new RangedCurve(0, 1);
+
+		Assert.Equal(0f, chance.GetChanceToSpawnAtRoomNumber(0));
+		Assert.Equal(0.5f, chance.GetChanceToSpawnAtRoomNumber(30), 3);
+		Assert.Equal(1f, chance.GetChanceToSpawnAtRoomNumber(60));
+		// Past the curve's last room the chance stays at its end value.
+		Assert.Equal(1f, chance.GetChanceToSpawnAtRoomNumber(90));
+		chance.alwaysAllowedToSpawn = true;
+		Assert.Equal(1f, chance.GetChanceToSpawnAtRoomNumber(0));
+	}
+
+	[Fact]
+	public void PathsGoAroundRocksAndAWalledOffWayIsCleared()
+	{
+		OpenGameAfterTutorial();
+		Room room = Hero.room;
+
+		// The starting room's rocks stand at (0,4) and (4,4).
+		PathResult around = room.GetPathToGridPos(new IntVector2(0, 3), new IntVector2(0, 5), null);
+		Assert.Equal(PathResultType.ReachedGoal, around.resultType);
+		Assert.Equal(4, around.positions.Count);
+		Assert.DoesNotContain(new IntVector2(0, 4), around.positions);
+		Assert.Equal(PathResultType.StartIsGoal, room.GetPathToGridPos(new IntVector2(1, 1), new IntVector2(1, 1), null).resultType);
+		Assert.Equal(PathResultType.OutOfBounds, room.GetPathToGridPos(new IntVector2(1, 1), new IntVector2(5, 1), null).resultType);
+
+		// A wall of rocks across row 5 cuts off the door; clearing the path takes one rock away.
+		GridObject rock = room.gridObjects.First(x => x.id == "rock");
+		for (int x = 0; x < 5; x++)
+		{
+			room.AddGridObject(rock, new IntVector2(x, 5), true);
+		}
+		IntVector2 door = room.door.gridObject.gridPos;
+		PathResult walled = room.GetPathToGridPos(new IntVector2(2, 3), door, null);
+		Assert.False(walled.IsSuccessful());
+		Assert.Equal(5, walled.lastBlocker.gridPos.y);
+		LevelDirector.Instance.EnsurePathIsClear(room, new IntVector2(2, 3), door);
+		Assert.True(room.GetPathToGridPos(new IntVector2(2, 3), door, null).IsSuccessful());
+		Assert.Equal(4, room.gridObjects.Count(x => x.id == "rock" && x.gridPos.y == 5));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void HealthBlocksFromTheShieldedSideKnocksBackAndSparesTheInvincibleAndTheWaiting()
+	{
+		OpenGameAfterTutorial();
+		Health hero = Hero.health;
+		Room next = Resources.FindObjectsOfTypeAll<Room>().Single(x => x.roomNumber == 1);
+		GridObject slime = next.gridObjects.First(x => x.type == GridObjectType.Monster);
+		Attack blow = slime.attack;
+
+		// A shield in front blocks blows that come at the hero's face, not those from behind.
+		hero.InvincibleFromFront = true;
+		Assert.True(hero.TryBlockAttackFromDirection(blow.gridObject, -Hero.facingDirection));
+		Assert.False(hero.TryBlockAttackFromDirection(blow.gridObject, Hero.facingDirection));
+
+		// A slime in a room still waiting for the hero takes no damage.
+		slime.health.DamageHealth(Hero.attack, 1, false);
+		Assert.False(slime.health.dead);
+
+		// A blow from the side that he survives knocks him a tile away, turned to the attacker,
+		// and leaves him invincible for a moment, except to a fall.
+		hero.canDie = false;
+		slime.gridPos = Hero.gridPos + IntVector2.left;
+		hero.DamageHealth(blow, 1, true);
+		Frames(5);
+		Assert.Equal(slime.gridPos + IntVector2.right * 2, Hero.gridPos);
+		Assert.Equal(IntVector2.left, Hero.facingDirection);
+		Assert.Equal(1, hero.hearts);
+		hero.canDie = true;
+		hero.DamageHealth(blow, 1, false);
+		Assert.False(hero.dead);
+		hero.DamageHealth(blow, 1, false, true);
+		Assert.True(hero.dead);
+		Assert.Equal(0, hero.hearts);
+	}
+}
