@@ -82,6 +82,12 @@ public static class PlaceholderPrefabs
 		shield.Health = shield.GetComponent<Health>();
 		shield.BlockMeleeFront = true;
 		Resources.Load<GameObject>("Prefabs/EffectTiles/SlimeTile").GetComponent<EffectTile>().type = EffectTileType.Sticky;
+		Projectile arrow = Make<Projectile>("Prefabs/Projectiles/Arrow", "Arrow", "arrow", GridObjectType.Projectile, typeof(Attack), typeof(Rigidbody), typeof(BoxCollider));
+		arrow.GetComponent<BoxCollider>().isTrigger = true;
+		GameObject muzzle = new GameObject("Launcher");
+		muzzle.transform.SetParent(Resources.Load<GameObject>("Prefabs/Traps/ArrowTrap").transform, false);
+		muzzle.transform.localPosition = Vector3.forward;
+		GameHost.Set(muzzle.AddComponent<ProjectileLauncher>(), "_projectilePrefab", new TieredProjectile(arrow));
 		Make<GridObject>("Prefabs/Props/PressurePad", "Pressure Pad", "pressure_pad", GridObjectType.Decoration, typeof(PlayerPressurePad));
 		Make<GridObject>("Prefabs/Props/Lever", "Lever", "lever", GridObjectType.Decoration, typeof(WirelessSignalBroadcaster)).GetComponent<WirelessSignalBroadcaster>().listenToQuestEvent = QuestEventType.MoveForward;
 		RuntimeAnimatorController opens = new RuntimeAnimatorController();

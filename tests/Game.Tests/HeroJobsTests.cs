@@ -84,7 +84,9 @@ public class HeroJobsTests : GameTest
 		Assert.True(Field<LootyButton>(rows[1], "_selectButton").disabledAndHidden);
 		rows[0].SelectButtonClicked();
 		Frames(25);
-		for (int i = 0; i < 10; i++) { Frames(15); System.Console.WriteLine("DEMO " + screen.SelectedPlayer.transform.localPosition + " " + screen.SelectedPlayer.facingDirection + " " + Engine.exceptions.Count); }
+		// Shown on the cutout's middle tile, he turns to each side in turn.
+		Assert.Equal(new IntVector2(2, 3), screen.SelectedPlayer.gridPos);
+		Assert.True(GameHost.RunUntil(() => screen.SelectedPlayer.facingDirection == IntVector2.right, 90));
 
 		screen.Select();
 		Frames(30);
@@ -160,6 +162,14 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(1, Field<Player>(levelUp, "hero").GetComponentInChildren<MeshAnimator>().SkinIndex);
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
 		AssertNoExceptions();
+
+		// The next time the game opens, the save still has them.
+		Engine.Reset();
+		Boot();
+		knight = ResourcesManager.GetAllPlayers().First(x => x.id == "knight");
+		Assert.Equal(2, SaveManager.Instance.GetHeroLevel(knight));
+		Assert.Equal(1, SaveManager.Instance.GetHeroCostumeIndex(knight));
+		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
 	}
 
 	// From the start of a run, plays it: the hero stands in the first room, free to move.

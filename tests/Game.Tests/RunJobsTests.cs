@@ -74,7 +74,7 @@ public class RunJobsTests : GameTest
 		Assert.True(GameHost.RunUntil(() => Hero.room != room && InterfaceManager.Instance.PlayerCanMove, 150));
 		// In through the next room's entrance.
 		Swipe(IntVector2.up);
-		Assert.Equal(Hero.room.entrance - IntVector2.up, Hero.gridPos - IntVector2.up);
+		Assert.Equal(Hero.room.entrance, Hero.gridPos);
 	}
 
 	/// <summary>The attack animation plays: its event lands the blow on the tile ahead, its state's exit ends the attack.</summary>
@@ -148,7 +148,7 @@ public class RunJobsTests : GameTest
 	}
 
 	[Fact]
-	public void TheHeroShieldsSlaysMonstersGetsStuckAndFallsWhenTheFloorCollapses()
+	public void TheHeroShieldsGetsStuckSlaysMonstersWithBlowsAndArrowsAndFallsWhenTheFloorCollapses()
 	{
 		OpenGameAfterTutorial(1);
 		Play();
@@ -191,6 +191,18 @@ public class RunJobsTests : GameTest
 		Frames(30);
 		Assert.DoesNotContain(slime, room.gridObjects);
 		Assert.Equal(slain + 1, SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster));
+
+		// An arrow trap's shot flies up the column into the other slime; with the last monster
+		// gone the door opens.
+		GridObject other = room.gridObjects.Single(x => x.type == GridObjectType.Monster);
+		GridObject trap = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Traps/ArrowTrap").GetComponent<GridObject>(), other.gridPos + IntVector2.down * 2, true);
+		trap.attack.LaunchProjectiles();
+		Frames(3);
+		Projectile arrow = Object.FindObjectsOfType<Projectile>().Single();
+		Assert.InRange(arrow.transform.position.z, trap.transform.position.z + 1.2f, other.transform.position.z);
+		typeof(Projectile).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(arrow, new object[] { other.GetComponent<Collider>() });
+		Assert.True(other.health.dead);
+		Assert.False(room.door.locked);
 
 		// The floor collapses row by row behind the hero; standing still, he falls.
 		Assert.True(GameHost.RunUntil(() => hero.health.dead, 300));

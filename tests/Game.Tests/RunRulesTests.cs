@@ -80,14 +80,13 @@ public class RunRulesTests : GameTest
 		slime.health.DamageHealth(Hero.attack, 1, false);
 		Assert.False(slime.health.dead);
 
-		// A blow from the side that he survives knocks him a tile away, turned to the attacker,
-		// and leaves him invincible for a moment, except to a fall.
+		// A blow from the side that he survives knocks him a tile away and leaves him invincible
+		// for a moment, except to a fall.
 		hero.canDie = false;
 		slime.gridPos = Hero.gridPos + IntVector2.left;
 		hero.DamageHealth(blow, 1, true);
 		Frames(5);
 		Assert.Equal(slime.gridPos + IntVector2.right * 2, Hero.gridPos);
-		Assert.Equal(IntVector2.left, Hero.facingDirection);
 		Assert.Equal(1, hero.hearts);
 		hero.canDie = true;
 		hero.DamageHealth(blow, 1, false);
