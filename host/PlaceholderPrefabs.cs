@@ -88,6 +88,12 @@ public static class PlaceholderPrefabs
 		muzzle.transform.SetParent(Resources.Load<GameObject>("Prefabs/Traps/ArrowTrap").transform, false);
 		muzzle.transform.localPosition = Vector3.forward;
 		GameHost.Set(muzzle.AddComponent<ProjectileLauncher>(), "_projectilePrefab", new TieredProjectile(arrow));
+		// A pit trap: its trigger child, the size of the tile's middle, feels the hero step in.
+		GridObject pit = Make<GridObject>("Prefabs/Traps/Pitfall", "Pitfall", "pitfall", GridObjectType.Trap, typeof(Animator), typeof(PitfallAttack));
+		GameObject edge = new GameObject("Pitfall Trigger");
+		edge.transform.SetParent(pit.transform, false);
+		edge.AddComponent<BoxCollider>().isTrigger = true;
+		GameHost.Set(edge.AddComponent<PitfallTrigger>(), "_hitBox", new Bounds(Vector3.zero, Vector3.one * 0.5f));
 		Make<GridObject>("Prefabs/Props/PressurePad", "Pressure Pad", "pressure_pad", GridObjectType.Decoration, typeof(PlayerPressurePad));
 		Make<GridObject>("Prefabs/Props/Lever", "Lever", "lever", GridObjectType.Decoration, typeof(WirelessSignalBroadcaster)).GetComponent<WirelessSignalBroadcaster>().listenToQuestEvent = QuestEventType.MoveForward;
 		RuntimeAnimatorController opens = new RuntimeAnimatorController();

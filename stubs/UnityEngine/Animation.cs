@@ -111,21 +111,9 @@ namespace UnityEngine
 			ints[name] = value;
 		}
 
-		public int GetInteger(string name)
-		{
-			int value;
-			return ints.TryGetValue(name, out value) ? value : 0;
-		}
-
 		public void SetFloat(string name, float value)
 		{
 			floats[name] = value;
-		}
-
-		public float GetFloat(string name)
-		{
-			float value;
-			return floats.TryGetValue(name, out value) ? value : 0f;
 		}
 	}
 
@@ -138,17 +126,13 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour
 	{
-		[field: NonSerialized] public bool isPlaying { get; private set; }
-
 		public bool Play()
 		{
-			isPlaying = true;
 			return true;
 		}
 
 		public void Stop()
 		{
-			isPlaying = false;
 		}
 	}
 }

@@ -6,15 +6,8 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16,
-		WebGLPlayer = 17,
 		WP8Player = 21,
 		tvOS = 31
 	}
@@ -96,21 +89,14 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 
-		/// <summary>The last URL passed to OpenURL (stand-in only); nothing is opened.</summary>
-		public static string lastOpenedURL { get; private set; }
-
-		/// <summary>Whether Quit was called (stand-in only); the process goes on.</summary>
-		public static bool quitRequested { get; private set; }
-
+		/// <summary>Nothing is opened.</summary>
 		public static void OpenURL(string url)
 		{
-			lastOpenedURL = url;
 		}
 
-		/// <summary>Sends OnApplicationQuit to the scripts and saves PlayerPrefs, as a quitting player does.</summary>
+		/// <summary>Sends OnApplicationQuit to the scripts and saves PlayerPrefs, as a quitting player does; the process goes on.</summary>
 		public static void Quit()
 		{
-			quitRequested = true;
 			Engine.BroadcastApplicationQuit();
 			PlayerPrefs.Save();
 		}
@@ -158,8 +144,6 @@ namespace UnityEngine
 			platform = RuntimePlatform.Android;
 			systemLanguage = SystemLanguage.English;
 			targetFrameRate = -1;
-			lastOpenedURL = null;
-			quitRequested = false;
 		}
 	}
 }

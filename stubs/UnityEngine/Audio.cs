@@ -14,9 +14,7 @@ namespace UnityEngine
 	public enum AudioDataLoadState
 	{
 		Unloaded = 0,
-		Loading = 1,
-		Loaded = 2,
-		Failed = 3
+		Loaded = 2
 	}
 
 	public sealed class AudioClip : Object

@@ -1,13 +1,11 @@
 // Stand-in of the Unity engine: canvases, canvas groups and the canvas helpers, holding values only (nothing is drawn).
-using System;
 
 namespace UnityEngine
 {
 	public enum RenderMode
 	{
 		ScreenSpaceOverlay = 0,
-		ScreenSpaceCamera = 1,
-		WorldSpace = 2
+		ScreenSpaceCamera = 1
 	}
 
 	public enum TextAnchor

@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine: Component and Behaviour (a component's GameObject, its lookups and the enabled flag).
-using System;
 
 namespace UnityEngine
 {
@@ -54,11 +53,6 @@ namespace UnityEngine
 			return m_GameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return m_GameObject.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return m_GameObject.GetComponents<T>();
@@ -76,7 +70,7 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>()
 		{
-			return m_GameObject.GetComponentInParent<T>();
+			return (T)(object)m_GameObject.GetComponentInParent(typeof(T));
 		}
 	}
 

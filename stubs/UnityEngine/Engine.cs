@@ -41,8 +41,6 @@ namespace UnityEngine
 		internal static bool s_InFrame;
 		private static int s_DestroyedCount;
 
-		private const float MaximumDeltaTime = 1f / 3f;
-
 		public static void Frame(float deltaTime = 1f / 60f)
 		{
 			if (s_InFrame)

@@ -19,11 +19,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			listeners.Remove(call);
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in listeners.ToArray())
@@ -42,11 +37,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners.Remove(call);
-		}
-
 		public void Invoke(T0 arg0)
 		{
 			foreach (UnityAction<T0> call in listeners.ToArray())
@@ -57,23 +47,5 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0, T1>
 	{
-		// Listeners added while playing; a copy of the event starts without them.
-		[NonSerialized] private readonly List<UnityAction<T0, T1>> listeners = new List<UnityAction<T0, T1>>();
-
-		public void AddListener(UnityAction<T0, T1> call)
-		{
-			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0, T1> call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (UnityAction<T0, T1> call in listeners.ToArray())
-				call(arg0, arg1);
-		}
 	}
 }

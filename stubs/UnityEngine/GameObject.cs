@@ -278,11 +278,6 @@ namespace UnityEngine
 			}
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			return (T)(object)GetComponentInParent(typeof(T));
-		}
-
 		/// <summary>This object, then up the parents, skipping inactive objects.</summary>
 		public Component GetComponentInParent(Type type)
 		{

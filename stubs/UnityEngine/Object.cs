@@ -7,15 +7,7 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
+		HideInHierarchy = 1
 	}
 
 	public class Object
@@ -138,30 +130,6 @@ namespace UnityEngine
 			return Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Instantiate(original, parent, false);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			if ((object)parent == null)
-			{
-				return Instantiate(original);
-			}
-			return Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Cloner.Instantiate(original, null, true, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, true, true, position, rotation);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Instantiate((Object)original);
@@ -169,39 +137,24 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			return (T)Instantiate((Object)original, parent, false);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, worldPositionStays);
+			return (T)Cloner.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
+			return (T)Cloner.Instantiate(original, null, true, true, position, rotation);
 		}
 
 		// ---- Destroy ----
 
-		/// <summary>Destroys the object at the end of the frame (or t seconds of game time later).</summary>
+		/// <summary>Destroys the object at the end of the frame.</summary>
 		public static void Destroy(Object obj)
-		{
-			Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float t)
 		{
 			if (!IsAlive(obj))
 			{
 				return;
 			}
-			Engine.s_PendingDestroy.Add(new Engine.PendingDestroy { target = obj, time = Time.time + Math.Max(0f, t) });
+			Engine.s_PendingDestroy.Add(new Engine.PendingDestroy { target = obj, time = Time.time });
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -211,12 +164,7 @@ namespace UnityEngine
 
 		public static void DestroyObject(Object obj)
 		{
-			Destroy(obj, 0f);
-		}
-
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
+			Destroy(obj);
 		}
 
 		/// <summary>Keeps a root GameObject (or the root holding a component) through scene loads.</summary>

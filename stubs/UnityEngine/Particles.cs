@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine: particle systems, remembering what the code sets (nothing is emitted on screen).
-using System;
 
 namespace UnityEngine
 {
@@ -7,32 +6,24 @@ namespace UnityEngine
 	{
 		[SerializeField] private float emissionRate = 10f;
 
-		[field: NonSerialized] public bool isPlaying { get; private set; }
 		[field: SerializeField] public Color startColor { get; set; } = Color.white;
-
-		/// <summary>How many particles Emit has asked for since the last Clear.</summary>
-		[field: NonSerialized] public int particleCount { get; private set; }
 
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 
 		public void Play()
 		{
-			isPlaying = true;
 		}
 
 		public void Stop()
 		{
-			isPlaying = false;
 		}
 
 		public void Clear()
 		{
-			particleCount = 0;
 		}
 
 		public void Emit(int count)
 		{
-			particleCount += count;
 		}
 
 		public struct EmissionModule

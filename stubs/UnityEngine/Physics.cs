@@ -6,17 +6,13 @@ namespace UnityEngine
 {
 	public enum QueryTriggerInteraction
 	{
-		UseGlobal = 0,
-		Ignore = 1,
-		Collide = 2
+		Ignore = 1
 	}
 
 	public enum CollisionDetectionMode
 	{
 		Discrete = 0,
-		Continuous = 1,
-		ContinuousDynamic = 2,
-		ContinuousSpeculative = 3
+		Continuous = 1
 	}
 
 	public class Collider : Component

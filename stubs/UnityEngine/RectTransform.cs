@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine: RectTransform (anchors, pivot, size and anchored position; its rect from those, no layout).
-using System;
 
 namespace UnityEngine
 {

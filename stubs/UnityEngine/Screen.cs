@@ -1,17 +1,12 @@
 // Stand-in of the Unity engine: Screen, SystemInfo, QualitySettings and LayerMask, holding the values set (nothing is drawn).
 using System;
-using System.Collections.Generic;
 using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
 {
 	public enum GraphicsDeviceType
 	{
-		OpenGLES2 = 8,
-		OpenGLES3 = 11,
-		Metal = 16,
-		Null = 4,
-		Vulkan = 21
+		Null = 4
 	}
 }
 
@@ -19,13 +14,11 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
 		Portrait = 1,
 		PortraitUpsideDown = 2,
 		LandscapeLeft = 3,
 		Landscape = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
+		LandscapeRight = 4
 	}
 
 	public static class SleepTimeout
@@ -36,7 +29,6 @@ namespace UnityEngine
 
 	public enum DeviceType
 	{
-		Unknown = 0,
 		Handheld = 1,
 		Console = 2,
 		Desktop = 3

@@ -6,14 +6,9 @@ namespace UnityEngine.Serialization
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
 	public class FormerlySerializedAsAttribute : Attribute
 	{
-		private readonly string m_oldName;
-
 		public FormerlySerializedAsAttribute(string oldName)
 		{
-			m_oldName = oldName;
 		}
-
-		public string oldName { get { return m_oldName; } }
 	}
 }
 
@@ -22,8 +17,5 @@ namespace AOT
 	[AttributeUsage(AttributeTargets.Method)]
 	public class MonoPInvokeCallbackAttribute : Attribute
 	{
-		public MonoPInvokeCallbackAttribute(Type type)
-		{
-		}
 	}
 }

@@ -15,7 +15,7 @@ namespace TMPro
 	{
 	}
 
-	public abstract class TMP_Text : MaskableGraphic
+	public abstract class TMP_Text : Graphic
 	{
 		[field: SerializeField] public virtual string text { get; set; } = string.Empty;
 		[field: SerializeField] public float fontSize { get; set; } = 36f;

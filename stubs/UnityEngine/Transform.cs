@@ -104,21 +104,7 @@ namespace UnityEngine
 
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-		}
-
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			Quaternion turn = Quaternion.Euler(eulers.x, eulers.y, eulers.z);
-			if (relativeTo == Space.Self)
-			{
-				m_LocalRotation = m_LocalRotation * turn;
-			}
-			else
-			{
-				Quaternion world = rotation;
-				rotation = world * (Quaternion.Inverse(world) * turn * world);
-			}
+			m_LocalRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 		}
 
 		public void Rotate(Vector3 axis, float angle)
@@ -161,11 +147,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent; }
 			set { SetParent(value, true); }
-		}
-
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
 		}
 
 		/// <summary>Moves this under the parent (last sibling); worldPositionStays keeps the world pose, else the local values stay.</summary>

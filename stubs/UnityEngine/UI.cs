@@ -15,25 +15,19 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-	}
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public enum Type
 		{
 			Simple = 0,
-			Sliced = 1,
-			Tiled = 2,
-			Filled = 3
+			Sliced = 1
 		}
 
 		[field: SerializeField] public Sprite sprite { get; set; }
 		[field: SerializeField] public Type type { get; set; } = Type.Simple;
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[field: SerializeField] public virtual string text { get; set; } = string.Empty;
 	}
@@ -54,10 +48,7 @@ namespace UnityEngine.UI
 		public enum Mode
 		{
 			None = 0,
-			Horizontal = 1,
-			Vertical = 2,
-			Automatic = 3,
-			Explicit = 4
+			Automatic = 3
 		}
 
 		[field: SerializeField] public Mode mode { get; set; }
@@ -68,9 +59,7 @@ namespace UnityEngine.UI
 		public enum Transition
 		{
 			None = 0,
-			ColorTint = 1,
-			SpriteSwap = 2,
-			Animation = 3
+			ColorTint = 1
 		}
 
 		protected enum SelectionState
@@ -78,7 +67,6 @@ namespace UnityEngine.UI
 			Normal = 0,
 			Highlighted = 1,
 			Pressed = 2,
-			Selected = 3,
 			Disabled = 4
 		}
 
@@ -152,40 +140,20 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		[Serializable]
-		public class ToggleEvent : UnityEvent<bool>
-		{
-		}
-
 		[SerializeField] private bool m_IsOn;
-
-		public ToggleEvent onValueChanged = new ToggleEvent();
 
 		public bool isOn
 		{
 			get { return m_IsOn; }
-			set
-			{
-				if (m_IsOn == value)
-					return;
-				m_IsOn = value;
-				onValueChanged.Invoke(value);
-			}
+			set { m_IsOn = value; }
 		}
 	}
 
 	public class Slider : Selectable
 	{
-		[Serializable]
-		public class SliderEvent : UnityEvent<float>
-		{
-		}
-
 		[SerializeField] private float m_MinValue;
 		[SerializeField] private float m_MaxValue = 1f;
 		[SerializeField] private float m_Value;
-
-		public SliderEvent onValueChanged = new SliderEvent();
 
 		public float minValue
 		{
@@ -207,7 +175,7 @@ namespace UnityEngine.UI
 			}
 		}
 
-		/// <summary>Kept between minValue and maxValue; a change is reported to onValueChanged.</summary>
+		/// <summary>Kept between minValue and maxValue.</summary>
 		public float value
 		{
 			get { return m_Value; }
@@ -216,11 +184,7 @@ namespace UnityEngine.UI
 
 		private void Set(float input)
 		{
-			float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_Value == newValue)
-				return;
-			m_Value = newValue;
-			onValueChanged.Invoke(newValue);
+			m_Value = Mathf.Clamp(input, m_MinValue, m_MaxValue);
 		}
 	}
 
@@ -241,18 +205,12 @@ namespace UnityEngine.UI
 			[field: SerializeField] public string text { get; set; }
 		}
 
-		[Serializable]
-		public class DropdownEvent : UnityEvent<int>
-		{
-		}
-
 		[SerializeField] private int m_Value;
 
 		[field: SerializeField] public Text captionText { get; set; }
 		[field: SerializeField] public List<OptionData> options { get; set; } = new List<OptionData>();
-		public DropdownEvent onValueChanged = new DropdownEvent();
 
-		/// <summary>The chosen option's index; setting it shows the option in captionText and reports a change.</summary>
+		/// <summary>The chosen option's index; setting it shows the option in captionText.</summary>
 		public int value
 		{
 			get { return m_Value; }
@@ -264,7 +222,6 @@ namespace UnityEngine.UI
 				m_Value = newValue;
 				if (captionText != null && options.Count > 0)
 					captionText.text = options[m_Value].text ?? string.Empty;
-				onValueChanged.Invoke(m_Value);
 			}
 		}
 	}
@@ -433,7 +390,6 @@ namespace UnityEngine.UI
 		public enum Constraint
 		{
 			Flexible = 0,
-			FixedColumnCount = 1,
 			FixedRowCount = 2
 		}
 

@@ -12,10 +12,6 @@ public class Yodo1Manager
 
 	/// <summary>Analytics events, missions, rewards, purchases and debug points, one line each.</summary>
 	public static List<string> analytics = new List<string>();
-	/// <summary>Achievement steps, e.g. "BigFamily -1".</summary>
-	public static List<string> achievements = new List<string>();
-	/// <summary>Scheduled notifications, e.g. "2024-01-01 10:00:00 text". Cancelling clears it.</summary>
-	public static List<string> notifications = new List<string>();
 	public static List<string> toasts = new List<string>();
 	/// <summary>Scores reported to a leaderboard, e.g. "Total 42".</summary>
 	public static List<string> leaderboardScores = new List<string>();
@@ -117,16 +113,14 @@ public class Yodo1Manager
 	// Purchases
 
 	/// <summary>
-	/// Purchases are never paid. Only a test may set this, to make a purchase succeed.
+	/// Purchases are never paid.
 	/// </summary>
-	public static bool purchasesPaidForTests = false;
-
 	public void Purchase(string productId, Action<string, bool> callback = null)
 	{
-		Request("Purchase " + productId + (purchasesPaidForTests ? " paid" : " unpaid"));
+		Request("Purchase " + productId + " unpaid");
 		if (callback != null)
 		{
-			callback(productId, purchasesPaidForTests);
+			callback(productId, false);
 		}
 	}
 
@@ -170,9 +164,7 @@ public class Yodo1Manager
 
 	public void UnlockAchievementStep(AchievementType achievement, int step = 1)
 	{
-		string line = achievement + " " + step;
-		achievements.Add(line);
-		Debug.Log("[Yodo1Manager] UnlockAchievementStep " + line);
+		Debug.Log("[Yodo1Manager] UnlockAchievementStep " + achievement + " " + step);
 	}
 
 	// Analytics
@@ -211,14 +203,11 @@ public class Yodo1Manager
 
 	public void SendNotification(string text, DateTime time)
 	{
-		string line = time.ToString("yyyy-MM-dd HH:mm:ss") + " " + text;
-		notifications.Add(line);
-		Debug.Log("[Yodo1Manager] SendNotification " + line);
+		Debug.Log("[Yodo1Manager] SendNotification " + time.ToString("yyyy-MM-dd HH:mm:ss") + " " + text);
 	}
 
 	public void CancelAllNotification()
 	{
-		notifications.Clear();
 		Debug.Log("[Yodo1Manager] CancelAllNotification");
 	}
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -203,6 +204,19 @@ public class RunJobsTests : GameTest
 		typeof(Projectile).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(arrow, new object[] { other.GetComponent<Collider>() });
 		Assert.True(other.health.dead);
 		Assert.False(room.door.locked);
+
+		// A pit gives way under the hero who steps in; its fall turns it perilous, and it hurts him
+		// for its damage (kept from dying here, his one heart then comes back).
+		GridObject pit = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Traps/Pitfall").GetComponent<GridObject>(), hero.gridPos + IntVector2.up, true);
+		Swipe(IntVector2.up);
+		typeof(PitfallTrigger).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(pit.GetComponentInChildren<PitfallTrigger>(), new object[] { hero.GetComponent<Collider>() });
+		Assert.True(pit.animator.GetBool("fall"));
+		List<int> changes = new List<int>();
+		hero.health.OnHealthChanged += (health, by, amount) => changes.Add(amount);
+		hero.health.canDie = false;
+		pit.GetComponent<PitfallAttack>().PitfallBecomePerilous();
+		Assert.Equal(new[] { -pit.attack.damage, 1 }, changes);
+		hero.health.canDie = true;
 
 		// The floor collapses row by row behind the hero; standing still, he falls.
 		Assert.True(GameHost.RunUntil(() => hero.health.dead, 300));

@@ -64,7 +64,15 @@ public class SaveJobsTests : GameTest
 		string quests = Quests();
 		Assert.NotEmpty(QuestsManager.Instance.SortedQuests);
 		Assert.Equal(420, ReadSave(encrypted).coins);
-		// The unlock's cloud sync stops at the refused sign-in: nothing is asked of the cloud.
+		// The options screen's sync button merges with the cloud; with the sign-in refused the sync
+		// stops before it starts, its callback never hears back and the save stays as it was.
+		byte[] saved = File.ReadAllBytes(save.SaveDataPath);
+		bool? synced = null;
+		save.SyncData(success => synced = success, true, true);
+		Frames(3);
+		Assert.Null(synced);
+		Assert.Equal(saved, File.ReadAllBytes(save.SaveDataPath));
+		// Neither it nor the unlock's cloud sync asks anything of the cloud.
 		Assert.Equal(cloudRequests, Yodo1Manager.requests.Count(x => x.Contains("Cloud")));
 
 		Relaunch();
