@@ -69,8 +69,6 @@ namespace UnityEngine
 		// Parameter values live while playing; a copy of the object starts without them.
 		[NonSerialized] private readonly HashSet<string> triggers = new HashSet<string>();
 		[NonSerialized] private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		[NonSerialized] private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-		[NonSerialized] private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
 		[field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -106,14 +104,13 @@ namespace UnityEngine
 			return bools.TryGetValue(name, out value) && value;
 		}
 
+		// Nothing reads integer or float parameters here, so they are not kept.
 		public void SetInteger(string name, int value)
 		{
-			ints[name] = value;
 		}
 
 		public void SetFloat(string name, float value)
 		{
-			floats[name] = value;
 		}
 	}
 

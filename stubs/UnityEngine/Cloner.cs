@@ -18,8 +18,15 @@ namespace UnityEngine
 	{
 		private const int MaxDepth = 10;
 		private static readonly Assembly s_EngineAssembly = typeof(Object).Assembly;
-		private static readonly Dictionary<Type, FieldInfo[]> s_FieldCache = new Dictionary<Type, FieldInfo[]>();
+		private static readonly Dictionary<Type, SerializedField[]> s_FieldCache = new Dictionary<Type, SerializedField[]>();
 		private static readonly Dictionary<Type, bool> s_SerializableTypeCache = new Dictionary<Type, bool>();
+
+		/// <summary>A copied field, and whether Unity's serializer rules apply to it (not to the engine's own objects' state).</summary>
+		private struct SerializedField
+		{
+			public FieldInfo field;
+			public bool unityRules;
+		}
 
 		private sealed class Map : Dictionary<Object, Object>
 		{
@@ -34,11 +41,7 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("The Object you want to instantiate is null.");
 			}
-			GameObject sourceRoot = original as GameObject;
-			if ((object)sourceRoot == null && original is Component component)
-			{
-				sourceRoot = component.gameObject;
-			}
+			GameObject sourceRoot = Object.GameObjectOf(original);
 			if ((object)sourceRoot == null)
 			{
 				return CloneAsset(original);
@@ -179,11 +182,6 @@ namespace UnityEngine
 				|| type == typeof(Transform) || type == typeof(RectTransform) || type == typeof(GameObject) || type == typeof(ScriptableObject);
 		}
 
-		private static bool IsEngineObjectField(FieldInfo field)
-		{
-			return IsEngineType(field.DeclaringType) && typeof(Object).IsAssignableFrom(field.DeclaringType);
-		}
-
 		private static bool IsEngineType(Type type)
 		{
 			return type.Assembly == s_EngineAssembly;
@@ -191,39 +189,38 @@ namespace UnityEngine
 
 		private static void CopyFields(object from, object to, Type type, Map map, int depth)
 		{
-			foreach (FieldInfo field in SerializedFields(type))
+			foreach (SerializedField serialized in SerializedFields(type))
 			{
+				FieldInfo field = serialized.field;
 				object value = field.GetValue(from);
-				field.SetValue(to, CopyValue(value, field.FieldType, map, depth, !IsEngineObjectField(field)));
+				field.SetValue(to, CopyValue(value, field.FieldType, map, depth, serialized.unityRules));
 			}
 		}
 
 		/// <summary>The fields copied for a type, its base classes included, down to the engine's core classes.</summary>
-		private static FieldInfo[] SerializedFields(Type type)
+		private static SerializedField[] SerializedFields(Type type)
 		{
-			FieldInfo[] fields;
-			lock (s_FieldCache)
+			SerializedField[] fields;
+			if (s_FieldCache.TryGetValue(type, out fields))
 			{
-				if (s_FieldCache.TryGetValue(type, out fields))
-				{
-					return fields;
-				}
+				return fields;
 			}
-			List<FieldInfo> list = new List<FieldInfo>();
+			List<SerializedField> list = new List<SerializedField>();
 			for (Type t = type; t != null && t != typeof(object) && !IsCoreType(t); t = t.BaseType)
 			{
+				bool engineObject = IsEngineType(t) && typeof(Object).IsAssignableFrom(t);
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsLiteral)
 					{
 						continue;
 					}
-					if (IsEngineType(t) && typeof(Object).IsAssignableFrom(t))
+					if (engineObject)
 					{
 						// The engine's own objects keep their state in private fields: all of it is copied, but not delegates.
 						if (!typeof(Delegate).IsAssignableFrom(field.FieldType))
 						{
-							list.Add(field);
+							list.Add(new SerializedField { field = field, unityRules = false });
 						}
 						continue;
 					}
@@ -237,15 +234,12 @@ namespace UnityEngine
 					}
 					if (IsSerializableFieldType(field.FieldType))
 					{
-						list.Add(field);
+						list.Add(new SerializedField { field = field, unityRules = true });
 					}
 				}
 			}
 			fields = list.ToArray();
-			lock (s_FieldCache)
-			{
-				s_FieldCache[type] = fields;
-			}
+			s_FieldCache[type] = fields;
 			return fields;
 		}
 
@@ -283,12 +277,9 @@ namespace UnityEngine
 		private static bool IsSerializableCustomType(Type type)
 		{
 			bool result;
-			lock (s_SerializableTypeCache)
+			if (s_SerializableTypeCache.TryGetValue(type, out result))
 			{
-				if (s_SerializableTypeCache.TryGetValue(type, out result))
-				{
-					return result;
-				}
+				return result;
 			}
 			if (type.Assembly == typeof(object).Assembly || type.IsAbstract || type.IsInterface || typeof(Delegate).IsAssignableFrom(type)
 				|| type.IsPointer || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>)))
@@ -303,10 +294,7 @@ namespace UnityEngine
 			{
 				result = type.IsDefined(typeof(SerializableAttribute), false);
 			}
-			lock (s_SerializableTypeCache)
-			{
-				s_SerializableTypeCache[type] = result;
-			}
+			s_SerializableTypeCache[type] = result;
 			return result;
 		}
 

@@ -66,19 +66,32 @@ namespace UnityEngine
 		/// <summary>Runs the routine at once up to its first yield.</summary>
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
-			if (!Object.IsAlive(owner) || owner.m_Destroying)
+			if (!Object.IsAlive(owner) || owner.m_Destroying || !CanStartOn(owner))
 			{
 				return null;
 			}
-			if (!owner.gameObject.activeInHierarchy)
+			Coroutine coroutine = Create(owner, routine, methodName);
+			coroutine.Step();
+			return coroutine;
+		}
+
+		/// <summary>Whether the owner's GameObject is active in the hierarchy; logs Unity's error if not.</summary>
+		internal static bool CanStartOn(MonoBehaviour owner)
+		{
+			if (owner.m_GameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
-				return null;
+				return true;
 			}
+			Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+			return false;
+		}
+
+		/// <summary>A new coroutine of the owner, counted among its and the frame's coroutines (not run yet).</summary>
+		private static Coroutine Create(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
 			Coroutine coroutine = new Coroutine(owner, routine, methodName);
 			owner.m_Coroutines.Add(coroutine);
 			s_All.Add(coroutine);
-			coroutine.Step();
 			return coroutine;
 		}
 
@@ -137,9 +150,7 @@ namespace UnityEngine
 			else if (current is IEnumerator nested)
 			{
 				// A yielded routine runs as a nested coroutine of the same behaviour.
-				Coroutine child = new Coroutine(m_Owner, nested, null);
-				m_Owner.m_Coroutines.Add(child);
-				s_All.Add(child);
+				Coroutine child = Create(m_Owner, nested, null);
 				WaitOn(child);
 				child.Step();
 			}

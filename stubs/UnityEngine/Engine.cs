@@ -116,6 +116,8 @@ namespace UnityEngine
 		internal sealed class Callbacks
 		{
 			private static readonly Dictionary<Type, Callbacks> s_ByType = new Dictionary<Type, Callbacks>();
+			// FindMethod's answers (null included) by type, name and parameter count.
+			private static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 			public MethodInfo awake;
 			public MethodInfo onEnable;
@@ -130,12 +132,9 @@ namespace UnityEngine
 			internal static Callbacks For(Type type)
 			{
 				Callbacks callbacks;
-				lock (s_ByType)
+				if (s_ByType.TryGetValue(type, out callbacks))
 				{
-					if (s_ByType.TryGetValue(type, out callbacks))
-					{
-						return callbacks;
-					}
+					return callbacks;
 				}
 				callbacks = new Callbacks
 				{
@@ -149,15 +148,23 @@ namespace UnityEngine
 					onDestroy = FindMethod(type, "OnDestroy", 0),
 					onApplicationQuit = FindMethod(type, "OnApplicationQuit", 0)
 				};
-				lock (s_ByType)
-				{
-					s_ByType[type] = callbacks;
-				}
+				s_ByType[type] = callbacks;
 				return callbacks;
 			}
 
 			/// <summary>The most derived instance method of that name and parameter count, of any visibility, above MonoBehaviour.</summary>
 			internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
+			{
+				MethodInfo method;
+				if (!s_Methods.TryGetValue((type, name, parameterCount), out method))
+				{
+					method = SearchMethod(type, name, parameterCount);
+					s_Methods[(type, name, parameterCount)] = method;
+				}
+				return method;
+			}
+
+			private static MethodInfo SearchMethod(Type type, string name, int parameterCount)
 			{
 				for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				{
@@ -224,6 +231,24 @@ namespace UnityEngine
 		}
 
 		// ---- Activation ----
+
+		/// <summary>After a change to the GameObject's or its parents' active flags or parent: Activate or Deactivate if activeInHierarchy changed from wasActive.</summary>
+		internal static void UpdateActive(GameObject go, bool wasActive)
+		{
+			bool nowActive = go.activeInHierarchy;
+			if (wasActive == nowActive)
+			{
+				return;
+			}
+			if (nowActive)
+			{
+				Activate(go);
+			}
+			else
+			{
+				Deactivate(go);
+			}
+		}
 
 		/// <summary>The GameObject became active in the hierarchy: Awake and OnEnable down its children, as they stay active.</summary>
 		internal static void Activate(GameObject go)
@@ -330,11 +355,7 @@ namespace UnityEngine
 				{
 					if (component is MonoBehaviour mb)
 					{
-						if (mb.m_EnabledState)
-						{
-							mb.ExitEnabled();
-						}
-						mb.StopAllCoroutines();
+						mb.OnDeactivated();
 					}
 				}
 			}
@@ -365,11 +386,7 @@ namespace UnityEngine
 			component.m_Destroying = true;
 			if (component is MonoBehaviour mb)
 			{
-				if (mb.m_EnabledState)
-				{
-					mb.ExitEnabled();
-				}
-				mb.StopAllCoroutines();
+				mb.OnDeactivated();
 				if (mb.m_Awoken)
 				{
 					Call(mb, mb.m_Callbacks.onDestroy);
@@ -387,13 +404,7 @@ namespace UnityEngine
 			{
 				mb.m_EnabledState = false;
 				mb.StopAllCoroutines();
-				foreach (Invocation invocation in s_Invokes)
-				{
-					if (invocation.owner == (object)mb)
-					{
-						invocation.cancelled = true;
-					}
-				}
+				mb.CancelInvoke();
 			}
 		}
 
@@ -402,12 +413,20 @@ namespace UnityEngine
 		{
 			for (int pass = 0; pass < 16 && s_PendingDestroy.Count > 0; pass++)
 			{
-				List<PendingDestroy> due = s_PendingDestroy.FindAll(p => p.time <= Time.time);
+				List<PendingDestroy> due = new List<PendingDestroy>();
+				s_PendingDestroy.RemoveAll(p =>
+				{
+					if (p.time > Time.time)
+					{
+						return false;
+					}
+					due.Add(p);
+					return true;
+				});
 				if (due.Count == 0)
 				{
 					return;
 				}
-				s_PendingDestroy.RemoveAll(p => p.time <= Time.time);
 				foreach (PendingDestroy pending in due)
 				{
 					DestroyNow(pending.target);
@@ -503,7 +522,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 			{
-				if (mb.m_EnabledState && mb.m_Callbacks.onApplicationQuit != null)
+				if (mb.m_EnabledState)
 				{
 					Call(mb, mb.m_Callbacks.onApplicationQuit);
 				}

@@ -7,7 +7,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		// The component being constructed belongs to this GameObject (read by Component's constructor).
-		[ThreadStatic] internal static GameObject s_Constructing;
+		internal static GameObject s_Constructing;
 
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal Transform m_Transform;
@@ -78,18 +78,7 @@ namespace UnityEngine
 			}
 			bool wasActive = activeInHierarchy;
 			m_ActiveSelf = value;
-			bool nowActive = activeInHierarchy;
-			if (wasActive != nowActive)
-			{
-				if (nowActive)
-				{
-					Engine.Activate(this);
-				}
-				else
-				{
-					Engine.Deactivate(this);
-				}
-			}
+			Engine.UpdateActive(this, wasActive);
 		}
 
 		// ---- Components ----

@@ -88,7 +88,7 @@ namespace UnityEngine
 			Engine.Call(this, m_Callbacks.onEnable);
 		}
 
-		internal void ExitEnabled()
+		private void ExitEnabled()
 		{
 			m_EnabledState = false;
 			Engine.Call(this, m_Callbacks.onDisable);
@@ -124,9 +124,8 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			if (!m_GameObject.activeInHierarchy)
+			if (!Coroutine.CanStartOn(this))
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
 			object[] args = method.GetParameters().Length == 0 ? null : new[] { value };

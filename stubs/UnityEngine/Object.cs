@@ -167,14 +167,21 @@ namespace UnityEngine
 			Destroy(obj);
 		}
 
+		/// <summary>The GameObject itself, or the one holding the component; null (by reference) for other objects.</summary>
+		internal static GameObject GameObjectOf(Object obj)
+		{
+			GameObject go = obj as GameObject;
+			if ((object)go == null && obj is Component component)
+			{
+				go = component.m_GameObject;
+			}
+			return go;
+		}
+
 		/// <summary>Keeps a root GameObject (or the root holding a component) through scene loads.</summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject;
-			if ((object)go == null && target is Component component)
-			{
-				go = component.gameObject;
-			}
+			GameObject go = GameObjectOf(target);
 			if (!IsAlive(go))
 			{
 				return;

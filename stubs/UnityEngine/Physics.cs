@@ -92,20 +92,9 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		private static readonly HashSet<(Collider, Collider)> ignoredPairs = new HashSet<(Collider, Collider)>();
-
+		/// <summary>Nothing here simulates collisions, so there is nothing to ignore.</summary>
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
 		{
-			if (ignore)
-			{
-				ignoredPairs.Add((collider1, collider2));
-				ignoredPairs.Add((collider2, collider1));
-			}
-			else
-			{
-				ignoredPairs.Remove((collider1, collider2));
-				ignoredPairs.Remove((collider2, collider1));
-			}
 		}
 
 		/// <summary>
@@ -123,7 +112,8 @@ namespace UnityEngine
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
 			{
-				if (!collider.enabled || !collider.gameObject.activeInHierarchy)
+				// FindObjectsOfType gives only those active in the hierarchy.
+				if (!collider.enabled)
 					continue;
 				if (collider.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore)
 					continue;

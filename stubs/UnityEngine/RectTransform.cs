@@ -66,7 +66,7 @@ namespace UnityEngine
 			get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
 			set
 			{
-				Vector2 offset = value - (m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot));
+				Vector2 offset = value - offsetMin;
 				m_SizeDelta -= offset;
 				m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
 			}
@@ -78,7 +78,7 @@ namespace UnityEngine
 			get { return m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
 			set
 			{
-				Vector2 offset = value - (m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot));
+				Vector2 offset = value - offsetMax;
 				m_SizeDelta += offset;
 				m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
 			}

@@ -1,6 +1,5 @@
 // Stand-in of the Unity engine: cameras, renderers, materials, textures, sprites, lights and gizmos, holding values only (nothing is drawn).
 using System;
-using System.Collections.Generic;
 using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
@@ -22,7 +21,6 @@ namespace UnityEngine
 	{
 		// The renderer that made this copy through Renderer.material, so that it copies only once.
 		[NonSerialized] internal Renderer owner;
-		private readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 
 		public Material(Shader shader)
 		{
@@ -41,19 +39,16 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 		public int renderQueue { get; set; } = 2000;
 
+		/// <summary>Nothing reads vector properties here, so they are not kept.</summary>
 		public void SetVector(string name, Vector4 value)
 		{
-			vectors[name] = value;
 		}
 
-		/// <summary>Copies the properties (colour, render queue, vectors), not the shader.</summary>
+		/// <summary>Copies the properties (colour, render queue), not the shader.</summary>
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
 			color = mat.color;
 			renderQueue = mat.renderQueue;
-			vectors.Clear();
-			foreach (KeyValuePair<string, Vector4> pair in mat.vectors)
-				vectors[pair.Key] = pair.Value;
 		}
 	}
 

@@ -40,11 +40,7 @@ namespace UnityEngine
 		public static void Register(string path, Object asset)
 		{
 			s_Registered[Normalize(path)] = asset;
-			GameObject go = asset as GameObject;
-			if ((object)go == null && asset is Component component)
-			{
-				go = component.gameObject;
-			}
+			GameObject go = Object.GameObjectOf(asset);
 			if ((object)go != null)
 			{
 				// A prefab is not part of any scene: a scene load leaves it alone.
@@ -77,11 +73,7 @@ namespace UnityEngine
 					return asset;
 				}
 				// A prefab is loaded as its root GameObject or as a component on that root.
-				GameObject go = asset as GameObject;
-				if ((object)go == null && asset is Component component)
-				{
-					go = component.gameObject;
-				}
+				GameObject go = Object.GameObjectOf(asset);
 				if ((object)go != null)
 				{
 					if (type == typeof(GameObject))

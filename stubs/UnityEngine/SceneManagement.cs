@@ -19,15 +19,16 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Registers a scene's builder (stand-in only); scenes get build indices in registration order.</summary>
 		public static void Register(string name, Action builder)
 		{
-			for (int i = 0; i < s_Scenes.Count; i++)
+			KeyValuePair<string, Action> scene = new KeyValuePair<string, Action>(name, builder);
+			int index = IndexOf(name);
+			if (index >= 0)
 			{
-				if (s_Scenes[i].Key == name)
-				{
-					s_Scenes[i] = new KeyValuePair<string, Action>(name, builder);
-					return;
-				}
+				s_Scenes[index] = scene;
 			}
-			s_Scenes.Add(new KeyValuePair<string, Action>(name, builder));
+			else
+			{
+				s_Scenes.Add(scene);
+			}
 		}
 
 		/// <summary>Loads the scene at the end of the frame (at once when called between frames).</summary>

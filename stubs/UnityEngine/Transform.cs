@@ -188,18 +188,7 @@ namespace UnityEngine
 				position = worldPosition;
 			}
 
-			bool nowActive = go.activeInHierarchy;
-			if (wasActive != nowActive)
-			{
-				if (nowActive)
-				{
-					Engine.Activate(go);
-				}
-				else
-				{
-					Engine.Deactivate(go);
-				}
-			}
+			Engine.UpdateActive(go, wasActive);
 		}
 
 		internal void DetachInternal()

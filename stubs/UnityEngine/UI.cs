@@ -296,9 +296,6 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] private RectOffset m_Padding = new RectOffset();
 		[SerializeField] private TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
-		[NonSerialized] private Vector2 m_TotalMinSize = Vector2.zero;
-		[NonSerialized] private Vector2 m_TotalPreferredSize = Vector2.zero;
-		[NonSerialized] private Vector2 m_TotalFlexibleSize = Vector2.zero;
 
 		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
 		public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
@@ -313,21 +310,9 @@ namespace UnityEngine.UI
 		public abstract void SetLayoutHorizontal();
 		public abstract void SetLayoutVertical();
 
-		/// <summary>Records the group's own sizes along an axis (0 horizontal, 1 vertical).</summary>
+		/// <summary>The group's own sizes along an axis (0 horizontal, 1 vertical): nothing reads them here, so they are not kept.</summary>
 		protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis)
 		{
-			if (axis == 0)
-			{
-				m_TotalMinSize.x = totalMin;
-				m_TotalPreferredSize.x = totalPreferred;
-				m_TotalFlexibleSize.x = totalFlexible;
-			}
-			else
-			{
-				m_TotalMinSize.y = totalMin;
-				m_TotalPreferredSize.y = totalPreferred;
-				m_TotalFlexibleSize.y = totalFlexible;
-			}
 		}
 
 		/// <summary>As in Unity: anchors the child to the top left, then sets its size and offset along the axis.</summary>
