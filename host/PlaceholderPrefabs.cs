@@ -22,7 +22,7 @@ public static class PlaceholderPrefabs
 	public static void Register(Transform prefabRoot)
 	{
 		root = prefabRoot;
-		Hero("Prefabs/Heroes/Knight", "Knight", "knight");
+		Player knight = Hero("Prefabs/Heroes/Knight", "Knight", "knight");
 		Hero("Prefabs/Heroes/Archer", "Archer", "archer");
 		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(ChanceToSpawn), typeof(BoxCollider));
 		slime.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
@@ -31,8 +31,8 @@ public static class PlaceholderPrefabs
 		Make<GridObject>("Prefabs/Treasure/Coin", "Coin", CoinId, GridObjectType.Treasure, typeof(Pickup), typeof(BoxCollider));
 		GridObject chest = Make<GridObject>("Prefabs/Treasure/Chest", "Chest", "chest", GridObjectType.Treasure, typeof(Animator), typeof(Chest));
 		Make<GridObject>("Prefabs/Decoration/Rock", "Rock", "rock", GridObjectType.Decoration, typeof(MovementBlocker)).GetComponent<MovementBlocker>().isDynamic = false;
-		Make<GridObject>("Prefabs/EffectTiles/SlimeTile", "Slime Tile", "slime_tile", GridObjectType.EffectTile, typeof(BoxCollider), typeof(Rigidbody), typeof(EffectTile));
-		Make<GridObject>("Prefabs/Traps/ArrowTrap", "Arrow Trap", "arrow_trap", GridObjectType.Trap, typeof(Attack), typeof(AttackTimer));
+		GridObject slimeTile = Make<GridObject>("Prefabs/EffectTiles/SlimeTile", "Slime Tile", "slime_tile", GridObjectType.EffectTile, typeof(BoxCollider), typeof(Rigidbody), typeof(EffectTile));
+		GridObject arrowTrap = Make<GridObject>("Prefabs/Traps/ArrowTrap", "Arrow Trap", "arrow_trap", GridObjectType.Trap, typeof(Attack), typeof(AttackTimer));
 		Make<GridObject>("Prefabs/Props/VendingMachine", "Vending Machine", "vending_machine", GridObjectType.VendingMachine, typeof(Animator), typeof(VendingMachine));
 		// Job 14: the starting room's daily chest and mailbox, opened by bumping into them.
 		Make<GridObject>("Prefabs/Props/DailyChest", "Daily Chest", "daily_chest", GridObjectType.Decoration, typeof(Animator), typeof(InteractableMovementBlocker), typeof(DailyChest));
@@ -73,27 +73,21 @@ public static class PlaceholderPrefabs
 		// tile whose signal opens a wireless door.
 		foreach (Player hero in root.GetComponentsInChildren<Player>(true))
 		{
-			GameObject strike = new GameObject("Attack Trigger");
-			strike.transform.SetParent(hero.transform, false);
-			strike.transform.localPosition = Vector3.forward;
-			GameHost.Set(strike.AddComponent<AttackTrigger>(), "_hitBox", new Bounds(Vector3.zero, Vector3.one * 0.5f));
+			HitBox<AttackTrigger>(hero.transform, "Attack Trigger").transform.localPosition = Vector3.forward;
 		}
-		ShieldPower shield = Resources.Load<GameObject>("Prefabs/Heroes/Knight").AddComponent<ShieldPower>();
+		ShieldPower shield = knight.gameObject.AddComponent<ShieldPower>();
 		shield.Health = shield.GetComponent<Health>();
 		shield.BlockMeleeFront = true;
-		Resources.Load<GameObject>("Prefabs/EffectTiles/SlimeTile").GetComponent<EffectTile>().type = EffectTileType.Sticky;
+		slimeTile.GetComponent<EffectTile>().type = EffectTileType.Sticky;
 		Projectile arrow = Make<Projectile>("Prefabs/Projectiles/Arrow", "Arrow", "arrow", GridObjectType.Projectile, typeof(Attack), typeof(Rigidbody), typeof(BoxCollider));
 		arrow.GetComponent<BoxCollider>().isTrigger = true;
 		GameObject muzzle = new GameObject("Launcher");
-		muzzle.transform.SetParent(Resources.Load<GameObject>("Prefabs/Traps/ArrowTrap").transform, false);
+		muzzle.transform.SetParent(arrowTrap.transform, false);
 		muzzle.transform.localPosition = Vector3.forward;
 		GameHost.Set(muzzle.AddComponent<ProjectileLauncher>(), "_projectilePrefab", new TieredProjectile(arrow));
 		// A pit trap: its trigger child, the size of the tile's middle, feels the hero step in.
 		GridObject pit = Make<GridObject>("Prefabs/Traps/Pitfall", "Pitfall", "pitfall", GridObjectType.Trap, typeof(Animator), typeof(PitfallAttack));
-		GameObject edge = new GameObject("Pitfall Trigger");
-		edge.transform.SetParent(pit.transform, false);
-		edge.AddComponent<BoxCollider>().isTrigger = true;
-		GameHost.Set(edge.AddComponent<PitfallTrigger>(), "_hitBox", new Bounds(Vector3.zero, Vector3.one * 0.5f));
+		HitBox<PitfallTrigger>(pit.transform, "Pitfall Trigger", typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
 		Make<GridObject>("Prefabs/Props/PressurePad", "Pressure Pad", "pressure_pad", GridObjectType.Decoration, typeof(PlayerPressurePad));
 		Make<GridObject>("Prefabs/Props/Lever", "Lever", "lever", GridObjectType.Decoration, typeof(WirelessSignalBroadcaster)).GetComponent<WirelessSignalBroadcaster>().listenToQuestEvent = QuestEventType.MoveForward;
 		RuntimeAnimatorController opens = new RuntimeAnimatorController();
@@ -114,6 +108,20 @@ public static class PlaceholderPrefabs
 		GameHost.Set(hero, "_levelRewards", new[] { LevelUpRewardType.Costume, LevelUpRewardType.Health });
 		GameHost.Set(hero, "_costumeIdleDisplays", idles);
 		return hero;
+	}
+
+	// A child that feels what enters the middle of its tile (a blow's target, a hero stepping into a pit), after the components it needs.
+	static T HitBox<T>(Transform parent, string name, params Type[] needs) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		foreach (Type component in needs)
+		{
+			go.AddComponent(component);
+		}
+		T hitBox = go.AddComponent<T>();
+		GameHost.Set(hitBox, "_hitBox", new Bounds(Vector3.zero, Vector3.one * 0.5f));
+		return hitBox;
 	}
 
 	static void Unlock(Player hero, QuestEventType type, GridObject target, int times)
