@@ -45,7 +45,7 @@ public class AmbientEffectsManager : Singleton<AmbientEffectsManager>
 	public void TransitionToTheme(EnvironmentTheme theme, float duration)
 	{
 		ApplyTheme(theme, duration);
-		if (!Singleton<AudioManager>.Instance.MutedByUser && !Singleton<AudioManager>.Instance.MutedAmbience && theme.Jingle != null)
+		if (Singleton<AudioManager>.Instance.AmbienceAudible && theme.Jingle != null)
 		{
 			Singleton<SoundEffectManager>.Instance.PlayMusic(theme.Jingle, false);
 		}
@@ -73,9 +73,6 @@ public class AmbientEffectsManager : Singleton<AmbientEffectsManager>
 			}
 		}
 
-		if (!Singleton<AudioManager>.Instance.MutedByUser && !Singleton<AudioManager>.Instance.MutedAmbience)
-		{
-			Singleton<SoundEffectManager>.Instance.PlayAmbientLoop(theme.AmbienceLoop);
-		}
+		Singleton<AudioManager>.Instance.RefreshAmbience();
 	}
 }

@@ -15,6 +15,17 @@ public class AudioManager : Singleton<AudioManager>
 	public bool MutedAmbience { get; private set; }
 
 	/// <summary>
+	/// True while neither mute is on, so the ambience loop and the theme jingles may play.
+	/// </summary>
+	public bool AmbienceAudible
+	{
+		get
+		{
+			return !MutedByUser && !MutedAmbience;
+		}
+	}
+
+	/// <summary>
 	/// Checked by SoundEffectManager before any effect or UI sound plays.
 	/// </summary>
 	public bool MutedMaster
@@ -60,10 +71,10 @@ public class AudioManager : Singleton<AudioManager>
 	/// Stops the ambience loop while muted and brings back the current theme's loop once both
 	/// mutes are off. Before any theme is set there is nothing to bring back.
 	/// </summary>
-	private void RefreshAmbience()
+	public void RefreshAmbience()
 	{
 		EnvironmentTheme theme = Singleton<AmbientEffectsManager>.Instance.CurrentTheme;
-		if (MutedByUser || MutedAmbience)
+		if (!AmbienceAudible)
 		{
 			Singleton<SoundEffectManager>.Instance.PlayAmbientLoop(null);
 		}

@@ -50,7 +50,7 @@ public class LootyText : MonoBehaviour
 		set
 		{
 			localizationID = value;
-			Refresh();
+			RefreshText(InterfaceManager.Instance);
 		}
 	}
 
@@ -65,7 +65,7 @@ public class LootyText : MonoBehaviour
 		{
 			unlocalizedTitle = value;
 			localizationID = string.Empty;
-			Refresh();
+			RefreshText(InterfaceManager.Instance);
 		}
 	}
 
@@ -74,7 +74,7 @@ public class LootyText : MonoBehaviour
 		set
 		{
 			replaceNumber100 = value;
-			Refresh();
+			RefreshText(InterfaceManager.Instance);
 		}
 	}
 
@@ -84,7 +84,7 @@ public class LootyText : MonoBehaviour
 		set
 		{
 			prefix = value;
-			Refresh();
+			RefreshText(InterfaceManager.Instance);
 		}
 	}
 
@@ -94,7 +94,7 @@ public class LootyText : MonoBehaviour
 		set
 		{
 			suffix = value;
-			Refresh();
+			RefreshText(InterfaceManager.Instance);
 		}
 	}
 
@@ -103,7 +103,7 @@ public class LootyText : MonoBehaviour
 		set
 		{
 			overrideFontAsset = value;
-			Refresh(false);
+			RefreshFont(InterfaceManager.Instance);
 		}
 	}
 
@@ -115,7 +115,7 @@ public class LootyText : MonoBehaviour
 			interfaceManager.onLanguageChange += LanguageChanged;
 		}
 		// The language may have changed while this was disabled.
-		Refresh(!string.IsNullOrEmpty(localizationID));
+		FollowLanguage(InterfaceManager.Instance);
 	}
 
 	private void OnDisable()
@@ -127,34 +127,49 @@ public class LootyText : MonoBehaviour
 		}
 	}
 
+	private void LanguageChanged(SystemLanguage language)
+	{
+		FollowLanguage(InterfaceManager.Instance);
+	}
+
 	/// <summary>
 	/// The font always follows the language, the text only when it is a localized string. A text
 	/// without an id keeps what it shows, which may have been written straight to TextMesh
 	/// (LootyButton does so).
 	/// </summary>
-	private void LanguageChanged(SystemLanguage language)
+	private void FollowLanguage(InterfaceManager interfaceManager)
 	{
-		Refresh(!string.IsNullOrEmpty(localizationID));
+		if (!string.IsNullOrEmpty(localizationID))
+		{
+			RefreshText(interfaceManager);
+		}
+		RefreshFont(interfaceManager);
 	}
 
-	private void Refresh(bool updateText = true)
+	/// <summary>
+	/// Until the InterfaceManager has loaded its languages nothing can be localized; loading ends
+	/// with onLanguageChange, which refreshes every enabled text.
+	/// </summary>
+	private static bool LanguagesLoaded(InterfaceManager interfaceManager)
 	{
-		InterfaceManager interfaceManager = InterfaceManager.Instance;
-		// Until the InterfaceManager has loaded its languages nothing can be localized; loading ends
-		// with onLanguageChange, which refreshes every enabled text.
-		bool languagesLoaded = interfaceManager != null && interfaceManager.SupportedLanguages != null;
-		if (updateText)
+		return interfaceManager != null && interfaceManager.SupportedLanguages != null;
+	}
+
+	private void RefreshText(InterfaceManager interfaceManager)
+	{
+		if (string.IsNullOrEmpty(localizationID))
 		{
-			if (string.IsNullOrEmpty(localizationID))
-			{
-				TextMesh.text = prefix + unlocalizedTitle + suffix;
-			}
-			else if (languagesLoaded)
-			{
-				TextMesh.text = prefix + interfaceManager.GetLocalizedString(localizationID).Replace("100", replaceNumber100 ?? "100") + suffix;
-			}
+			TextMesh.text = prefix + unlocalizedTitle + suffix;
 		}
-		if (languagesLoaded)
+		else if (LanguagesLoaded(interfaceManager))
+		{
+			TextMesh.text = prefix + interfaceManager.GetLocalizedString(localizationID).Replace("100", replaceNumber100 ?? "100") + suffix;
+		}
+	}
+
+	private void RefreshFont(InterfaceManager interfaceManager)
+	{
+		if (LanguagesLoaded(interfaceManager))
 		{
 			TextMesh.font = overrideFontAsset != null ? overrideFontAsset : interfaceManager.GetCurrentLanguageFont();
 		}

@@ -91,20 +91,12 @@ public class RoomDoor : MonoBehaviour
 
 	public void Lock()
 	{
-		locked = true;
-		if (gridObject.animator != null)
-		{
-			gridObject.animator.SetTriggerIfExists("lock");
-		}
+		SetLocked(true, "lock");
 	}
 
 	private void Unlock()
 	{
-		locked = false;
-		if (gridObject.animator != null)
-		{
-			gridObject.animator.SetTriggerIfExists("unlock");
-		}
+		SetLocked(false, "unlock");
 	}
 
 	/// <summary>
@@ -112,10 +104,15 @@ public class RoomDoor : MonoBehaviour
 	/// </summary>
 	public void UnlockQuick()
 	{
-		locked = false;
+		SetLocked(false, "unlockQuick");
+	}
+
+	private void SetLocked(bool locked, string trigger)
+	{
+		this.locked = locked;
 		if (gridObject.animator != null)
 		{
-			gridObject.animator.SetTriggerIfExists("unlockQuick");
+			gridObject.animator.SetTriggerIfExists(trigger);
 		}
 	}
 

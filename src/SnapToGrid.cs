@@ -7,8 +7,19 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class SnapToGrid : MonoBehaviour
 {
+	void Awake()
+	{
+		// Nothing is snapped in play mode, so the component switches itself off there rather than
+		// running Update every frame. In the editor its enabled state is left as it is set.
+		if (Application.isPlaying)
+		{
+			enabled = false;
+		}
+	}
+
 	void Update()
 	{
+		// Still checked, in case the component is switched back on during play.
 		if (!Application.isPlaying)
 		{
 			Vector3 position = transform.localPosition;

@@ -57,15 +57,7 @@ public class StatsSaveDataV2
     /// </summary>
     public void SetStatAmount(QuestEventType type, string gridObjectId, int amount)
     {
-        StatsSaveDataItemV2 item = GetItem(type, gridObjectId);
-        if (item == null)
-        {
-            this.statItems.Add(new StatsSaveDataItemV2(type, gridObjectId, amount));
-        }
-        else
-        {
-            item.amount = amount;
-        }
+        GetOrAddItem(type, gridObjectId).amount = amount;
     }
 
     /// <summary>
@@ -73,19 +65,13 @@ public class StatsSaveDataV2
     /// </summary>
     public void HandleQuestEvent(QuestEvent qe)
     {
-        string gridObjectId = qe.gridObject == null ? null : qe.gridObject.id;
-        StatsSaveDataItemV2 item = GetItem(qe.type, gridObjectId);
-        if (item == null)
-        {
-            this.statItems.Add(new StatsSaveDataItemV2(qe.type, gridObjectId, qe.step));
-        }
-        else
-        {
-            item.amount += qe.step;
-        }
+        GetOrAddItem(qe.type, qe.gridObject == null ? null : qe.gridObject.id).amount += qe.step;
     }
 
-    private StatsSaveDataItemV2 GetItem(QuestEventType type, string gridObjectId)
+    /// <summary>
+    /// The entry of this type and id; a missing one is added with an amount of 0.
+    /// </summary>
+    private StatsSaveDataItemV2 GetOrAddItem(QuestEventType type, string gridObjectId)
     {
         foreach (StatsSaveDataItemV2 item in this.statItems)
         {
@@ -94,6 +80,8 @@ public class StatsSaveDataV2
                 return item;
             }
         }
-        return null;
+        StatsSaveDataItemV2 added = new StatsSaveDataItemV2(type, gridObjectId, 0);
+        this.statItems.Add(added);
+        return added;
     }
 }
