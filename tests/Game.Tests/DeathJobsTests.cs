@@ -5,131 +5,41 @@ using Xunit;
 /// <summary>
 /// A run to die in, and the ways on from the death (jobs 7-9 and 18).
 /// </summary>
-public abstract class DeathTest : GameTest
+public class DeathJobsTests : GameTest
 {
-	protected static Player Hero
-	{
-		get { return PlayerManager.Instance.CurrentPlayer; }
-	}
-
-	protected static T Current<T>() where T : Component
-	{
-		return InterfaceManager.Instance.CurrentScreen.GetComponent<T>();
-	}
-
-	/// <summary>The current screen's part of that name (the scene names a part after its field).</summary>
-	protected static T Part<T>(string name) where T : Component
-	{
-		return InterfaceManager.Instance.CurrentScreen.transform.Find(name).GetComponent<T>();
-	}
-
-	/// <summary>The current screen has come in and takes input.</summary>
-	protected static bool ScreenIsIn
-	{
-		get { return InterfaceManager.Instance.CurrentScreen.Active && InterfaceManager.Instance.CurrentScreen.Group.interactable; }
-	}
-
-	/// <summary>A player who finished the tutorial opens the game and plays.</summary>
-	protected void StartRun()
-	{
-		Boot();
-		TutorialManager.FinishTutorial();
-		Engine.Reset();
-		Random.InitState(1);
-		Boot();
-		Play();
-	}
-
-	/// <summary>Presses play on the start screen once the dungeon is built, and waits for the run's screen.</summary>
-	protected static void Play()
-	{
-		Assert.True(GameHost.RunUntil(() => Hero != null && Screen == InterfaceScreenType.StartOfRun && ScreenIsIn, 150));
-		Part<LootyButton>("Play Button").onClick.Invoke();
-		Assert.True(GameHost.RunUntil(() => Screen == InterfaceScreenType.Gameplay && ScreenIsIn, 60));
-	}
-
-	/// <summary>The game's E key: the hero clears the room (10 points) and walks on to the next.</summary>
-	protected static void ClearRoom()
-	{
-		Input.Press(KeyCode.E);
-		Frames(1);
-		Assert.True(GameHost.RunUntil(() => InterfaceManager.Instance.PlayerCanMove, 120));
-	}
-
-	/// <summary>The hero falls (the game's K key deals the blow).</summary>
-	protected static void Die()
-	{
-		Input.Press(KeyCode.K);
-		Frames(1);
-		Assert.Null(Hero);
-	}
-
-	/// <summary>Runs frames while the player presses on through the quest board, until the screen is in.</summary>
-	protected static bool PassQuestBoardTo(InterfaceScreenType screen, int frames)
-	{
-		return GameHost.RunUntil(() =>
-		{
-			if (Screen == InterfaceScreenType.Quests && ScreenIsIn)
-			{
-				Current<QuestsInterfaceScreen>().ContinueToStartOfRun();
-			}
-			return Screen == screen && ScreenIsIn;
-		}, frames);
-	}
-}
-
-public class DeathJobsTests : DeathTest
-{
-	/// <summary>From the score results, through the highscore or the quest board, to the game over actions.</summary>
-	static void OnToGameOver()
-	{
-		// The player reads the score while the fallen hero goes back to the pool.
-		Frames(95);
-		Part<LootyButton>("Next Button").onClick.Invoke();
-		Assert.True(PassQuestBoardTo(InterfaceScreenType.GameOverActions, 300));
-	}
-
 	[Fact]
 	public void AnAdLetsTheFallenHeroContinueOnceAfterWhichTheRunEndsAtTheScore()
 	{
-		StartRun();
-		Yodo1Manager.requests.Clear();
+		BootAfterTutorial();
+		Play();
 		Yodo1Manager.adsAvailableForTests = true;
-		try
-		{
-			Die();
-			Assert.Equal(InterfaceScreenType.Continue, Screen);
-			Frames(15);
-			Current<ContinueInterfaceScreen>().ContinueByWatchingAd();
+		Die();
+		Assert.Equal(InterfaceScreenType.Continue, Screen);
+		Frames(15);
+		Current<ContinueInterfaceScreen>().ContinueByWatchingAd();
 
-			Assert.Contains("ShowVideoAd watched", Yodo1Manager.requests);
-			Assert.Equal(InterfaceScreenType.Gameplay, Screen);
-			Assert.NotNull(Hero);
-			Assert.Equal(Hero.health.MaxHearts, Hero.health.hearts);
-			Assert.True(InterfaceManager.Instance.ContinueUsed);
+		Assert.Contains("ShowVideoAd watched", Yodo1Manager.requests);
+		Assert.Equal(InterfaceScreenType.Gameplay, Screen);
+		Assert.NotNull(Hero);
+		Assert.Equal(Hero.health.MaxHearts, Hero.health.hearts);
+		Assert.True(InterfaceManager.Instance.ContinueUsed);
 
-			Assert.True(GameHost.RunUntil(() => ScreenIsIn && InterfaceManager.Instance.PlayerCanMove, 120));
-			Die();
-			Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
-		}
-		finally
-		{
-			Yodo1Manager.adsAvailableForTests = false;
-		}
+		Assert.True(GameHost.RunUntil(() => ScreenIsIn && InterfaceManager.Instance.PlayerCanMove, 120));
+		Die();
+		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
 		AssertNoExceptions();
 	}
 
 	[Fact]
 	public void TheRunsScoreIsSavedAsTheHerosHighscoreAndReportedToTheLeaderboard()
 	{
-		StartRun();
+		BootAfterTutorial();
+		Play();
 		ClearRoom();
-		Yodo1Manager.leaderboardScores.Clear();
 
 		Die();
 		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
-		Frames(95);
-		Part<LootyButton>("Next Button").onClick.Invoke();
+		NextFromScore();
 
 		Assert.Equal(InterfaceScreenType.Highscore, Screen);
 		Assert.Equal("10", Part<LootyText>("scoreText").UnlocalizedTitle);
@@ -139,16 +49,16 @@ public class DeathJobsTests : DeathTest
 		Assert.Contains("OpenLeaderboard Total", Yodo1Manager.requests);
 
 		// The game opened again reads the highscore back from its save.
-		Engine.Reset();
-		Boot();
-		Assert.Equal(10, SaveManager.Instance.GetHighscore(ResourcesManager.GetAllPlayers().First(x => x.id == "knight")));
+		Reboot();
+		Assert.Equal(10, SaveManager.Instance.GetHighscore(HeroById("knight")));
 		AssertNoExceptions();
 	}
 
 	[Fact]
 	public void GameOverActionsRefuseTheAdAndTheUnpaidSaleAndHandOnRateShareAndLeaderboards()
 	{
-		StartRun();
+		BootAfterTutorial();
+		Play();
 		// A sale is offered every third game over.
 		for (int loop = 1; loop <= 3; loop++)
 		{
@@ -160,7 +70,8 @@ public class DeathJobsTests : DeathTest
 				Play();
 			}
 			Die();
-			OnToGameOver();
+			NextFromScore();
+			Assert.True(PassTo(InterfaceScreenType.GameOverActions, 300));
 			Assert.Equal(loop == 3, Part<CanvasGroup>("saleGroup").alpha == 1);
 		}
 		GameOverActionsInterfaceScreen screen = Current<GameOverActionsInterfaceScreen>();
@@ -191,7 +102,8 @@ public class DeathJobsTests : DeathTest
 	[Fact]
 	public void PauseStopsTimeUntilTheCountdownResumesTheRun()
 	{
-		StartRun();
+		BootAfterTutorial();
+		Play();
 		// The back key pauses: the quest board shows over the stopped run.
 		Input.Press(KeyCode.Escape);
 		Frames(1);
@@ -200,7 +112,7 @@ public class DeathJobsTests : DeathTest
 		Assert.False(InterfaceManager.Instance.PlayerCanMove);
 
 		// Three seconds of the machine's time count down, then the run goes on.
-		Assert.True(PassQuestBoardTo(InterfaceScreenType.PauseGameplay, 120));
+		Assert.True(PassTo(InterfaceScreenType.PauseGameplay, 120));
 		Frames(45);
 		Assert.Equal(InterfaceScreenType.PauseGameplay, Screen);
 		Assert.Equal(0f, Time.timeScale);

@@ -6,7 +6,7 @@ using Xunit;
 /// The rules under jobs 7-9 and 18: what the score adds up, whose highscore counts, and when the
 /// run may go on after a death.
 /// </summary>
-public class DeathRulesTests : DeathTest
+public class DeathRulesTests : GameTest
 {
 	[Fact]
 	public void TheScoreAddsEachRewardsValueAndOnlyMonstersItCanShow()
@@ -37,9 +37,8 @@ public class DeathRulesTests : DeathTest
 	{
 		Boot();
 		SaveManager save = SaveManager.Instance;
-		Player knight = ResourcesManager.GetAllPlayers().First(x => x.id == "knight");
-		Player archer = ResourcesManager.GetAllPlayers().First(x => x.id == "archer");
-		Yodo1Manager.leaderboardScores.Clear();
+		Player knight = HeroById("knight");
+		Player archer = HeroById("archer");
 
 		// No highscore during the tutorial.
 		save.SaveHighscore(knight, 40);
@@ -60,59 +59,46 @@ public class DeathRulesTests : DeathTest
 	[Fact]
 	public void TheContinueOfferCostsMoreEachRoomAndCountsDownToTheScore()
 	{
-		StartRun();
+		BootAfterTutorial();
+		Play();
 		Assert.Equal(1, SaveManager.Instance.CostToContinue);
 		ClearRoom();
 		Assert.Equal(5, SaveManager.Instance.CostToContinue);
-		Yodo1Manager.analytics.Clear();
 		Yodo1Manager.adsAvailableForTests = true;
-		try
-		{
-			Die();
-			Assert.Equal(InterfaceScreenType.Continue, Screen);
+		Die();
+		Assert.Equal(InterfaceScreenType.Continue, Screen);
 
-			// Of eight seconds, two pass; then two taps take four seconds each.
-			Frames(60);
-			Assert.Equal(InterfaceScreenType.Continue, Screen);
-			// Only the ad is offered; paying gold is not.
-			Assert.True(Part<LootyButton>("payGoldButton").disabledAndHidden);
-			Assert.False(Part<LootyButton>("adButton").disabledAndHidden);
-			Current<ContinueInterfaceScreen>().SkipSomeTime();
-			Frames(10);
-			Current<ContinueInterfaceScreen>().SkipSomeTime();
-			Frames(1);
-			Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
-			Assert.Contains("Event EventReviveTimeout", Yodo1Manager.analytics);
-			Assert.False(InterfaceManager.Instance.ContinueUsed);
-		}
-		finally
-		{
-			Yodo1Manager.adsAvailableForTests = false;
-		}
+		// Of eight seconds, two pass; then two taps take four seconds each.
+		Frames(60);
+		Assert.Equal(InterfaceScreenType.Continue, Screen);
+		// Only the ad is offered; paying gold is not.
+		Assert.True(Part<LootyButton>("payGoldButton").disabledAndHidden);
+		Assert.False(Part<LootyButton>("adButton").disabledAndHidden);
+		Current<ContinueInterfaceScreen>().SkipSomeTime();
+		Frames(10);
+		Current<ContinueInterfaceScreen>().SkipSomeTime();
+		Frames(1);
+		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
+		Assert.Contains("Event EventReviveTimeout", Yodo1Manager.analytics);
+		Assert.False(InterfaceManager.Instance.ContinueUsed);
 		AssertNoExceptions();
 	}
 
 	[Fact]
 	public void QuittingFromThePauseBoardEndsTheRunAtTheScoreWithNoContinue()
 	{
-		StartRun();
+		BootAfterTutorial();
+		Play();
 		Yodo1Manager.adsAvailableForTests = true;
-		try
-		{
-			Input.Press(KeyCode.Escape);
-			Frames(1);
-			Assert.True(GameHost.RunUntil(() => ScreenIsIn, 60));
-			Assert.Equal(1f, Part<CanvasGroup>("quitButtonGroup").alpha);
+		Input.Press(KeyCode.Escape);
+		Frames(1);
+		Assert.True(GameHost.RunUntil(() => ScreenIsIn, 60));
+		Assert.Equal(1f, Part<CanvasGroup>("quitButtonGroup").alpha);
 
-			InterfaceManager.Instance.ForciblyEndRun();
-			Assert.Null(Hero);
-			Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
-			Assert.Equal(1f, Time.timeScale);
-		}
-		finally
-		{
-			Yodo1Manager.adsAvailableForTests = false;
-		}
+		InterfaceManager.Instance.ForciblyEndRun();
+		Assert.Null(Hero);
+		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
+		Assert.Equal(1f, Time.timeScale);
 		AssertNoExceptions();
 	}
 }

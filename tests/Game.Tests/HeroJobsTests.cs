@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,30 +11,6 @@ public class HeroJobsTests : GameTest
 		Boot();
 		TutorialManager.FinishTutorial();
 		Frames(5);
-	}
-
-	static T Field<T>(object target, string name)
-	{
-		for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return (T)field.GetValue(target);
-			}
-		}
-		throw new System.MissingFieldException(name);
-	}
-
-	static void ShowsScreen(InterfaceScreenType type)
-	{
-		Assert.True(GameHost.RunUntil(() => Screen == type && InterfaceManager.Instance.CurrentScreen.Group.interactable, 150), "no " + type + " screen");
-	}
-
-	// A blank placeholder prefab of the host's.
-	static GridObject Prefab(string path)
-	{
-		return Resources.Load<GameObject>(path).GetComponent<GridObject>();
 	}
 
 	// The arrow key held for a frame scrolls the line of heroes by one.
@@ -53,7 +28,7 @@ public class HeroJobsTests : GameTest
 		BootPastTutorial();
 		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.CharacterSelect);
 		Frames(30);
-		CharacterSelectInterfaceScreen screen = (CharacterSelectInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
+		CharacterSelectInterfaceScreen screen = Current<CharacterSelectInterfaceScreen>();
 		Assert.Equal("random", screen.SelectedPlayer.id);
 
 		// Left of the random hero: the knight, then the pirate sold in a package.
@@ -63,8 +38,8 @@ public class HeroJobsTests : GameTest
 		Assert.Equal("pirate", screen.SelectedPlayer.id);
 		screen.Select();
 		Frames(5);
-		Assert.Equal(1f, Field<CanvasGroup>(screen, "specialGroup").alpha);
-		Assert.Equal("Pirate + Gold", Field<LootyText>(screen, "specialTitle").TextMesh.text);
+		Assert.Equal(1f, GameHost.Get<CanvasGroup>(screen, "specialGroup").alpha);
+		Assert.Equal("Pirate + Gold", GameHost.Get<LootyText>(screen, "specialTitle").TextMesh.text);
 		screen.BuySpecialHero();
 		Frames(5);
 		Assert.Contains("Purchase pirate_package unpaid", Yodo1Manager.requests);
@@ -78,10 +53,10 @@ public class HeroJobsTests : GameTest
 		Assert.Equal("knight", screen.SelectedPlayer.id);
 		screen.OpenCostumes();
 		Frames(5);
-		CostumeSelectRow[] rows = Field<Transform>(screen, "costumesRowContainer").GetComponentsInChildren<CostumeSelectRow>();
+		CostumeSelectRow[] rows = GameHost.Get<Transform>(screen, "costumesRowContainer").GetComponentsInChildren<CostumeSelectRow>();
 		Assert.Equal(2, rows.Length);
-		Assert.False(Field<LootyButton>(rows[0], "_selectButton").disabledAndHidden);
-		Assert.True(Field<LootyButton>(rows[1], "_selectButton").disabledAndHidden);
+		Assert.False(GameHost.Get<LootyButton>(rows[0], "_selectButton").disabledAndHidden);
+		Assert.True(GameHost.Get<LootyButton>(rows[1], "_selectButton").disabledAndHidden);
 		rows[0].SelectButtonClicked();
 		Frames(25);
 		// Shown on the cutout's middle tile, he turns to each side in turn.
@@ -100,16 +75,16 @@ public class HeroJobsTests : GameTest
 	{
 		BootPastTutorial();
 		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
-		ShowsScreen(InterfaceScreenType.PrizeMachine);
+		WaitForScreen(InterfaceScreenType.PrizeMachine);
 		Assert.Equal(300, SaveManager.Instance.Coins);
-		Assert.False(Field<LootyButton>(InterfaceManager.Instance.CurrentScreen, "useMachineButton").interactable);
+		Assert.False(GameHost.Get<LootyButton>(InterfaceManager.Instance.CurrentScreen, "useMachineButton").interactable);
 
 		// Back later with 500 coins.
 		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
-		ShowsScreen(InterfaceScreenType.StartOfRun);
+		WaitForScreen(InterfaceScreenType.StartOfRun);
 		CharacterUnlockedInterfaceScreen unlocked = Pull(1);
-		Assert.Equal("character_unlocked_title", Field<LootyText>(unlocked, "title").LocalizationID);
-		Assert.Equal("Archer", Field<LootyText>(unlocked, "heroName").TextMesh.text);
+		Assert.Equal("character_unlocked_title", GameHost.Get<LootyText>(unlocked, "title").LocalizationID);
+		Assert.Equal("Archer", GameHost.Get<LootyText>(unlocked, "heroName").TextMesh.text);
 		Assert.True(SaveManager.Instance.IsHeroUnlocked("archer"));
 		Assert.Equal("archer", SaveManager.Instance.CurrentCharacterID);
 		AssertNoExceptions();
@@ -123,9 +98,9 @@ public class HeroJobsTests : GameTest
 			SaveManager.Instance.AddCoins(SaveManager.Instance.CostToUnlockNewCharacter - SaveManager.Instance.Coins, CoinSourceReason.Quest);
 		}
 		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
-		ShowsScreen(InterfaceScreenType.PrizeMachine);
-		PrizeMachineInterfaceScreen machine = (PrizeMachineInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
-		Assert.True(Field<LootyButton>(machine, "useMachineButton").interactable);
+		WaitForScreen(InterfaceScreenType.PrizeMachine);
+		PrizeMachineInterfaceScreen machine = Current<PrizeMachineInterfaceScreen>();
+		Assert.True(GameHost.Get<LootyButton>(machine, "useMachineButton").interactable);
 		int seed = 0;
 		int heroes = ResourcesManager.GetAllPlayers().Count(x => x.availableInVendingMachine || SaveManager.Instance.IsHeroUnlocked(x));
 		do
@@ -135,52 +110,48 @@ public class HeroJobsTests : GameTest
 		while (Random.Range(0, heroes) != draw);
 		Random.InitState(seed);
 		machine.UseMachineButton();
-		ShowsScreen(InterfaceScreenType.CharacterUnlocked);
-		return (CharacterUnlockedInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
+		WaitForScreen(InterfaceScreenType.CharacterUnlocked);
+		return Current<CharacterUnlockedInterfaceScreen>();
 	}
 
 	[Fact]
 	public void ADuplicateHeroGivesExperienceAndItsLevelUpBringsTheLevelReward()
 	{
 		BootPastTutorial();
-		Player knight = ResourcesManager.GetAllPlayers().First(x => x.id == "knight");
+		Player knight = HeroById("knight");
 		CharacterUnlockedInterfaceScreen unlocked = Pull(0);
-		Assert.Equal("character_level_max", Field<LootyText>(unlocked, "title").LocalizationID);
+		Assert.Equal("character_level_max", GameHost.Get<LootyText>(unlocked, "title").LocalizationID);
 		Assert.Equal(2, SaveManager.Instance.GetHeroLevel(knight));
 		Assert.Equal(0, SaveManager.Instance.GetHeroExperience(knight));
-		Assert.Equal(1f, Field<CanvasGroup>(unlocked, "levelUpButtonsGroup").alpha);
+		Assert.Equal(1f, GameHost.Get<CanvasGroup>(unlocked, "levelUpButtonsGroup").alpha);
 
 		// The player watches the bar fill up to the new level, then goes on.
 		Frames(30);
-		Assert.Equal("2", Field<LootyText>(unlocked, "_levelText").TextMesh.text);
+		Assert.Equal("2", GameHost.Get<LootyText>(unlocked, "_levelText").TextMesh.text);
 		unlocked.LevelUpTransitionButtonClicked();
-		ShowsScreen(InterfaceScreenType.LevelUp);
-		LevelUpInterfaceScreen levelUp = (LevelUpInterfaceScreen)InterfaceManager.Instance.CurrentScreen;
-		Assert.Equal("2", Field<LootyText>(levelUp, "_levelText").TextMesh.text);
-		Assert.Equal("costume_unlocked", Field<LootyText>(levelUp, "_upgradeText").LocalizationID);
+		WaitForScreen(InterfaceScreenType.LevelUp);
+		LevelUpInterfaceScreen levelUp = Current<LevelUpInterfaceScreen>();
+		Assert.Equal("2", GameHost.Get<LootyText>(levelUp, "_levelText").TextMesh.text);
+		Assert.Equal("costume_unlocked", GameHost.Get<LootyText>(levelUp, "_upgradeText").LocalizationID);
 		Assert.Equal(1, SaveManager.Instance.GetHeroCostumeIndex(knight));
-		Assert.Equal(1, Field<Player>(levelUp, "hero").GetComponentInChildren<MeshAnimator>().SkinIndex);
+		Assert.Equal(1, GameHost.Get<Player>(levelUp, "hero").GetComponentInChildren<MeshAnimator>().SkinIndex);
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
 		AssertNoExceptions();
 
 		// The next time the game opens, the save still has them.
-		Engine.Reset();
-		Boot();
-		knight = ResourcesManager.GetAllPlayers().First(x => x.id == "knight");
+		Reboot();
+		knight = HeroById("knight");
 		Assert.Equal(2, SaveManager.Instance.GetHeroLevel(knight));
 		Assert.Equal(1, SaveManager.Instance.GetHeroCostumeIndex(knight));
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
 	}
 
-	// From the start of a run, plays it: the hero stands in the first room, free to move.
-	static Player Play()
+	// Back to the start of a run, plays it: the hero stands in the first room, free to move (the parrot not yet off).
+	static Player PlayFromStart()
 	{
 		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
-		ShowsScreen(InterfaceScreenType.StartOfRun);
-		Assert.True(GameHost.RunUntil(() => InterfaceManager.Instance.RestartOverlay.CurrentState == RestartOverlayState.WaitAtTop, 120));
-		InterfaceManager.Instance.CurrentScreen.transform.Find("Play Button").GetComponent<LootyButton>().onClick.Invoke();
-		Assert.True(GameHost.RunUntil(() => InterfaceManager.Instance.PlayerCanMove, 60));
-		return PlayerManager.Instance.CurrentPlayer;
+		Play(false);
+		return Hero;
 	}
 
 	[Fact]
@@ -188,7 +159,7 @@ public class HeroJobsTests : GameTest
 	{
 		BootPastTutorial();
 		Pull(3);
-		Player captain = Play();
+		Player captain = PlayFromStart();
 		Assert.Equal("captain", captain.id);
 		Assert.NotNull(Object.FindObjectOfType<ParrotCompanion>());
 		int coins = SaveManager.Instance.Coins;
@@ -200,10 +171,9 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(stands, captain.gridPos);
 
 		// The next day the player pulls the farmer, whose duck pecks the monster in his room once, then flies off.
-		Engine.Reset();
-		Boot();
+		Reboot();
 		Pull(2);
-		Player farmer = Play();
+		Player farmer = PlayFromStart();
 		Assert.Equal("farmer", farmer.id);
 		DuckCompanion duck = Object.FindObjectOfType<DuckCompanion>();
 		GridObject slime = farmer.room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(0, 5), true);
@@ -217,7 +187,7 @@ public class HeroJobsTests : GameTest
 	public void SlainSlimesAndAFreedCageUnlockTheirHeroesAtTheRunsEnd()
 	{
 		BootPastTutorial();
-		Player knight = Play();
+		Player knight = PlayFromStart();
 		// On through the first room (the game's E key), to where a crate may hide the secret hero's cage instead (here it
 		// always does); the knight breaks the cage and slays three slimes.
 		Input.Press(KeyCode.E);
@@ -241,22 +211,8 @@ public class HeroJobsTests : GameTest
 
 		// The run ends: after the score (a highscore, any quests), the game over unlocks one of them and shows it.
 		PlayerManager.Instance.Kill();
-		Assert.True(GameHost.RunUntil(() => Screen == InterfaceScreenType.ScoreResults, 120));
-		Frames(95);
-		InterfaceManager.Instance.CurrentScreen.transform.Find("Next Button").GetComponent<LootyButton>().onClick.Invoke();
-		Assert.True(GameHost.RunUntil(() =>
-		{
-			if (InterfaceManager.Instance.CurrentScreen.Group.interactable && Screen == InterfaceScreenType.Highscore)
-			{
-				InterfaceManager.Instance.CurrentScreen.GetComponent<HighscoreInterfaceScreen>().ContinueButtonClicked();
-			}
-			if (InterfaceManager.Instance.CurrentScreen.Group.interactable && Screen == InterfaceScreenType.Quests)
-			{
-				InterfaceManager.Instance.CurrentScreen.GetComponent<QuestsInterfaceScreen>().ContinueToStartOfRun();
-			}
-			return Screen == InterfaceScreenType.CharacterUnlocked;
-		}, 300));
-		ShowsScreen(InterfaceScreenType.CharacterUnlocked);
+		NextFromScore();
+		Assert.True(PassTo(InterfaceScreenType.CharacterUnlocked, 450));
 		string hero = SaveManager.Instance.CurrentCharacterID;
 		Assert.Contains(hero, new[] { "ninja", "slime_lord" });
 		Assert.True(SaveManager.Instance.IsHeroUnlocked(hero));

@@ -5,11 +5,6 @@ using Xunit;
 // The rules the hero jobs rest on: experience and levels, and the prize machine's draw.
 public class HeroRulesTests : GameTest
 {
-	static Player Hero(string id)
-	{
-		return ResourcesManager.GetAllPlayers().First(x => x.id == id);
-	}
-
 	[Fact]
 	public void ExperienceGrowsWithTheLevelCarriesOverOneLevelAtATimeAndStopsAtTheMax()
 	{
@@ -19,7 +14,7 @@ public class HeroRulesTests : GameTest
 		Assert.Equal(new[] { 500, 2000, 4500 }, new[] { 1, 2, 3 }.Select(players.GetExperienceToLevelUp));
 		Assert.Equal(new[] { 500, 667, 900 }, new[] { 1, 2, 3 }.Select(players.GetExperienceToAddFromDuplicate));
 
-		Player archer = Hero("archer");
+		Player archer = HeroById("archer");
 		Assert.Equal(HeroAddExperienceResult.ExperienceAdded, save.AddExperienceToHero(archer, 300));
 		Assert.Equal(1, save.GetHeroLevel(archer));
 		Assert.Equal(300, save.GetHeroExperience(archer));

@@ -1,6 +1,4 @@
-using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using GameAnalyticsSDK;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,26 +10,14 @@ using Xunit;
 /// </summary>
 public class OptionsJobsTests : GameTest
 {
-	internal static T Get<T>(object target, string field)
-	{
-		for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (info != null)
-			{
-				return (T)info.GetValue(target);
-			}
-		}
-		throw new System.MissingFieldException(target.GetType().Name, field);
-	}
-
-	internal static T Part<T>() where T : Component
+	/// <summary>The first part of that kind in the interface, shown or not.</summary>
+	static T Any<T>() where T : Component
 	{
 		return InterfaceManager.Instance.GetComponentsInChildren<T>(true).First();
 	}
 
 	/// <summary>Boots a fresh save, finishes its tutorial and opens a screen as its button does.</summary>
-	internal void BootTo(InterfaceScreenType type)
+	void BootTo(InterfaceScreenType type)
 	{
 		Boot();
 		TutorialManager.FinishTutorial();
@@ -46,38 +32,31 @@ public class OptionsJobsTests : GameTest
 		Assert.Equal(type, Screen);
 	}
 
-	void Restart()
-	{
-		Engine.Reset();
-		Boot();
-		Frames(10);
-	}
-
 	[Fact]
 	public void OptionsSetQualityMutesRecordingSignInRestoreHelpCreditsAndCheats()
 	{
 		BootTo(InterfaceScreenType.Options);
-		OptionsInterfaceScreen options = Part<OptionsInterfaceScreen>();
+		OptionsInterfaceScreen options = Any<OptionsInterfaceScreen>();
 
 		options.ToggleQuality();
-		Assert.Same(Get<Sprite>(options, "qualityExtra"), Get<LootyButton>(options, "qualityButton").IconSprite);
+		Assert.Same(GameHost.Get<Sprite>(options, "qualityExtra"), GameHost.Get<LootyButton>(options, "qualityButton").IconSprite);
 		options.ToggleMuteMusic();
 		options.ToggleMuteSounds();
-		Assert.Same(Get<Sprite>(options, "playSoundsOff"), Get<LootyButton>(options, "playSoundsButton").IconSprite);
-		Assert.Same(Get<Sprite>(options, "playMusicOff"), Get<LootyButton>(options, "playMusicButton").IconSprite);
-		Assert.False(Get<LootyButton>(options, "playMusicButton").interactable);
+		Assert.Same(GameHost.Get<Sprite>(options, "playSoundsOff"), GameHost.Get<LootyButton>(options, "playSoundsButton").IconSprite);
+		Assert.Same(GameHost.Get<Sprite>(options, "playMusicOff"), GameHost.Get<LootyButton>(options, "playMusicButton").IconSprite);
+		Assert.False(GameHost.Get<LootyButton>(options, "playMusicButton").interactable);
 
 		// Recording asks the player to sign in first; the stand-in refuses, and recording stays off.
 		options.ToggleRecording();
-		DialogOverlay dialog = Part<DialogOverlay>();
+		DialogOverlay dialog = Any<DialogOverlay>();
 		Assert.True(dialog.IsActive);
-		Assert.Equal("Sign in to use this feature?", Get<LootyText>(dialog, "title").TextMesh.text);
+		Assert.Equal("Sign in to use this feature?", GameHost.Get<LootyText>(dialog, "title").TextMesh.text);
 		dialog.Confirm();
 		options.UserLoginOrLogout();
 		Frames(2);
 		Assert.Equal(new[] { "Sign-in failed.", "Sign-in failed." }, Yodo1Manager.toasts);
 		Assert.False(RecordingManager.EnabledRecording);
-		Assert.Equal("Sign in", Get<LootyButton>(options, "loginButton").LootyText.TextMesh.text);
+		Assert.Equal("Sign in", GameHost.Get<LootyButton>(options, "loginButton").LootyText.TextMesh.text);
 
 		options.RestorePurchases();
 		Assert.Contains("RestorePurchases none", Yodo1Manager.requests);
@@ -85,13 +64,13 @@ public class OptionsJobsTests : GameTest
 		options.ShowHelp();
 		Frames(30);
 		Assert.Equal(InterfaceScreenType.GameTip, Screen);
-		Assert.Equal("Help", Get<LootyText>(Part<TipInterfaceScreen>(), "title").TextMesh.text);
+		Assert.Equal("Help", GameHost.Get<LootyText>(Any<TipInterfaceScreen>(), "title").TextMesh.text);
 		InterfaceManager.Instance.CurrentScreen.HandleEscape();
 		Frames(30);
 		options.CreditsButtonClicked();
 		Frames(30);
 		Assert.Equal(InterfaceScreenType.Credits, Screen);
-		Part<CreditsInterfaceScreen>().CloseButtonClicked();
+		Any<CreditsInterfaceScreen>().CloseButtonClicked();
 		Frames(30);
 		options.ToggleCheat();
 		Frames(30);
@@ -99,7 +78,8 @@ public class OptionsJobsTests : GameTest
 		AssertNoExceptions();
 
 		// The choices are in the save: the next start loads them.
-		Restart();
+		Reboot();
+		Frames(10);
 		Assert.Equal(LootyDungeon.QualityLevel.Extra, QualityManager.QualityLevel);
 		Assert.True(AudioManager.Instance.MutedByUser);
 		Assert.True(AudioManager.Instance.MutedAmbience);
@@ -108,60 +88,52 @@ public class OptionsJobsTests : GameTest
 	[Fact]
 	public void ChosenLanguageShowsItsTextsAndIsKept()
 	{
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		try
-		{
-			BootTo(InterfaceScreenType.LanguageSelect);
-			LanguageSelectInterfaceScreen screen = Part<LanguageSelectInterfaceScreen>();
-			TogglableLootyButton[] buttons = screen.GetComponentsInChildren<TogglableLootyButton>();
-			Assert.Equal(12, buttons.Length);
-			Frames(5);
-			TogglableLootyButtonContainer container = Get<TogglableLootyButtonContainer>(screen, "buttonContainer");
-			Assert.Equal("English button", container.selectedButton.name);
+		BootTo(InterfaceScreenType.LanguageSelect);
+		LanguageSelectInterfaceScreen screen = Any<LanguageSelectInterfaceScreen>();
+		TogglableLootyButton[] buttons = screen.GetComponentsInChildren<TogglableLootyButton>();
+		Assert.Equal(12, buttons.Length);
+		Frames(5);
+		TogglableLootyButtonContainer container = GameHost.Get<TogglableLootyButtonContainer>(screen, "buttonContainer");
+		Assert.Equal("English button", container.selectedButton.name);
 
-			buttons.Single(x => x.name == "French button").onClick.Invoke();
-			Assert.Equal(SystemLanguage.French, InterfaceManager.Instance.CurrentLanguage);
-			Assert.Equal("French button", container.selectedButton.name);
-			Assert.Contains("Design ButtonClicked:Languages:French", GameAnalytics.events);
-			screen.CloseButtonClicked();
-			Frames(30);
-			Assert.Equal("Français", Get<LootyButton>(Part<OptionsInterfaceScreen>(), "languageButton").LootyText.TextMesh.text);
-			Part<OptionsInterfaceScreen>().ShowHelp();
-			Frames(30);
-			Assert.Equal("Aide", Get<LootyText>(Part<TipInterfaceScreen>(), "title").TextMesh.text);
+		buttons.Single(x => x.name == "French button").onClick.Invoke();
+		Assert.Equal(SystemLanguage.French, InterfaceManager.Instance.CurrentLanguage);
+		Assert.Equal("French button", container.selectedButton.name);
+		Assert.Contains("Design ButtonClicked:Languages:French", GameAnalytics.events);
+		screen.CloseButtonClicked();
+		Frames(30);
+		Assert.Equal("Français", GameHost.Get<LootyButton>(Any<OptionsInterfaceScreen>(), "languageButton").LootyText.TextMesh.text);
+		Any<OptionsInterfaceScreen>().ShowHelp();
+		Frames(30);
+		Assert.Equal("Aide", GameHost.Get<LootyText>(Any<TipInterfaceScreen>(), "title").TextMesh.text);
 
-			Restart();
-			Assert.Equal(SystemLanguage.French, InterfaceManager.Instance.CurrentLanguage);
-			Assert.Equal("Oui", InterfaceManager.Instance.GetLocalizedString("dialog_confirm"));
-			AssertNoExceptions();
-		}
-		finally
-		{
-			// The game sets the thread's culture to the chosen language.
-			CultureInfo.CurrentCulture = culture;
-		}
+		Reboot();
+		Frames(10);
+		Assert.Equal(SystemLanguage.French, InterfaceManager.Instance.CurrentLanguage);
+		Assert.Equal("Oui", InterfaceManager.Instance.GetLocalizedString("dialog_confirm"));
+		AssertNoExceptions();
 	}
 
 	[Fact]
 	public void ProductionFlagsLeaveCheatsInertAndRemoveTheDebugPanel()
 	{
 		BootTo(InterfaceScreenType.Options);
-		Part<OptionsInterfaceScreen>().ToggleCheat();
+		Any<OptionsInterfaceScreen>().ToggleCheat();
 		Frames(30);
-		CheatsInterfaceScreen cheats = Part<CheatsInterfaceScreen>();
+		CheatsInterfaceScreen cheats = Any<CheatsInterfaceScreen>();
 		Assert.Equal(0f, Time.timeScale);
-		Assert.Equal(new[] { "DataModify", "Game", "Room", "Quest", "AD&Store", "Others" }, Get<Transform>(cheats, "tabContainer").GetChildren().Select(x => x.name));
+		Assert.Equal(new[] { "DataModify", "Game", "Room", "Quest", "AD&Store", "Others" }, GameHost.Get<Transform>(cheats, "tabContainer").GetChildren().Select(x => x.name));
 
 		// A switch does not turn on: cheats are off in this build.
-		Get<Transform>(cheats, "tabContainer").Find("Game").GetComponent<LootyButton>().onClick.Invoke();
+		GameHost.Get<Transform>(cheats, "tabContainer").Find("Game").GetComponent<LootyButton>().onClick.Invoke();
 		Frames(1);
-		LootyButton noDamage = Get<Transform>(cheats, "buttonContainer").Find("NoDamage").GetComponent<LootyButton>();
+		LootyButton noDamage = GameHost.Get<Transform>(cheats, "buttonContainer").Find("NoDamage").GetComponent<LootyButton>();
 		noDamage.onClick.Invoke();
 		Assert.False(CheatsManager.GetSwitch(CheatSwitchType.NoDamage));
-		Assert.Same(Get<Sprite>(cheats, "unselectedSprite"), noDamage.IconSprite);
-		Get<Transform>(cheats, "tabContainer").Find("DataModify").GetComponent<LootyButton>().onClick.Invoke();
+		Assert.Same(GameHost.Get<Sprite>(cheats, "unselectedSprite"), noDamage.IconSprite);
+		GameHost.Get<Transform>(cheats, "tabContainer").Find("DataModify").GetComponent<LootyButton>().onClick.Invoke();
 		Frames(1);
-		Get<Transform>(cheats, "buttonContainer").Find("AddDifficulty").GetComponent<LootyButton>().onClick.Invoke();
+		GameHost.Get<Transform>(cheats, "buttonContainer").Find("AddDifficulty").GetComponent<LootyButton>().onClick.Invoke();
 		Assert.Equal("Current Difficulty : 0", Yodo1Manager.toasts.Last());
 		cheats.CloseButtonClicked();
 		Frames(30);
@@ -181,7 +153,7 @@ public class OptionsJobsTests : GameTest
 	public void AnalyticsEventsCarryTheValuesTheCodeComputed()
 	{
 		BootTo(InterfaceScreenType.Options);
-		OptionsInterfaceScreen options = Part<OptionsInterfaceScreen>();
+		OptionsInterfaceScreen options = Any<OptionsInterfaceScreen>();
 		options.ToggleQuality();
 		options.ToggleQuality();
 		options.ToggleMuteSounds();
@@ -206,9 +178,9 @@ public class OptionsJobsTests : GameTest
 		Assert.NotNull(CollusionManager.Instance.GetShareTexture(ShareTextureType.Death));
 
 		InterfaceManager.Instance.OpenShareDeathOverlay();
-		ShareOverlay overlay = Part<ShareOverlay>();
+		ShareOverlay overlay = Any<ShareOverlay>();
 		Assert.True(overlay.IsActive);
-		Assert.NotNull(Get<Image>(overlay, "snapshotImage").sprite);
+		Assert.NotNull(GameHost.Get<Image>(overlay, "snapshotImage").sprite);
 		InterfaceManager.Instance.ShareSnapshotOfHeroDeath();
 		Assert.Contains("Share I scored " + PlayerManager.Instance.GetTotalScoreForAllTypes() + " points in the dungeon! with image", Yodo1Manager.requests);
 
@@ -216,7 +188,7 @@ public class OptionsJobsTests : GameTest
 		Assert.False(RecordingManager.IsRecordingInProgess);
 		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.Options);
 		Frames(30);
-		Assert.Equal(0f, Get<CanvasGroup>(Part<OptionsInterfaceScreen>(), "recordingGroup").alpha);
+		Assert.Equal(0f, GameHost.Get<CanvasGroup>(Any<OptionsInterfaceScreen>(), "recordingGroup").alpha);
 		AssertNoExceptions();
 	}
 
@@ -229,8 +201,8 @@ public class OptionsJobsTests : GameTest
 		UnityEngine.Screen.SetResolution(1280, 720, true);
 
 		// Extra -> Fast, as the options button cycles.
-		Part<OptionsInterfaceScreen>().ToggleQuality();
-		Part<OptionsInterfaceScreen>().ToggleQuality();
+		Any<OptionsInterfaceScreen>().ToggleQuality();
+		Any<OptionsInterfaceScreen>().ToggleQuality();
 		Frames(2);
 		Assert.Equal((int)LootyDungeon.QualityLevel.Fast, QualitySettings.GetQualityLevel());
 		Assert.Equal(ShadowMode.Off, ShadowManager.Instance.Mode);
@@ -240,7 +212,7 @@ public class OptionsJobsTests : GameTest
 		Assert.Equal(640, UnityEngine.Screen.width);
 		Assert.Equal(360, UnityEngine.Screen.height);
 
-		Part<OptionsInterfaceScreen>().ToggleQuality();
+		Any<OptionsInterfaceScreen>().ToggleQuality();
 		Frames(2);
 		Assert.Equal(ShadowMode.Fast, ShadowManager.Instance.Mode);
 		Assert.Equal("Normal", material.shader.name);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -11,37 +10,28 @@ public class OptionsRulesTests : GameTest
 	[Fact]
 	public void LanguageFollowsTheSystemUntilChosenAndMissingTextsShowTheirId()
 	{
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		try
-		{
-			Application.systemLanguage = SystemLanguage.Chinese;
-			Boot();
-			InterfaceManager interfaceManager = InterfaceManager.Instance;
-			Assert.Equal(SystemLanguage.ChineseSimplified, interfaceManager.CurrentLanguage);
-			Assert.Equal("是", interfaceManager.GetLocalizedString("dialog_confirm"));
-			Assert.Equal("Yes", interfaceManager.GetLocalizedString("dialog_confirm", true));
-			Assert.Equal("[no_such_text]", interfaceManager.GetLocalizedString("no_such_text"));
+		Application.systemLanguage = SystemLanguage.Chinese;
+		Boot();
+		InterfaceManager interfaceManager = InterfaceManager.Instance;
+		Assert.Equal(SystemLanguage.ChineseSimplified, interfaceManager.CurrentLanguage);
+		Assert.Equal("是", interfaceManager.GetLocalizedString("dialog_confirm"));
+		Assert.Equal("Yes", interfaceManager.GetLocalizedString("dialog_confirm", true));
+		Assert.Equal("[no_such_text]", interfaceManager.GetLocalizedString("no_such_text"));
 
-			// A text puts its number where the string has 100, between its prefix and suffix.
-			interfaceManager.CurrentLanguage = SystemLanguage.English;
-			LootyText text = new GameObject("Countdown", typeof(RectTransform), typeof(LootyText)).GetComponent<LootyText>();
-			text.LocalizationID = "quest_countdown";
-			text.ReplaceNumber100 = "5m";
-			text.Suffix = "!";
-			Assert.Equal("New quests in 5m!", text.TextMesh.text);
-			interfaceManager.CurrentLanguage = SystemLanguage.German;
-			Assert.Equal("Neue Quests in 5m!", text.TextMesh.text);
+		// A text puts its number where the string has 100, between its prefix and suffix.
+		interfaceManager.CurrentLanguage = SystemLanguage.English;
+		LootyText text = new GameObject("Countdown", typeof(RectTransform), typeof(LootyText)).GetComponent<LootyText>();
+		text.LocalizationID = "quest_countdown";
+		text.ReplaceNumber100 = "5m";
+		text.Suffix = "!";
+		Assert.Equal("New quests in 5m!", text.TextMesh.text);
+		interfaceManager.CurrentLanguage = SystemLanguage.German;
+		Assert.Equal("Neue Quests in 5m!", text.TextMesh.text);
 
-			// With no supported system language and no choice, English.
-			Application.systemLanguage = SystemLanguage.Dutch;
-			SaveManager.Instance.PreferredLanguage = null;
-			Assert.Equal(SystemLanguage.English, interfaceManager.CurrentLanguage);
-		}
-		finally
-		{
-			// The game sets the thread's culture to the chosen language.
-			CultureInfo.CurrentCulture = culture;
-		}
+		// With no supported system language and no choice, English.
+		Application.systemLanguage = SystemLanguage.Dutch;
+		SaveManager.Instance.PreferredLanguage = null;
+		Assert.Equal(SystemLanguage.English, interfaceManager.CurrentLanguage);
 	}
 
 	[Fact]
@@ -75,7 +65,7 @@ public class OptionsRulesTests : GameTest
 	{
 		Boot();
 		AmbientEffectsManager.Instance.CurrentTheme.AmbienceLoop = new AudioClip { name = "Drips" };
-		AudioSource ambience = OptionsJobsTests.Get<List<AudioSource>>(SoundEffectManager.Instance.AmbienceGroup, "_sources")[0];
+		AudioSource ambience = GameHost.Get<List<AudioSource>>(SoundEffectManager.Instance.AmbienceGroup, "_sources")[0];
 		AudioManager audio = AudioManager.Instance;
 
 		audio.SetMutedByUser(true);

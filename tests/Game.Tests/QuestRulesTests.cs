@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -40,8 +39,7 @@ public class QuestRulesTests : GameTest
 		// The player quit before opening any level chest: the next start pays levels 1 to 7.
 		int coins = save.Coins;
 		save.SetRewardedLevel(0);
-		Engine.Reset();
-		Boot();
+		Reboot();
 		Assert.Equal(8, SaveManager.Instance.Level);
 		Assert.Equal(7, SaveManager.Instance.RewardedLevel);
 		Assert.Equal(coins + 50 + 100 + 150 + 200 + 300 + 400 + 50, SaveManager.Instance.Coins);
@@ -55,8 +53,8 @@ public class QuestRulesTests : GameTest
 		TutorialManager.FinishTutorial();
 		QuestData slimes = QuestsManager.Instance.GetQuestData(QuestEventType.DefeatMonster);
 		Quest quest = new Quest("q", slimes.Id, false, 2, 0, 5, "Slime");
-		GridObject slime = Resources.Load<GameObject>("Prefabs/Monsters/Slime").GetComponent<GridObject>();
-		GridObject boss = Resources.Load<GameObject>("Prefabs/Monsters/Boss").GetComponent<GridObject>();
+		GridObject slime = Prefab("Prefabs/Monsters/Slime");
+		GridObject boss = Prefab("Prefabs/Monsters/Boss");
 		int progressed = 0;
 		quest.onProgress += x => progressed++;
 
@@ -93,10 +91,7 @@ public class QuestRulesTests : GameTest
 	[Fact]
 	public void TheDailyChestWaitsLongerAfterEachOpening()
 	{
-		Boot();
-		TutorialManager.FinishTutorial();
-		Engine.Reset();
-		Boot();
+		BootAfterTutorial();
 		Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<DailyChest>() != null, 120));
 		DailyChest chest = Object.FindObjectOfType<DailyChest>();
 		SaveManager save = SaveManager.Instance;
@@ -117,11 +112,6 @@ public class QuestRulesTests : GameTest
 		AssertNoExceptions();
 	}
 
-	static T Field<T>(object owner, string name)
-	{
-		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-	}
-
 	[Fact]
 	public void AQuestIsSkippedOnlyForAWatchedAd()
 	{
@@ -129,30 +119,23 @@ public class QuestRulesTests : GameTest
 		TutorialManager.FinishTutorial();
 		QuestsManager.Instance.SortedQuests.ForEach(x => x.runCount = 3);
 		DialogOverlay dialog = Object.FindObjectOfType<DialogOverlay>();
-		try
+		foreach (bool adWatched in new[] { false, true })
 		{
-			foreach (bool adWatched in new[] { false, true })
-			{
-				Yodo1Manager.adsAvailableForTests = adWatched;
-				InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
-				Frames(60);
-				InterfaceManager.Instance.OpenQuests();
-				Frames(60);
-				QuestPanel panel = Field<List<QuestPanel>>(InterfaceManager.Instance.CurrentScreen, "questPanels")[0];
-				// With no ad to watch, the skip is not offered at all.
-				Assert.Equal(!adWatched, Field<LootyButton>(panel, "skip").disabledAndHidden);
-				Quest quest = panel.quest;
-				panel.SkipButtonClicked();
-				dialog.Confirm();
-				Frames(40);
-				Assert.Equal(!adWatched, QuestsManager.Instance.SortedQuests.Contains(quest));
-				Assert.Equal(adWatched, panel.quest != quest);
-				Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count);
-			}
-		}
-		finally
-		{
-			Yodo1Manager.adsAvailableForTests = false;
+			Yodo1Manager.adsAvailableForTests = adWatched;
+			InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+			Frames(60);
+			InterfaceManager.Instance.OpenQuests();
+			Frames(60);
+			QuestPanel panel = GameHost.Get<List<QuestPanel>>(InterfaceManager.Instance.CurrentScreen, "questPanels")[0];
+			// With no ad to watch, the skip is not offered at all.
+			Assert.Equal(!adWatched, GameHost.Get<LootyButton>(panel, "skip").disabledAndHidden);
+			Quest quest = panel.quest;
+			panel.SkipButtonClicked();
+			dialog.Confirm();
+			Frames(40);
+			Assert.Equal(!adWatched, QuestsManager.Instance.SortedQuests.Contains(quest));
+			Assert.Equal(adWatched, panel.quest != quest);
+			Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count);
 		}
 		AssertNoExceptions();
 	}

@@ -5,53 +5,6 @@ using Xunit;
 
 public class RunJobsTests : GameTest
 {
-	static Player Hero { get { return PlayerManager.Instance.CurrentPlayer; } }
-
-	/// <summary>A player who has finished the tutorial opens the game: the first rooms are built and the hero stands in them.</summary>
-	void OpenGameAfterTutorial(int seed)
-	{
-		Boot();
-		TutorialManager.FinishTutorial();
-		Engine.Reset();
-		Random.InitState(seed);
-		Boot();
-		Assert.True(GameHost.RunUntil(() => Hero != null && InterfaceManager.Instance.RestartOverlay.CurrentState == RestartOverlayState.WaitAtTop, 120));
-	}
-
-	void Play()
-	{
-		InterfaceManager.Instance.CurrentScreen.transform.Find("Play Button").GetComponent<LootyButton>().onClick.Invoke();
-		Assert.True(GameHost.RunUntil(() => InterfaceManager.Instance.PlayerCanMove, 60));
-		Frames(10);
-	}
-
-	static Touch Finger(Vector2 position, TouchPhase phase)
-	{
-		return new Touch { fingerId = 1, position = position, phase = phase };
-	}
-
-	/// <summary>A finger drags across the screen the given way and lifts; the hero gets time to step.</summary>
-	static void Swipe(IntVector2 direction)
-	{
-		Vector2 start = new Vector2(300, 500);
-		Vector2 end = start + new Vector2(direction.x, direction.y) * 80;
-		Input.SetTouches(Finger(start, TouchPhase.Began));
-		Frames(1);
-		Input.SetTouches(Finger(end, TouchPhase.Moved));
-		Frames(1);
-		Input.SetTouches(Finger(end, TouchPhase.Ended));
-		Frames(12);
-	}
-
-	static void Tap()
-	{
-		Vector2 start = new Vector2(300, 500);
-		Input.SetTouches(Finger(start, TouchPhase.Began));
-		Frames(1);
-		Input.SetTouches(Finger(start, TouchPhase.Ended));
-		Frames(20);
-	}
-
 	/// <summary>Swipes along the room's own path to the tile.</summary>
 	static void WalkTo(IntVector2 goal)
 	{
@@ -91,7 +44,7 @@ public class RunJobsTests : GameTest
 	[Fact]
 	public void StartingARunBuildsTheFirstRoomsFromFragmentsAndSpawnsTheHero()
 	{
-		OpenGameAfterTutorial(1);
+		BootAfterTutorial();
 
 		Room first = Hero.room;
 		Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
@@ -112,7 +65,7 @@ public class RunJobsTests : GameTest
 	[Fact]
 	public void TheHeroMovesByTouchAndKeysAroundBlockersOntoPadsAndLevers()
 	{
-		OpenGameAfterTutorial(1);
+		BootAfterTutorial();
 		Play();
 		Room room = Hero.room;
 
@@ -133,9 +86,9 @@ public class RunJobsTests : GameTest
 		Assert.Equal(new IntVector2(3, 2), Hero.gridPos);
 
 		// A rock stops the hero; a pad feels him; a lever under his step opens the wireless door.
-		GridObject pad = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Props/PressurePad").GetComponent<GridObject>(), new IntVector2(4, 2), true);
-		GridObject lever = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Props/Lever").GetComponent<GridObject>(), new IntVector2(4, 3), true);
-		GridObject door = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Props/WirelessDoor").GetComponent<GridObject>(), new IntVector2(1, 6), true);
+		GridObject pad = room.AddGridObject(Prefab("Prefabs/Props/PressurePad"), new IntVector2(4, 2), true);
+		GridObject lever = room.AddGridObject(Prefab("Prefabs/Props/Lever"), new IntVector2(4, 3), true);
+		GridObject door = room.AddGridObject(Prefab("Prefabs/Props/WirelessDoor"), new IntVector2(1, 6), true);
 		Swipe(IntVector2.right);
 		Assert.True(pad.GetComponent<PlayerPressurePad>().OccupiedByPlayer);
 		Swipe(IntVector2.up);
@@ -151,7 +104,7 @@ public class RunJobsTests : GameTest
 	[Fact]
 	public void TheHeroShieldsGetsStuckSlaysMonstersWithBlowsAndArrowsAndFallsWhenTheFloorCollapses()
 	{
-		OpenGameAfterTutorial(1);
+		BootAfterTutorial();
 		Play();
 		Player hero = Hero;
 
@@ -175,9 +128,9 @@ public class RunJobsTests : GameTest
 		int slain = SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster);
 
 		// A slime tile holds the hero that steps in: the next swipe only shakes it off.
-		GridObject sticky = room.AddGridObject(Resources.Load<GameObject>("Prefabs/EffectTiles/SlimeTile").GetComponent<GridObject>(), hero.gridPos + IntVector2.up, true);
+		GridObject sticky = room.AddGridObject(Prefab("Prefabs/EffectTiles/SlimeTile"), hero.gridPos + IntVector2.up, true);
 		Swipe(IntVector2.up);
-		typeof(EffectTile).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(sticky.GetComponent<EffectTile>(), new object[] { hero.GetComponent<Collider>() });
+		TriggerEnter(sticky.GetComponent<EffectTile>(), hero.GetComponent<Collider>());
 		Assert.Equal(sticky.gridPos, hero.gridPos);
 		Assert.Same(sticky.GetComponent<EffectTile>(), hero.movement.stuckInTile);
 		Swipe(IntVector2.left);
@@ -196,20 +149,20 @@ public class RunJobsTests : GameTest
 		// An arrow trap's shot flies up the column into the other slime; with the last monster
 		// gone the door opens.
 		GridObject other = room.gridObjects.Single(x => x.type == GridObjectType.Monster);
-		GridObject trap = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Traps/ArrowTrap").GetComponent<GridObject>(), other.gridPos + IntVector2.down * 2, true);
+		GridObject trap = room.AddGridObject(Prefab("Prefabs/Traps/ArrowTrap"), other.gridPos + IntVector2.down * 2, true);
 		trap.attack.LaunchProjectiles();
 		Frames(3);
 		Projectile arrow = Object.FindObjectsOfType<Projectile>().Single();
 		Assert.InRange(arrow.transform.position.z, trap.transform.position.z + 1.2f, other.transform.position.z);
-		typeof(Projectile).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(arrow, new object[] { other.GetComponent<Collider>() });
+		TriggerEnter(arrow, other.GetComponent<Collider>());
 		Assert.True(other.health.dead);
 		Assert.False(room.door.locked);
 
 		// A pit gives way under the hero who steps in; its fall turns it perilous, and it hurts him
 		// for its damage (kept from dying here, his one heart then comes back).
-		GridObject pit = room.AddGridObject(Resources.Load<GameObject>("Prefabs/Traps/Pitfall").GetComponent<GridObject>(), hero.gridPos + IntVector2.up, true);
+		GridObject pit = room.AddGridObject(Prefab("Prefabs/Traps/Pitfall"), hero.gridPos + IntVector2.up, true);
 		Swipe(IntVector2.up);
-		typeof(PitfallTrigger).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(pit.GetComponentInChildren<PitfallTrigger>(), new object[] { hero.GetComponent<Collider>() });
+		TriggerEnter(pit.GetComponentInChildren<PitfallTrigger>(), hero.GetComponent<Collider>());
 		Assert.True(pit.animator.GetBool("fall"));
 		List<int> changes = new List<int>();
 		hero.health.OnHealthChanged += (health, by, amount) => changes.Add(amount);
@@ -227,7 +180,7 @@ public class RunJobsTests : GameTest
 	[Fact]
 	public void LeavingAClearedRoomMovesTheCameraOnAndCountsTheDoor()
 	{
-		OpenGameAfterTutorial(1);
+		BootAfterTutorial();
 		Play();
 		Room first = Hero.room;
 		Assert.False(first.door.locked);
@@ -236,7 +189,7 @@ public class RunJobsTests : GameTest
 		Room second = Hero.room;
 		Assert.Equal(1, second.roomNumber);
 		Assert.Equal(1, PlayerManager.Instance.RoomsCompleted);
-		Assert.Equal("1", ((TMPro.TextMeshProUGUI)typeof(GameplayInterface).GetField("doorsText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<GameplayInterface>())).text);
+		Assert.Equal("1", GameHost.Get<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<GameplayInterface>(), "doorsText").text);
 		Assert.Equal(second.transform.position.x + 2, CameraManager.instance.transform.position.x, 1);
 		Assert.True(second.door.locked);
 		// The room after it is built, and the one left behind is cleared away.
@@ -249,13 +202,13 @@ public class RunJobsTests : GameTest
 	[Fact]
 	public void CoinsAndChestsPayTheHero()
 	{
-		OpenGameAfterTutorial(7);
+		BootAfterTutorial(7);
 		Play();
 		int saved = SaveManager.Instance.Coins;
 		GridObject coin = Hero.room.gridObjects.Single(x => x.id == "coin");
 		WalkTo(coin.gridPos);
 		// The hero's collider meets the coin's trigger.
-		typeof(Pickup).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(coin.GetComponent<Pickup>(), new object[] { Hero.GetComponent<Collider>() });
+		TriggerEnter(coin.GetComponent<Pickup>(), Hero.GetComponent<Collider>());
 		Assert.Equal(saved + 1, SaveManager.Instance.Coins);
 		Assert.Equal(1, SaveManager.Instance.coinsThisRun);
 

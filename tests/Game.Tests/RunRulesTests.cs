@@ -5,18 +5,6 @@ using Xunit;
 // The rules a run rests on: spawn chances, path finding through a room, and health.
 public class RunRulesTests : GameTest
 {
-	static Player Hero { get { return PlayerManager.Instance.CurrentPlayer; } }
-
-	void OpenGameAfterTutorial()
-	{
-		Boot();
-		TutorialManager.FinishTutorial();
-		Engine.Reset();
-		Random.InitState(1);
-		Boot();
-		Assert.True(GameHost.RunUntil(() => Hero != null, 120));
-	}
-
 	[Fact]
 	public void SpawnChancesFollowTheRoomNumberCurveUnlessAlwaysAllowed()
 	{
@@ -35,7 +23,7 @@ public class RunRulesTests : GameTest
 	[Fact]
 	public void PathsGoAroundRocksAndAWalledOffWayIsCleared()
 	{
-		OpenGameAfterTutorial();
+		BootAfterTutorial();
 		Room room = Hero.room;
 
 		// The starting room's rocks stand at (0,4) and (4,4).
@@ -65,7 +53,7 @@ public class RunRulesTests : GameTest
 	[Fact]
 	public void HealthBlocksFromTheShieldedSideKnocksBackAndSparesTheInvincibleAndTheWaiting()
 	{
-		OpenGameAfterTutorial();
+		BootAfterTutorial();
 		Health hero = Hero.health;
 		Room next = Resources.FindObjectsOfTypeAll<Room>().Single(x => x.roomNumber == 1);
 		GridObject slime = next.gridObjects.First(x => x.type == GridObjectType.Monster);

@@ -18,16 +18,12 @@ public class SaveJobsTests : GameTest
 	{
 		Directory.CreateDirectory(dataPath);
 		File.WriteAllText(Path.Combine(dataPath, "save.dat"), contents);
-		Application.logMessageReceived += (text, stack, type) => log.Add(text);
+		Listen();
 	}
 
-	/// <summary>The game quits, and starts again on the same data folder.</summary>
-	void Relaunch()
+	void Listen()
 	{
-		Application.Quit();
-		Engine.Reset();
 		Application.logMessageReceived += (text, stack, type) => log.Add(text);
-		Boot();
 	}
 
 	/// <summary>save.dat as SaveManager reads it: XORed with its key, or plain as a build without it writes it.</summary>
@@ -75,7 +71,7 @@ public class SaveJobsTests : GameTest
 		// Neither it nor the unlock's cloud sync asks anything of the cloud.
 		Assert.Equal(cloudRequests, Yodo1Manager.requests.Count(x => x.Contains("Cloud")));
 
-		Relaunch();
+		Reboot(Listen);
 		save = SaveManager.Instance;
 		Assert.Equal(420, save.Coins);
 		Assert.True(save.IsHeroUnlocked("archer"));
