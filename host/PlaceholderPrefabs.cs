@@ -24,7 +24,7 @@ public static class PlaceholderPrefabs
 		root = prefabRoot;
 		Player knight = Hero("Prefabs/Heroes/Knight", "Knight", "knight");
 		Hero("Prefabs/Heroes/Archer", "Archer", "archer");
-		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(ChanceToSpawn), typeof(BoxCollider));
+		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime Enemy", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(ChanceToSpawn), typeof(BoxCollider));
 		slime.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
 		Boss = Make<GridObject>("Prefabs/Monsters/Boss", "Boss", "boss", GridObjectType.Boss, typeof(Health), typeof(Movement), typeof(Attack), typeof(BoxCollider));
 		Make<GridObject>("Prefabs/Monsters/Dummy", "Dummy", "dummy", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(BoxCollider)).canSpawn = false;

@@ -194,6 +194,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 
 					// Runs when the fill-to-1 lerp ends. The level text switches to the new level
 					// only at that point.
+					Player leveledHero = hero;
 					Action completedCallback = delegate
 					{
 						_oldExperienceBar.value = 0f;
@@ -201,7 +202,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 						_levelText.UnlocalizedTitle = "" + newLevel;
 
 						// At max level the bar is left full rather than reset.
-						if (newLevel < Singleton<PlayerManager>.Instance.GetMaxLevel(hero))
+						if (newLevel < Singleton<PlayerManager>.Instance.GetMaxLevel(leveledHero))
 						{
 							_newExperienceBar.value = 0f;
 

@@ -86,12 +86,13 @@ public static class MitabexHelper
 	}
 
 	/// <summary>
-	/// Makes a copy of the prefab under parent (null for the scene root), then resets the chosen
-	/// local values.
+	/// Makes a copy of the prefab, named as the prefab, under parent (null for the scene root), then
+	/// resets the chosen local values.
 	/// </summary>
 	public static T Instantiate<T>(this T prefab, Transform parent = null, bool resetPosition = true, bool resetRotation = true, bool resetScale = true, bool dontDestroyOnLoad = false) where T : Component
 	{
 		T instance = UnityEngine.Object.Instantiate(prefab, parent);
+		instance.name = prefab.name;
 		ResetLocal(instance, resetPosition, resetRotation, resetScale);
 		if (dontDestroyOnLoad)
 		{

@@ -105,7 +105,7 @@ public class PrizeMachineInterfaceScreen : InterfaceScreen
 		else
 		{
             GameAnalytics.NewDesignEvent("RaffleHeroPurchased");
-			var result = Singleton<SaveManager>.Instance.UnlockNewRandomCharacter(useCoins: false);
+			var result = Singleton<SaveManager>.Instance.UnlockNewRandomCharacter();
 			unlockedHeroIsNew = true;
 			switch (result.type)
 			{
@@ -126,7 +126,7 @@ public class PrizeMachineInterfaceScreen : InterfaceScreen
 			// other screen.
 			string method = "unknown";
 
-			if (Singleton<InterfaceManager>.Instance.PreviousScreen.type == InterfaceScreenType.Unknown)
+			if (Singleton<InterfaceManager>.Instance.PreviousScreen.type == InterfaceScreenType.StartOfRun)
 			{
 				method = "start";		
 			}

@@ -79,10 +79,13 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(300, SaveManager.Instance.Coins);
 		Assert.False(GameHost.Get<LootyButton>(InterfaceManager.Instance.CurrentScreen, "useMachineButton").interactable);
 
-		// Back later with 500 coins.
+		// Back later with 1300 coins: a pull from the start screen takes 500.
 		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
 		WaitForScreen(InterfaceScreenType.StartOfRun);
+		SaveManager.Instance.AddCoins(1000, CoinSourceReason.Quest);
 		CharacterUnlockedInterfaceScreen unlocked = Pull(1);
+		Assert.Equal(800, SaveManager.Instance.Coins);
+		Assert.Contains("Event EventGachaCost start", Yodo1Manager.analytics);
 		Assert.Equal("character_unlocked_title", GameHost.Get<LootyText>(unlocked, "title").LocalizationID);
 		Assert.Equal("Archer", GameHost.Get<LootyText>(unlocked, "heroName").TextMesh.text);
 		Assert.True(SaveManager.Instance.IsHeroUnlocked("archer"));
@@ -206,6 +209,8 @@ public class HeroJobsTests : GameTest
 		}
 		Frames(5);
 		Assert.Equal(3, SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster, "slime"));
+		Assert.Equal(3, SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatSlime));
+		Assert.Contains("Progression Start:Dungeon:Knight 1", GameAnalyticsSDK.GameAnalytics.events);
 		Assert.Equal(new[] { "ninja", "slime_lord" }, InterfaceManager.Instance.PlayersToUnlockAtEndOfRun.OrderBy(x => x));
 		Assert.False(SaveManager.Instance.IsHeroUnlocked("slime_lord"));
 

@@ -128,6 +128,9 @@ public class QuestJobsTests : GameTest
 		Assert.Equal(chest.gridPos - IntVector2.up, Hero.gridPos);
 		WaitForScreen(InterfaceScreenType.CharacterUnlocked, 120);
 		Assert.Equal(TutorialManager.Instance.KnightId, GameHost.Get<Player>(InterfaceManager.Instance.CurrentScreen, "hero").id);
+		// The knight, already owned, levels up; the player goes back at once, on to his level reward.
+		Input.Press(KeyCode.Escape);
+		WaitForScreen(InterfaceScreenType.LevelUp);
 
 		// Then the chest closes, and its countdown runs to the next one, three minutes on.
 		Frames(180);

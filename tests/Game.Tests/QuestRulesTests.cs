@@ -52,7 +52,7 @@ public class QuestRulesTests : GameTest
 		Boot();
 		TutorialManager.FinishTutorial();
 		QuestData slimes = QuestsManager.Instance.GetQuestData(QuestEventType.DefeatMonster);
-		Quest quest = new Quest("q", slimes.Id, false, 2, 0, 5, "Slime");
+		Quest quest = new Quest("q", slimes.Id, false, 2, 0, 5, "Slime Enemy");
 		GridObject slime = Prefab("Prefabs/Monsters/Slime");
 		GridObject boss = Prefab("Prefabs/Monsters/Boss");
 		int progressed = 0;
