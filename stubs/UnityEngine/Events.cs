@@ -13,17 +13,37 @@ namespace UnityEngine.Events
 	{
 		// Listeners added while playing; a copy of the event starts without them.
 		[NonSerialized] private readonly List<UnityAction> listeners = new List<UnityAction>();
+		// Calls that a scene or prefab holds; a copy of the event keeps them, aimed at the copy's own objects.
+		[SerializeField] private List<PersistentCall> persistentCalls = new List<PersistentCall>();
 
 		public void AddListener(UnityAction call)
 		{
 			listeners.Add(call);
 		}
 
+		/// <summary>Stand-in only: what the editor writes for a call set in a scene or prefab (a method of an object).</summary>
+		public void AddPersistentListener(UnityAction call)
+		{
+			persistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
+		}
+
 		public void Invoke()
 		{
+			foreach (PersistentCall call in persistentCalls.ToArray())
+			{
+				if (call.target != null)
+					call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes).Invoke(call.target, null);
+			}
 			foreach (UnityAction call in listeners.ToArray())
 				call();
 		}
+	}
+
+	[Serializable]
+	internal class PersistentCall
+	{
+		[SerializeField] internal Object target;
+		[SerializeField] internal string methodName;
 	}
 
 	[Serializable]
