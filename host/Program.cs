@@ -8,7 +8,7 @@ public static class Program
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
 		string data = args.Length > 1 ? args[1] : null;
-		GameHost.Start(data);
+		GameHost.Start(data, args.Length > 2 ? args[2] : "intro");
 		GameHost.Run(frames);
 		Console.WriteLine("Ran " + frames + " frames; screen: " + GameHost.CurrentScreenName);
 		return 0;

@@ -223,29 +223,18 @@ public class OptionsJobsTests : GameTest
 	[Fact]
 	public void SamplePanelButtonsReachThePublisherStandIn()
 	{
-		Boot();
-		Yodo1Manager.requests.Clear();
-		Yodo1Manager.analytics.Clear();
-		GameObject go = new GameObject("Yodo1 Sample", typeof(Yodo1SampleDemo));
-		Yodo1SampleDemo demo = go.GetComponent<Yodo1SampleDemo>();
-		Text log = go.AddComponent<Text>();
-		InputField purchase = new GameObject("Purchase Id", typeof(InputField)).GetComponent<InputField>();
-		purchase.text = "hero_pack";
-		Dropdown dropdown = new GameObject("Analytics", typeof(Dropdown)).GetComponent<Dropdown>();
-		dropdown.captionText = new GameObject("Caption", typeof(Text)).GetComponent<Text>();
-		dropdown.captionText.text = "level_start";
-		GameHost.Set(demo, "logText", log);
-		GameHost.Set(demo, "purchaseID", purchase);
-		GameHost.Set(demo, "analyticsDropdown", dropdown);
+		GameHost.Start(dataPath, "Yodo1SampleDemo");
 		Frames(1);
-
-		demo.ShowVideoButton();
-		demo.UserLoginButton();
-		demo.PurchaseButton();
-		demo.AnalyticsEvent();
+		Yodo1SampleDemo demo = Object.FindObjectOfType<Yodo1SampleDemo>();
+		GameHost.Get<InputField>(demo, "purchaseID").text = "hero_pack";
+		GameHost.Get<Dropdown>(demo, "analyticsDropdown").value = (int)AnalyticsType.EventAdClick;
+		foreach (string button in new[] { "ShowVideoButton", "UserLoginButton", "PurchaseButton", "AnalyticsEvent" })
+		{
+			demo.transform.parent.Find(button).GetComponent<Button>().onClick.Invoke();
+		}
 		Assert.Equal(new[] { "ShowVideoAd not ready", "UserLogin refused", "Purchase hero_pack unpaid" }, Yodo1Manager.requests);
-		Assert.Equal(new[] { "Event level_start" }, Yodo1Manager.analytics);
-		Assert.Equal("Debug Log:\n[Yodo1SampleDemo] Show Video\n[Yodo1SampleDemo] video failed\n[Yodo1SampleDemo] User Login\n[Yodo1SampleDemo] User Login failure\n[Yodo1SampleDemo] purchaseId==hero_pack\n[Yodo1SampleDemo] AnalyticsEvent\n[Yodo1SampleDemo] AnalyticsEvent:level_start", log.text);
+		Assert.Equal(new[] { "Event EventAdClick" }, Yodo1Manager.analytics);
+		Assert.Equal("Debug Log:\n[Yodo1SampleDemo] Show Video\n[Yodo1SampleDemo] video failed\n[Yodo1SampleDemo] User Login\n[Yodo1SampleDemo] User Login failure\n[Yodo1SampleDemo] purchaseId==hero_pack\n[Yodo1SampleDemo] AnalyticsEvent\n[Yodo1SampleDemo] AnalyticsEvent:EventAdClick", GameHost.Get<Text>(demo, "logText").text);
 		AssertNoExceptions();
 	}
 }
