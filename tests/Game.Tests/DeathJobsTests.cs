@@ -16,7 +16,7 @@ public class DeathJobsTests : GameTest
 		Die();
 		Assert.Equal(InterfaceScreenType.Continue, Screen);
 		Frames(15);
-		Current<ContinueInterfaceScreen>().ContinueByWatchingAd();
+		Press("adButton");
 
 		Assert.Contains("ShowVideoAd watched", Yodo1Manager.requests);
 		Assert.Equal(InterfaceScreenType.Gameplay, Screen);
@@ -39,13 +39,18 @@ public class DeathJobsTests : GameTest
 
 		Die();
 		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
+		// The run's score shows over the score results.
+		Frames(20);
+		GameplayInterface hud = GameHost.Get<GameplayInterface>(InterfaceManager.Instance, "gameplayInterface");
+		Assert.Equal(1f, GameHost.Get<CanvasGroup>(hud, "group").alpha);
+		Assert.Equal("10", GameHost.Get<LootyText>(hud, "scoreText").UnlocalizedTitle);
 		NextFromScore();
 
 		Assert.Equal(InterfaceScreenType.Highscore, Screen);
 		Assert.Equal("10", Part<LootyText>("scoreText").UnlocalizedTitle);
 		Assert.Equal("10", Part<LootyText>("lootyScoreText").UnlocalizedTitle);
 		Assert.Equal(new[] { "Total 10" }, Yodo1Manager.leaderboardScores);
-		Current<HighscoreInterfaceScreen>().LeaderboardButtonClicked();
+		Press("Leaderboard Button");
 		Assert.Contains("OpenLeaderboard Total", Yodo1Manager.requests);
 
 		// The game opened again reads the highscore back from its save.
@@ -64,7 +69,7 @@ public class DeathJobsTests : GameTest
 		{
 			if (loop > 1)
 			{
-				Input.Press(KeyCode.Escape);
+				Press("Replay Button");
 				Frames(1);
 				Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
 				Play();
@@ -74,25 +79,24 @@ public class DeathJobsTests : GameTest
 			Assert.True(PassTo(InterfaceScreenType.GameOverActions, 300));
 			Assert.Equal(loop == 3, Part<CanvasGroup>("saleGroup").alpha == 1);
 		}
-		GameOverActionsInterfaceScreen screen = Current<GameOverActionsInterfaceScreen>();
 		int coins = SaveManager.Instance.Coins;
 		Yodo1Manager.requests.Clear();
 
 		// No ad: the double gold row is not offered, and its button is refused.
 		Assert.Equal(0, Part<CanvasGroup>("doubleGoldRowGroup").alpha);
-		screen.DoubleGoldClicked();
+		Press("Double Gold Button");
 		Assert.Equal(coins, SaveManager.Instance.Coins);
 		Assert.True(Object.FindObjectOfType<DialogOverlay>().IsActive);
 
 		// The sale's purchase answers unpaid: the pirate stays locked and the screen stays.
-		screen.BuyHeroClicked();
+		Press("saleButton");
 		Assert.False(SaveManager.Instance.IsHeroUnlocked("pirate"));
 		Assert.Equal(InterfaceScreenType.GameOverActions, Screen);
 
-		screen.RateGameClicked();
-		screen.OpenLeaderboards();
-		screen.ShareButtonClicked();
-		InterfaceManager.Instance.ShareSnapshotOfHeroDeath();
+		Press("Rate Button");
+		Press("Leaderboards Button");
+		Press("Share Button");
+		Press("deathGroup/Share Button", Object.FindObjectOfType<ShareOverlay>());
 		Assert.Equal(new[] { "ShowVideoAd not ready", "Purchase pirate_package unpaid", "RateGame", "OpenLeaderboard all" }, Yodo1Manager.requests.Take(4));
 		Assert.StartsWith("Share ", Yodo1Manager.requests[4]);
 		Assert.EndsWith(" with image", Yodo1Manager.requests[4]);
@@ -104,8 +108,8 @@ public class DeathJobsTests : GameTest
 	{
 		BootAfterTutorial();
 		Play();
-		// The back key pauses: the quest board shows over the stopped run.
-		Input.Press(KeyCode.Escape);
+		// The pause button stops the run: the quest board shows over it.
+		Press("Pause Button");
 		Frames(1);
 		Assert.Equal(InterfaceScreenType.Quests, Screen);
 		Assert.Equal(0f, Time.timeScale);

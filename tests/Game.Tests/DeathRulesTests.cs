@@ -74,9 +74,9 @@ public class DeathRulesTests : GameTest
 		// Only the ad is offered; paying gold is not.
 		Assert.True(Part<LootyButton>("payGoldButton").disabledAndHidden);
 		Assert.False(Part<LootyButton>("adButton").disabledAndHidden);
-		Current<ContinueInterfaceScreen>().SkipSomeTime();
+		Press("Skip Button");
 		Frames(10);
-		Current<ContinueInterfaceScreen>().SkipSomeTime();
+		Press("Skip Button");
 		Frames(1);
 		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
 		Assert.Contains("Event EventReviveTimeout", Yodo1Manager.analytics);
@@ -95,7 +95,7 @@ public class DeathRulesTests : GameTest
 		Assert.True(GameHost.RunUntil(() => ScreenIsIn, 60));
 		Assert.Equal(1f, Part<CanvasGroup>("quitButtonGroup").alpha);
 
-		InterfaceManager.Instance.ForciblyEndRun();
+		Press("quitButtonGroup/Quit Button");
 		Assert.Null(Hero);
 		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
 		Assert.Equal(1f, Time.timeScale);

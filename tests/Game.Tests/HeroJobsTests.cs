@@ -6,13 +6,6 @@ using Xunit;
 // Jobs 10-12, 15 and 16: heroes, their unlocks and levels, and their companions.
 public class HeroJobsTests : GameTest
 {
-	void BootPastTutorial()
-	{
-		Boot();
-		TutorialManager.FinishTutorial();
-		Frames(5);
-	}
-
 	// The arrow key held for a frame scrolls the line of heroes by one.
 	static void Scroll(float direction)
 	{
@@ -25,9 +18,9 @@ public class HeroJobsTests : GameTest
 	[Fact]
 	public void CharacterSelectScrollsShowsCostumesSelectsAndTheSpecialHeroPurchaseAnswersUnpaid()
 	{
-		BootPastTutorial();
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.CharacterSelect);
-		Frames(30);
+		BootAfterTutorial();
+		Press("Heroes Button");
+		WaitForScreen(InterfaceScreenType.CharacterSelect);
 		CharacterSelectInterfaceScreen screen = Current<CharacterSelectInterfaceScreen>();
 		Assert.Equal("random", screen.SelectedPlayer.id);
 
@@ -36,34 +29,35 @@ public class HeroJobsTests : GameTest
 		Assert.Equal("knight", screen.SelectedPlayer.id);
 		Scroll(-1f);
 		Assert.Equal("pirate", screen.SelectedPlayer.id);
-		screen.Select();
+		Press("selectCharacterButton");
 		Frames(5);
 		Assert.Equal(1f, GameHost.Get<CanvasGroup>(screen, "specialGroup").alpha);
 		Assert.Equal("Pirate + Gold", GameHost.Get<LootyText>(screen, "specialTitle").TextMesh.text);
-		screen.BuySpecialHero();
+		Press("specialGroup/specialButton");
 		Frames(5);
 		Assert.Contains("Purchase pirate_package unpaid", Yodo1Manager.requests);
 		Assert.False(SaveManager.Instance.IsHeroUnlocked("pirate"));
 		Assert.Equal(InterfaceScreenType.CharacterSelect, Screen);
-		screen.CloseSpecialOverlay();
+		Press("specialGroup/Close Button");
 		Frames(25);
 
 		// The knight's costumes: the base one, and one that his level 2 brings.
 		Scroll(1f);
 		Assert.Equal("knight", screen.SelectedPlayer.id);
-		screen.OpenCostumes();
+		Press("selectCharacterCostumeButton");
 		Frames(5);
 		CostumeSelectRow[] rows = GameHost.Get<Transform>(screen, "costumesRowContainer").GetComponentsInChildren<CostumeSelectRow>();
 		Assert.Equal(2, rows.Length);
 		Assert.False(GameHost.Get<LootyButton>(rows[0], "_selectButton").disabledAndHidden);
 		Assert.True(GameHost.Get<LootyButton>(rows[1], "_selectButton").disabledAndHidden);
-		rows[0].SelectButtonClicked();
+		GameHost.Get<LootyButton>(rows[0], "_selectButton").onClick.Invoke();
 		Frames(25);
+		Assert.Equal(0f, GameHost.Get<CanvasGroup>(screen, "costumeOverlayGroup").alpha);
 		// Shown on the cutout's middle tile, he turns to each side in turn.
 		Assert.Equal(new IntVector2(2, 3), screen.SelectedPlayer.gridPos);
 		Assert.True(GameHost.RunUntil(() => screen.SelectedPlayer.facingDirection == IntVector2.right, 90));
 
-		screen.Select();
+		Press("selectCharacterButton");
 		Frames(30);
 		Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
@@ -73,14 +67,14 @@ public class HeroJobsTests : GameTest
 	[Fact]
 	public void ThePrizeMachineRefusesWithoutEnoughCoinsAndOtherwiseGivesARandomHero()
 	{
-		BootPastTutorial();
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
+		BootAfterTutorial();
+		Press("Prize Machine Button");
 		WaitForScreen(InterfaceScreenType.PrizeMachine);
 		Assert.Equal(300, SaveManager.Instance.Coins);
 		Assert.False(GameHost.Get<LootyButton>(InterfaceManager.Instance.CurrentScreen, "useMachineButton").interactable);
 
 		// Back later with 1300 coins: a pull from the start screen takes 500.
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+		Input.Press(KeyCode.Escape);
 		WaitForScreen(InterfaceScreenType.StartOfRun);
 		SaveManager.Instance.AddCoins(1000, CoinSourceReason.Quest);
 		CharacterUnlockedInterfaceScreen unlocked = Pull(1);
@@ -100,7 +94,7 @@ public class HeroJobsTests : GameTest
 		{
 			SaveManager.Instance.AddCoins(SaveManager.Instance.CostToUnlockNewCharacter - SaveManager.Instance.Coins, CoinSourceReason.Quest);
 		}
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
+		Press("Prize Machine Button");
 		WaitForScreen(InterfaceScreenType.PrizeMachine);
 		PrizeMachineInterfaceScreen machine = Current<PrizeMachineInterfaceScreen>();
 		Assert.True(GameHost.Get<LootyButton>(machine, "useMachineButton").interactable);
@@ -112,7 +106,7 @@ public class HeroJobsTests : GameTest
 		}
 		while (Random.Range(0, heroes) != draw);
 		Random.InitState(seed);
-		machine.UseMachineButton();
+		Press("useMachineButton");
 		WaitForScreen(InterfaceScreenType.CharacterUnlocked);
 		return Current<CharacterUnlockedInterfaceScreen>();
 	}
@@ -120,7 +114,7 @@ public class HeroJobsTests : GameTest
 	[Fact]
 	public void ADuplicateHeroGivesExperienceAndItsLevelUpBringsTheLevelReward()
 	{
-		BootPastTutorial();
+		BootAfterTutorial();
 		Player knight = HeroById("knight");
 		CharacterUnlockedInterfaceScreen unlocked = Pull(0);
 		Assert.Equal("character_level_max", GameHost.Get<LootyText>(unlocked, "title").LocalizationID);
@@ -131,7 +125,7 @@ public class HeroJobsTests : GameTest
 		// The player watches the bar fill up to the new level, then goes on.
 		Frames(30);
 		Assert.Equal("2", GameHost.Get<LootyText>(unlocked, "_levelText").TextMesh.text);
-		unlocked.LevelUpTransitionButtonClicked();
+		Press("levelUpButtonsGroup/Level Up Button");
 		WaitForScreen(InterfaceScreenType.LevelUp);
 		LevelUpInterfaceScreen levelUp = Current<LevelUpInterfaceScreen>();
 		Assert.Equal("2", GameHost.Get<LootyText>(levelUp, "_levelText").TextMesh.text);
@@ -149,10 +143,13 @@ public class HeroJobsTests : GameTest
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
 	}
 
-	// Back to the start of a run, plays it: the hero stands in the first room, free to move (the parrot not yet off).
+	// From the hero just pulled, on to the heroes and back to the start with him, and plays: the hero stands in the
+	// first room, free to move (the parrot not yet off).
 	static Player PlayFromStart()
 	{
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
+		Press("normalButtonsGroup/heroSelectButton");
+		WaitForScreen(InterfaceScreenType.CharacterSelect);
+		Press("selectCharacterButton");
 		Play(false);
 		return Hero;
 	}
@@ -160,7 +157,7 @@ public class HeroJobsTests : GameTest
 	[Fact]
 	public void TheParrotFetchesCoinsForItsHeroAndTheDuckPecksAMonster()
 	{
-		BootPastTutorial();
+		BootAfterTutorial();
 		Pull(3);
 		Player captain = PlayFromStart();
 		Assert.Equal("captain", captain.id);
@@ -189,8 +186,9 @@ public class HeroJobsTests : GameTest
 	[Fact]
 	public void SlainSlimesAndAFreedCageUnlockTheirHeroesAtTheRunsEnd()
 	{
-		BootPastTutorial();
-		Player knight = PlayFromStart();
+		BootAfterTutorial();
+		Play(false);
+		Player knight = Hero;
 		// On through the first room (the game's E key), to where a crate may hide the secret hero's cage instead (here it
 		// always does); the knight breaks the cage and slays three slimes.
 		Input.Press(KeyCode.E);

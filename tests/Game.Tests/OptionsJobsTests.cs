@@ -16,65 +16,69 @@ public class OptionsJobsTests : GameTest
 		return InterfaceManager.Instance.GetComponentsInChildren<T>(true).First();
 	}
 
-	/// <summary>Boots a fresh save, finishes its tutorial and opens a screen as its button does.</summary>
+	/// <summary>Boots a save past its tutorial and presses on from the start screen to the options (and the languages).</summary>
 	void BootTo(InterfaceScreenType type)
 	{
-		Boot();
-		TutorialManager.FinishTutorial();
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
-		Frames(30);
+		BootAfterTutorial();
 		GameAnalytics.events.Clear();
 		Yodo1Manager.analytics.Clear();
 		Yodo1Manager.requests.Clear();
 		Yodo1Manager.toasts.Clear();
-		InterfaceManager.Instance.TransitionToScreenType(type);
-		Frames(30);
+		if (type != InterfaceScreenType.StartOfRun)
+		{
+			Assert.False(GameHost.Get<LootyButton>(InterfaceManager.Instance, "optionsButton").disabledAndHidden);
+			Press("optionsButton", InterfaceManager.Instance);
+			WaitForScreen(InterfaceScreenType.Options);
+		}
+		if (type == InterfaceScreenType.LanguageSelect)
+		{
+			Press("languageButton");
+			WaitForScreen(type);
+		}
 		Assert.Equal(type, Screen);
 	}
 
 	[Fact]
-	public void OptionsSetQualityMutesRecordingSignInRestoreHelpCreditsAndCheats()
+	public void OptionsSetQualityMutesRecordingSignInRestoreHelpAndCreditsThenLeadBackToTheStart()
 	{
 		BootTo(InterfaceScreenType.Options);
 		OptionsInterfaceScreen options = Any<OptionsInterfaceScreen>();
 
-		options.ToggleQuality();
+		Press("qualityButton");
 		Assert.Same(GameHost.Get<Sprite>(options, "qualityExtra"), GameHost.Get<LootyButton>(options, "qualityButton").IconSprite);
-		options.ToggleMuteMusic();
-		options.ToggleMuteSounds();
+		Press("playMusicButton");
+		Press("playSoundsButton");
 		Assert.Same(GameHost.Get<Sprite>(options, "playSoundsOff"), GameHost.Get<LootyButton>(options, "playSoundsButton").IconSprite);
 		Assert.Same(GameHost.Get<Sprite>(options, "playMusicOff"), GameHost.Get<LootyButton>(options, "playMusicButton").IconSprite);
 		Assert.False(GameHost.Get<LootyButton>(options, "playMusicButton").interactable);
 
 		// Recording asks the player to sign in first; the stand-in refuses, and recording stays off.
-		options.ToggleRecording();
+		Press("recordingGroup/recordingButton");
 		DialogOverlay dialog = Any<DialogOverlay>();
 		Assert.True(dialog.IsActive);
 		Assert.Equal("Sign in to use this feature?", GameHost.Get<LootyText>(dialog, "title").TextMesh.text);
-		dialog.Confirm();
-		options.UserLoginOrLogout();
+		Press("confirmButton", dialog);
+		Press("loginGroup/loginButton");
 		Frames(2);
 		Assert.Equal(new[] { "Sign-in failed.", "Sign-in failed." }, Yodo1Manager.toasts);
 		Assert.False(RecordingManager.EnabledRecording);
 		Assert.Equal("Sign in", GameHost.Get<LootyButton>(options, "loginButton").LootyText.TextMesh.text);
 
-		options.RestorePurchases();
+		Press("Restore Button");
 		Assert.Contains("RestorePurchases none", Yodo1Manager.requests);
 
-		options.ShowHelp();
-		Frames(30);
-		Assert.Equal(InterfaceScreenType.GameTip, Screen);
+		// Help and the credits each lead back to the options, and the options back to the start screen.
+		Press("Help Button");
+		WaitForScreen(InterfaceScreenType.GameTip);
 		Assert.Equal("Help", GameHost.Get<LootyText>(Any<TipInterfaceScreen>(), "title").TextMesh.text);
-		InterfaceManager.Instance.CurrentScreen.HandleEscape();
-		Frames(30);
-		options.CreditsButtonClicked();
-		Frames(30);
-		Assert.Equal(InterfaceScreenType.Credits, Screen);
-		Any<CreditsInterfaceScreen>().CloseButtonClicked();
-		Frames(30);
-		options.ToggleCheat();
-		Frames(30);
-		Assert.Equal(InterfaceScreenType.Cheat, Screen);
+		Press("backButton", InterfaceManager.Instance);
+		WaitForScreen(InterfaceScreenType.Options);
+		Press("Credits Button");
+		WaitForScreen(InterfaceScreenType.Credits);
+		Press("Close Button");
+		WaitForScreen(InterfaceScreenType.Options);
+		Press("Close Button");
+		WaitForScreen(InterfaceScreenType.StartOfRun);
 		AssertNoExceptions();
 
 		// The choices are in the save: the next start loads them.
@@ -100,10 +104,10 @@ public class OptionsJobsTests : GameTest
 		Assert.Equal(SystemLanguage.French, InterfaceManager.Instance.CurrentLanguage);
 		Assert.Equal("French button", container.selectedButton.name);
 		Assert.Contains("Design ButtonClicked:Languages:French", GameAnalytics.events);
-		screen.CloseButtonClicked();
-		Frames(30);
+		Press("Close Button");
+		WaitForScreen(InterfaceScreenType.Options);
 		Assert.Equal("Français", GameHost.Get<LootyButton>(Any<OptionsInterfaceScreen>(), "languageButton").LootyText.TextMesh.text);
-		Any<OptionsInterfaceScreen>().ShowHelp();
+		Press("Help Button");
 		Frames(30);
 		Assert.Equal("Aide", GameHost.Get<LootyText>(Any<TipInterfaceScreen>(), "title").TextMesh.text);
 
@@ -117,7 +121,9 @@ public class OptionsJobsTests : GameTest
 	[Fact]
 	public void ProductionFlagsLeaveCheatsInertAndRemoveTheDebugPanel()
 	{
+		// No button of the options leads to the cheats in this build; the screen is still there.
 		BootTo(InterfaceScreenType.Options);
+		Assert.Empty(Any<OptionsInterfaceScreen>().GetComponentsInChildren<LootyButton>(true).Where(x => x.name.Contains("heat")));
 		Any<OptionsInterfaceScreen>().ToggleCheat();
 		Frames(30);
 		CheatsInterfaceScreen cheats = Any<CheatsInterfaceScreen>();
@@ -153,16 +159,15 @@ public class OptionsJobsTests : GameTest
 	public void AnalyticsEventsCarryTheValuesTheCodeComputed()
 	{
 		BootTo(InterfaceScreenType.Options);
-		OptionsInterfaceScreen options = Any<OptionsInterfaceScreen>();
-		options.ToggleQuality();
-		options.ToggleQuality();
-		options.ToggleMuteSounds();
-		options.ToggleRecording();
+		Press("qualityButton");
+		Press("qualityButton");
+		Press("playSoundsButton");
+		Press("recordingGroup/recordingButton");
 		Assert.Equal(new[] { "Design ButtonClicked:Options:SetQuality:Extra", "Design ButtonClicked:Options:SetQuality:Fast", "Design ButtonClicked:Options:SetMuted:True", "Design ButtonClicked:Options:SetRecording:False" }, GameAnalytics.events);
 
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
-		Frames(30);
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.PrizeMachine);
+		Press("Close Button");
+		WaitForScreen(InterfaceScreenType.StartOfRun);
+		Press("Prize Machine Button");
 		Frames(30);
 		Assert.Contains("Event EventGachaInto start", Yodo1Manager.analytics);
 		AssertNoExceptions();
@@ -181,12 +186,12 @@ public class OptionsJobsTests : GameTest
 		ShareOverlay overlay = Any<ShareOverlay>();
 		Assert.True(overlay.IsActive);
 		Assert.NotNull(GameHost.Get<Image>(overlay, "snapshotImage").sprite);
-		InterfaceManager.Instance.ShareSnapshotOfHeroDeath();
+		Press("deathGroup/Share Button", overlay);
 		Assert.Contains("Share I scored " + PlayerManager.Instance.GetTotalScoreForAllTypes() + " points in the dungeon! with image", Yodo1Manager.requests);
 
 		Assert.False(RecordingManager.StartRecording(true));
 		Assert.False(RecordingManager.IsRecordingInProgess);
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.Options);
+		Press("optionsButton", InterfaceManager.Instance);
 		Frames(30);
 		Assert.Equal(0f, GameHost.Get<CanvasGroup>(Any<OptionsInterfaceScreen>(), "recordingGroup").alpha);
 		AssertNoExceptions();
@@ -201,8 +206,8 @@ public class OptionsJobsTests : GameTest
 		UnityEngine.Screen.SetResolution(1280, 720, true);
 
 		// Extra -> Fast, as the options button cycles.
-		Any<OptionsInterfaceScreen>().ToggleQuality();
-		Any<OptionsInterfaceScreen>().ToggleQuality();
+		Press("qualityButton");
+		Press("qualityButton");
 		Frames(2);
 		Assert.Equal((int)LootyDungeon.QualityLevel.Fast, QualitySettings.GetQualityLevel());
 		Assert.Equal(ShadowMode.Off, ShadowManager.Instance.Mode);
@@ -212,7 +217,7 @@ public class OptionsJobsTests : GameTest
 		Assert.Equal(640, UnityEngine.Screen.width);
 		Assert.Equal(360, UnityEngine.Screen.height);
 
-		Any<OptionsInterfaceScreen>().ToggleQuality();
+		Press("qualityButton");
 		Frames(2);
 		Assert.Equal(ShadowMode.Fast, ShadowManager.Instance.Mode);
 		Assert.Equal("Normal", material.shader.name);

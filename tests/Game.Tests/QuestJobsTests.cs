@@ -32,7 +32,7 @@ public class QuestJobsTests : GameTest
 		// The hero dies; from the score the player goes on, and the quest board pays the keys.
 		Die();
 		WaitForScreen(InterfaceScreenType.ScoreResults, 120);
-		InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.GameOverActions);
+		Press("Next Button");
 		WaitForScreen(InterfaceScreenType.Quests, 60);
 		var screen = Current<QuestsInterfaceScreen>();
 		LootyButton openChest = GameHost.Get<LootyButton>(screen, "openChestButton");
@@ -41,7 +41,7 @@ public class QuestJobsTests : GameTest
 		Assert.Equal(0, SaveManager.Instance.LevelKeys);
 		Assert.All(quests, x => Assert.True(x.rewarded));
 
-		screen.OpenChest();
+		Press("openChestButton");
 		Frames(150);
 		Assert.Equal(coins + 50, SaveManager.Instance.Coins);
 		Assert.Equal(1, SaveManager.Instance.RewardedLevel);
@@ -54,6 +54,8 @@ public class QuestJobsTests : GameTest
 	{
 		Boot();
 		Assert.Equal(TutorialStage.KnightTutorial, TutorialManager.CurrentStage);
+		// Only the way into the run shows.
+		Assert.Equal(0f, Part<CanvasGroup>("Heroes Button").alpha);
 		Play();
 		Assert.Equal(TutorialManager.Instance.KnightId, Hero.id);
 		Assert.Equal(RoomFragmentType.TutorialKnight1, Hero.room.fragments[0].type);
@@ -80,15 +82,14 @@ public class QuestJobsTests : GameTest
 		Assert.Equal(TutorialStage.KnightDied, TutorialManager.CurrentStage);
 		WaitForScreen(InterfaceScreenType.Quests, 120);
 		Frames(30);
-		(Current<QuestsInterfaceScreen>()).ContinueTutorialVendingMachine();
+		Press("Prize Machine Button");
 		WaitForScreen(InterfaceScreenType.PrizeMachine, 120);
-		(Current<PrizeMachineInterfaceScreen>()).UseMachineButton();
+		Press("useMachineButton");
 		WaitForScreen(InterfaceScreenType.CharacterUnlocked, 200);
-		(Current<CharacterUnlockedInterfaceScreen>()).ViewHeroInCharacterSelect();
+		Press("normalButtonsGroup/heroSelectButton");
 		WaitForScreen(InterfaceScreenType.CharacterSelect, 200);
-		CharacterSelectInterfaceScreen select = Current<CharacterSelectInterfaceScreen>();
-		Assert.Equal(TutorialManager.Instance.ArcherId, select.SelectedPlayer.id);
-		select.Select();
+		Assert.Equal(TutorialManager.Instance.ArcherId, Current<CharacterSelectInterfaceScreen>().SelectedPlayer.id);
+		Press("selectCharacterButton");
 		Assert.Equal(TutorialStage.ArcherTutorial, TutorialManager.CurrentStage);
 		WaitForScreen(InterfaceScreenType.StartOfRun, 200);
 
@@ -104,6 +105,8 @@ public class QuestJobsTests : GameTest
 		Assert.Equal(0, SaveManager.Instance.LevelKeys);
 		Assert.Equal(300, SaveManager.Instance.Coins);
 		Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count(x => !x.tutorialQuest));
+		Assert.True(PassTo(InterfaceScreenType.StartOfRun, 300));
+		Assert.Equal(1f, Part<CanvasGroup>("Heroes Button").alpha);
 		AssertNoExceptions();
 	}
 

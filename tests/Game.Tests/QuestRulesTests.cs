@@ -115,27 +115,26 @@ public class QuestRulesTests : GameTest
 	[Fact]
 	public void AQuestIsSkippedOnlyForAWatchedAd()
 	{
-		Boot();
-		TutorialManager.FinishTutorial();
+		BootAfterTutorial();
 		QuestsManager.Instance.SortedQuests.ForEach(x => x.runCount = 3);
 		DialogOverlay dialog = Object.FindObjectOfType<DialogOverlay>();
 		foreach (bool adWatched in new[] { false, true })
 		{
 			Yodo1Manager.adsAvailableForTests = adWatched;
-			InterfaceManager.Instance.TransitionToScreenType(InterfaceScreenType.StartOfRun);
-			Frames(60);
-			InterfaceManager.Instance.OpenQuests();
+			WaitForScreen(InterfaceScreenType.StartOfRun);
+			Press("Quests Button");
 			Frames(60);
 			QuestPanel panel = GameHost.Get<List<QuestPanel>>(InterfaceManager.Instance.CurrentScreen, "questPanels")[0];
 			// With no ad to watch, the skip is not offered at all.
 			Assert.Equal(!adWatched, GameHost.Get<LootyButton>(panel, "skip").disabledAndHidden);
 			Quest quest = panel.quest;
-			panel.SkipButtonClicked();
-			dialog.Confirm();
+			GameHost.Get<LootyButton>(panel, "skip").onClick.Invoke();
+			Press("confirmButton", dialog);
 			Frames(40);
 			Assert.Equal(!adWatched, QuestsManager.Instance.SortedQuests.Contains(quest));
 			Assert.Equal(adWatched, panel.quest != quest);
 			Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count);
+			Press("continueButtonGroup/continueButton");
 		}
 		AssertNoExceptions();
 	}
