@@ -23,7 +23,7 @@ public static class PlaceholderPrefabs
 	{
 		root = prefabRoot;
 		Player knight = Hero("Prefabs/Heroes/Knight", "Knight", "knight");
-		Hero("Prefabs/Heroes/Archer", "Archer", "archer");
+		Player archer = Hero("Prefabs/Heroes/Archer", "Archer", "archer");
 		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime Enemy", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(ChanceToSpawn), typeof(BoxCollider));
 		slime.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
 		Boss = Make<GridObject>("Prefabs/Monsters/Boss", "Boss", "boss", GridObjectType.Boss, typeof(Health), typeof(Movement), typeof(Attack), typeof(BoxCollider));
@@ -93,6 +93,14 @@ public static class PlaceholderPrefabs
 		RuntimeAnimatorController opens = new RuntimeAnimatorController();
 		opens.parameters = new[] { new AnimatorControllerParameter { name = "activate", type = AnimatorControllerParameterType.Trigger } };
 		Make<GridObject>("Prefabs/Props/WirelessDoor", "Wireless Door", "wireless_door", GridObjectType.Decoration, typeof(Animator), typeof(WirelessSignalReceiver), typeof(MovementBlocker)).GetComponent<Animator>().runtimeAnimatorController = opens;
+
+		// Job 17: each tutorial room's hint, shown as its hero enters the room's first row (a trigger the room's width)
+		// beside a theater room where its hero stands, and closed by the first step of the room's quest.
+		TheaterRoom knightTheater = Theater("Knight Theater", knight);
+		Hint("Walk", QuestEventType.MoveForward, knightTheater);
+		Hint("Shield", QuestEventType.SpecialRoleResistAttack, knightTheater);
+		Hint("Fight", QuestEventType.DefeatMonster, knightTheater);
+		Hint("Shoot", QuestEventType.DefeatMonster, Theater("Archer Theater", archer));
 	}
 
 	// A hero with two costumes (its idle displays, the base one first); the second comes as the level 2 reward.
@@ -122,6 +130,33 @@ public static class PlaceholderPrefabs
 		T hitBox = go.AddComponent<T>();
 		GameHost.Set(hitBox, "_hitBox", new Bounds(Vector3.zero, Vector3.one * 0.5f));
 		return hitBox;
+	}
+
+	// A theater room (a prefab away from the rooms of a run) where the hero stands while a hint shows.
+	static TheaterRoom Theater(string name, Player hero)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(root, false);
+		go.transform.position = Vector3.left * 100f;
+		TheaterRoom theater = go.AddComponent<TheaterRoom>();
+		theater.PlayerPrefab = hero;
+		theater.PlayerStartPos = new IntVector2(2, 0);
+		theater.Duration = 1f;
+		theater.Actions = new TheaterAction[0];
+		return theater;
+	}
+
+	static void Hint(string name, QuestEventType closedBy, TheaterRoom theater)
+	{
+		GridObject hint = Make<GridObject>("Prefabs/Tutorial/" + name + "Hint", name + " Hint", name.ToLower() + "_hint", GridObjectType.Decoration, typeof(BoxCollider));
+		BoxCollider area = hint.GetComponent<BoxCollider>();
+		area.isTrigger = true;
+		area.size = new Vector3(5f, 1f, 1f);
+		// Added after the placeholder is wired, so that its theater room is the prefab's.
+		TutorialUITrigger trigger = hint.gameObject.AddComponent<TutorialUITrigger>();
+		trigger.TutorialTextID = "tutorial_" + name.ToLower();
+		trigger.DisableAfterQuestEvent = closedBy;
+		trigger.TheaterRoomToSpawn = theater;
 	}
 
 	static void Unlock(Player hero, QuestEventType type, GridObject target, int times)

@@ -58,14 +58,20 @@ public class QuestJobsTests : GameTest
 		Assert.Equal(TutorialManager.Instance.KnightId, Hero.id);
 		Assert.Equal(RoomFragmentType.TutorialKnight1, Hero.room.fragments[0].type);
 
-		// The first room's quest: five steps forward.
+		// The first room's quest: five steps forward. Its hint shows as the knight stands in the room's first row (his
+		// collider meets its trigger), beside its theater room, until his first step.
 		Quest walk = TutorialManager.GetCustomTutorialQuestForRoom(0);
 		Assert.Equal(QuestEventType.MoveForward, walk.Data.Type);
+		TriggerEnter(Hero.room.gridObjects.Single(x => x.id == "walk_hint").GetComponent<TutorialUITrigger>(), Hero.GetComponent<Collider>());
+		Assert.True(TutorialUIOverlay.Instance.Launched);
+		Assert.Equal("Tap to step forward.", GameHost.Get<LootyText>(TutorialUIOverlay.Instance, "text").TextMesh.text);
+		Assert.NotNull(Object.FindObjectOfType<TheaterRoom>());
 		for (int i = 0; i < 8 && !walk.completed; i++)
 		{
 			Tap();
 		}
 		Assert.True(walk.completed);
+		Assert.False(TutorialUIOverlay.Instance.Launched);
 
 		// The knight dies: his quests pay their keys, then the prize machine gives the archer.
 		Die();
