@@ -24,9 +24,13 @@ public static class PlaceholderPrefabs
 		root = prefabRoot;
 		Player knight = Hero("Prefabs/Heroes/Knight", "Knight", "knight");
 		Player archer = Hero("Prefabs/Heroes/Archer", "Archer", "archer");
+		// Jobs 8, 13: monsters are worth their kind's score; the boss takes three blows.
 		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime Enemy", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(ChanceToSpawn), typeof(BoxCollider));
 		slime.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
+		slime.ExperienceType = ExperienceRewardType.EasyMonster;
 		Boss = Make<GridObject>("Prefabs/Monsters/Boss", "Boss", "boss", GridObjectType.Boss, typeof(Health), typeof(Movement), typeof(Attack), typeof(BoxCollider));
+		Boss.ExperienceType = ExperienceRewardType.EasyBoss;
+		Hearts(Boss, 3);
 		Make<GridObject>("Prefabs/Monsters/Dummy", "Dummy", "dummy", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(BoxCollider)).canSpawn = false;
 		Make<GridObject>("Prefabs/Treasure/Coin", "Coin", CoinId, GridObjectType.Treasure, typeof(Pickup), typeof(BoxCollider));
 		GridObject chest = Make<GridObject>("Prefabs/Treasure/Chest", "Chest", "chest", GridObjectType.Treasure, typeof(Animator), typeof(Chest));
@@ -115,6 +119,8 @@ public static class PlaceholderPrefabs
 		hero.localizationID = "player_" + id;
 		GameHost.Set(hero, "_levelRewards", new[] { LevelUpRewardType.Costume, LevelUpRewardType.Health });
 		GameHost.Set(hero, "_costumeIdleDisplays", idles);
+		// Jobs 7, 8: the pool keeps the fallen hero (and the copies its screens show) when it clears an overload.
+		hero.maxPoolAmount = 3;
 		return hero;
 	}
 
@@ -130,6 +136,13 @@ public static class PlaceholderPrefabs
 		T hitBox = go.AddComponent<T>();
 		GameHost.Set(hitBox, "_hitBox", new Bounds(Vector3.zero, Vector3.one * 0.5f));
 		return hitBox;
+	}
+
+	static void Hearts(GridObject gridObject, params int[] perTier)
+	{
+		TieredInt hearts = new TieredInt(perTier[0]);
+		GameHost.Set(hearts, "_values", perTier.ToList());
+		GameHost.Set(gridObject.GetComponent<Health>(), "_maxHearts", hearts);
 	}
 
 	// A theater room (a prefab away from the rooms of a run) where the hero stands while a hint shows.

@@ -35,22 +35,44 @@ public class DeathJobsTests : GameTest
 	{
 		BootAfterTutorial();
 		Play();
+		// Each room cleared is worth 10 (the game's E key), a slime's kill 10 and the boss's (in room 10, three hearts) 50.
 		ClearRoom();
-
+		GridObject slime = Hero.room.gridObjects.First(x => x.type == GridObjectType.Monster);
+		slime.health.DamageHealth(Hero.attack, slime.health.hearts, false);
+		while (Hero.room.roomNumber < 10)
+		{
+			Frames(20);
+			ClearRoom();
+		}
+		GridObject boss = Hero.room.gridObjects.Single(x => x.type == GridObjectType.Boss);
+		boss.health.DamageHealth(Hero.attack, 2, false);
+		Assert.False(boss.health.dead);
+		Assert.True(GameHost.RunUntil(() => !boss.health.isInvincible, 60));
+		boss.health.DamageHealth(Hero.attack, 1, false);
+		Assert.True(boss.health.dead);
+		// Late in the run (about 800 objects made), the pool clears its overload five seconds after the hero enters a
+		// room; he falls at once, and is kept in the pool through the clearing while the player reads the score.
+		while (ResourcesManager.Instance.created < 800)
+		{
+			Frames(20);
+			ClearRoom();
+		}
+		string score = (PlayerManager.Instance.RoomsCompleted * 10 + 60).ToString();
 		Die();
 		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
+		Frames(60);
 		NextFromScore();
 
 		Assert.Equal(InterfaceScreenType.Highscore, Screen);
-		Assert.Equal("10", Part<LootyText>("scoreText").UnlocalizedTitle);
-		Assert.Equal("10", Part<LootyText>("lootyScoreText").UnlocalizedTitle);
-		Assert.Equal(new[] { "Total 10" }, Yodo1Manager.leaderboardScores);
+		Assert.Equal(score, Part<LootyText>("scoreText").UnlocalizedTitle);
+		Assert.Equal(score, Part<LootyText>("lootyScoreText").UnlocalizedTitle);
+		Assert.Equal(new[] { "Total " + score }, Yodo1Manager.leaderboardScores);
 		Current<HighscoreInterfaceScreen>().LeaderboardButtonClicked();
 		Assert.Contains("OpenLeaderboard Total", Yodo1Manager.requests);
 
 		// The game opened again reads the highscore back from its save.
 		Reboot();
-		Assert.Equal(10, SaveManager.Instance.GetHighscore(HeroById("knight")));
+		Assert.Equal(score, SaveManager.Instance.GetHighscore(HeroById("knight")).ToString());
 		AssertNoExceptions();
 	}
 
