@@ -24,11 +24,11 @@ public static class PlaceholderPrefabs
 		root = prefabRoot;
 		Player knight = Hero("Prefabs/Heroes/Knight", "Knight", "knight");
 		Player archer = Hero("Prefabs/Heroes/Archer", "Archer", "archer");
-		// Jobs 8, 13: monsters are worth their kind's score; the boss takes three blows.
-		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime Enemy", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(ChanceToSpawn), typeof(BoxCollider));
+		// Jobs 4, 8, 13: monsters hunt the hero and are worth their kind's score; the boss takes three blows.
+		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime Enemy", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(Chaser), typeof(ChanceToSpawn), typeof(BoxCollider), typeof(SpawnOnEvent));
 		slime.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
 		slime.ExperienceType = ExperienceRewardType.EasyMonster;
-		Boss = Make<GridObject>("Prefabs/Monsters/Boss", "Boss", "boss", GridObjectType.Boss, typeof(Health), typeof(Movement), typeof(Attack), typeof(BoxCollider));
+		Boss = Make<GridObject>("Prefabs/Monsters/Boss", "Boss", "boss", GridObjectType.Boss, typeof(Health), typeof(Movement), typeof(Attack), typeof(Chaser), typeof(BoxCollider));
 		Boss.ExperienceType = ExperienceRewardType.EasyBoss;
 		Hearts(Boss, 3);
 		Make<GridObject>("Prefabs/Monsters/Dummy", "Dummy", "dummy", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(BoxCollider)).canSpawn = false;
@@ -36,7 +36,7 @@ public static class PlaceholderPrefabs
 		GridObject chest = Make<GridObject>("Prefabs/Treasure/Chest", "Chest", "chest", GridObjectType.Treasure, typeof(Animator), typeof(Chest));
 		Make<GridObject>("Prefabs/Decoration/Rock", "Rock", "rock", GridObjectType.Decoration, typeof(MovementBlocker)).GetComponent<MovementBlocker>().isDynamic = false;
 		GridObject slimeTile = Make<GridObject>("Prefabs/EffectTiles/SlimeTile", "Slime Tile", "slime_tile", GridObjectType.EffectTile, typeof(BoxCollider), typeof(Rigidbody), typeof(EffectTile));
-		GridObject arrowTrap = Make<GridObject>("Prefabs/Traps/ArrowTrap", "Arrow Trap", "arrow_trap", GridObjectType.Trap, typeof(Attack), typeof(AttackTimer));
+		GridObject arrowTrap = Make<GridObject>("Prefabs/Traps/ArrowTrap", "Arrow Trap", "arrow_trap", GridObjectType.Trap, typeof(Animator), typeof(Attack), typeof(AttackTimer), typeof(ChanceToSpawn));
 		Make<GridObject>("Prefabs/Props/VendingMachine", "Vending Machine", "vending_machine", GridObjectType.VendingMachine, typeof(Animator), typeof(VendingMachine));
 		// Job 14: the starting room's daily chest and mailbox, opened by bumping into them.
 		Make<GridObject>("Prefabs/Props/DailyChest", "Daily Chest", "daily_chest", GridObjectType.Decoration, typeof(Animator), typeof(InteractableMovementBlocker), typeof(DailyChest));
@@ -73,30 +73,39 @@ public static class PlaceholderPrefabs
 		List("Lists/Treasure Chests", "Treasure Chests", chest.gameObject);
 		Resources.Register("Environments/Dungeon", Dungeon);
 
-		// Jobs 2-6 (a run): a hero's blow lands on the tile ahead of it; a pressure pad, and a lever
-		// tile whose signal opens a wireless door.
-		foreach (Player hero in root.GetComponentsInChildren<Player>(true))
+		// Jobs 2-6 (a run): a hero's or a monster's blow lands on the tile ahead of it; a pressure pad, and a
+		// lever tile whose signal opens a wireless door.
+		foreach (GridObject fighter in root.GetComponentsInChildren<Player>(true).Concat(new[] { slime, Boss }))
 		{
-			HitBox<AttackTrigger>(hero.transform, "Attack Trigger").transform.localPosition = Vector3.forward;
+			HitBox<AttackTrigger>(fighter.transform, "Attack Trigger").transform.localPosition = Vector3.forward;
 		}
 		ShieldPower shield = knight.gameObject.AddComponent<ShieldPower>();
 		shield.Health = shield.GetComponent<Health>();
 		shield.BlockMeleeFront = true;
+		// A slime leaves a sticky tile where it moves; a hero who shakes one off has stepped in mucus.
 		slimeTile.GetComponent<EffectTile>().type = EffectTileType.Sticky;
+		slimeTile.deathQuestType = QuestEventType.StepMucus;
+		slime.GetComponent<SpawnOnEvent>().objectToSpawn = slimeTile;
 		Projectile arrow = Make<Projectile>("Prefabs/Projectiles/Arrow", "Arrow", "arrow", GridObjectType.Projectile, typeof(Attack), typeof(Rigidbody), typeof(BoxCollider));
 		arrow.GetComponent<BoxCollider>().isTrigger = true;
-		GameObject muzzle = new GameObject("Launcher");
-		muzzle.transform.SetParent(arrowTrap.transform, false);
-		muzzle.transform.localPosition = Vector3.forward;
-		GameHost.Set(muzzle.AddComponent<ProjectileLauncher>(), "_projectilePrefab", new TieredProjectile(arrow));
+		// The arrow trap and the archer shoot arrows from the tile ahead.
+		foreach (GridObject shooter in new[] { arrowTrap, archer })
+		{
+			GameObject muzzle = new GameObject("Launcher");
+			muzzle.transform.SetParent(shooter.transform, false);
+			muzzle.transform.localPosition = Vector3.forward;
+			GameHost.Set(muzzle.AddComponent<ProjectileLauncher>(), "_projectilePrefab", new TieredProjectile(arrow));
+		}
 		// A pit trap: its trigger child, the size of the tile's middle, feels the hero step in.
-		GridObject pit = Make<GridObject>("Prefabs/Traps/Pitfall", "Pitfall", "pitfall", GridObjectType.Trap, typeof(Animator), typeof(PitfallAttack));
+		GridObject pit = Make<GridObject>("Prefabs/Traps/Pitfall", "Pitfall", "pitfall", GridObjectType.Trap, typeof(Animator), typeof(PitfallAttack), typeof(ChanceToSpawn));
 		HitBox<PitfallTrigger>(pit.transform, "Pitfall Trigger", typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
 		Make<GridObject>("Prefabs/Props/PressurePad", "Pressure Pad", "pressure_pad", GridObjectType.Decoration, typeof(PlayerPressurePad));
 		Make<GridObject>("Prefabs/Props/Lever", "Lever", "lever", GridObjectType.Decoration, typeof(WirelessSignalBroadcaster)).GetComponent<WirelessSignalBroadcaster>().listenToQuestEvent = QuestEventType.MoveForward;
 		RuntimeAnimatorController opens = new RuntimeAnimatorController();
 		opens.parameters = new[] { new AnimatorControllerParameter { name = "activate", type = AnimatorControllerParameterType.Trigger } };
 		Make<GridObject>("Prefabs/Props/WirelessDoor", "Wireless Door", "wireless_door", GridObjectType.Decoration, typeof(Animator), typeof(WirelessSignalReceiver), typeof(MovementBlocker)).GetComponent<Animator>().runtimeAnimatorController = opens;
+		// Traps are placed in any room.
+		arrowTrap.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = pit.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
 
 		// Job 17: each tutorial room's hint, shown as its hero enters the room's first row (a trigger the room's width)
 		// beside a theater room where its hero stands, and closed by the first step of the room's quest.
@@ -119,7 +128,9 @@ public static class PlaceholderPrefabs
 		hero.localizationID = "player_" + id;
 		GameHost.Set(hero, "_levelRewards", new[] { LevelUpRewardType.Costume, LevelUpRewardType.Health });
 		GameHost.Set(hero, "_costumeIdleDisplays", idles);
-		// Jobs 7, 8: the pool keeps the fallen hero (and the copies its screens show) when it clears an overload.
+		// Job 12: a hero's hearts rise with its tier (the level 3 reward). Jobs 7, 8: the pool keeps the fallen hero
+		// (and the copies its screens show) when it clears an overload.
+		Hearts(hero, 2, 3);
 		hero.maxPoolAmount = 3;
 		return hero;
 	}

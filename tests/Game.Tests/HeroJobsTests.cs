@@ -147,6 +147,19 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(2, SaveManager.Instance.GetHeroLevel(knight));
 		Assert.Equal(1, SaveManager.Instance.GetHeroCostumeIndex(knight));
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
+
+		// More of him bring level 3, whose reward is health: the hero shown has a heart more.
+		do
+		{
+			unlocked = Pull(0);
+		}
+		while (SaveManager.Instance.GetHeroLevel(knight) < 3);
+		unlocked.LevelUpTransitionButtonClicked();
+		WaitForScreen(InterfaceScreenType.LevelUp);
+		levelUp = Current<LevelUpInterfaceScreen>();
+		Assert.Equal("improved", GameHost.Get<LootyText>(levelUp, "_upgradeText").LocalizationID);
+		Assert.Equal(3, GameHost.Get<Player>(levelUp, "hero").health.MaxHearts);
+		AssertNoExceptions();
 	}
 
 	// Back to the start of a run, plays it: the hero stands in the first room, free to move (the parrot not yet off).
@@ -190,17 +203,18 @@ public class HeroJobsTests : GameTest
 	public void SlainSlimesAndAFreedCageUnlockTheirHeroesAtTheRunsEnd()
 	{
 		BootPastTutorial();
+		// A crate in the run's rooms may hide the secret hero's cage instead (here it always does).
+		PlayerManager.Instance.secretBlockerSpawnChance = 1f;
+		Random.InitState(6);
 		Player knight = PlayFromStart();
-		// On through the first room (the game's E key), to where a crate may hide the secret hero's cage instead (here it
-		// always does); the knight breaks the cage and slays three slimes.
+		// On through the first room (the game's E key), to the cage in the place of the next room's crate; the knight
+		// breaks the cage and slays three slimes.
 		Input.Press(KeyCode.E);
 		Assert.True(GameHost.RunUntil(() => knight.room != null && knight.room.roomNumber == 1 && !knight.TransitioningRooms && !CameraManager.instance.IsTransitioningToRoom, 150));
-		PlayerManager.Instance.secretBlockerSpawnChance = 1f;
-		GridObject crate = knight.room.AddGridObject(Prefab("Prefabs/Decoration/Crate"), new IntVector2(4, 5), true);
-		Assert.True(crate.poolable);
 		Assert.True(PlayerManager.Instance.SecretHeroBlockerSpawnedThisRun);
+		Assert.DoesNotContain(knight.room.gridObjects, x => x.id == "crate");
 		GridObject cage = knight.room.gridObjects.Single(x => x.id == "secret_cage");
-		Assert.Equal(new IntVector2(4, 5), cage.gridPos);
+		Assert.Equal(new IntVector2(0, 4), cage.gridPos);
 		cage.health.DamageHealth(knight.attack, cage.health.hearts, false);
 		for (int i = 0; i < 3; i++)
 		{

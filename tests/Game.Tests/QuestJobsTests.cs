@@ -102,6 +102,22 @@ public class QuestJobsTests : GameTest
 		Play();
 		Assert.Equal(TutorialManager.Instance.ArcherId, Hero.id);
 		Assert.Equal(RoomFragmentType.TutorialArcher1, Hero.room.fragments[0].type);
+		// She walks up to a slime and turns to it: her attack's event shoots the arrow that slays it.
+		for (int i = 0; i < 5; i++)
+		{
+			Tap();
+		}
+		Swipe(IntVector2.left);
+		GridObject slime = Hero.room.gridObjects.Single(x => x.type == GridObjectType.Monster && x.gridPos == Hero.gridPos + IntVector2.up);
+		Swipe(IntVector2.up);
+		Assert.True(Hero.animator.GetBool("attack"));
+		Hero.attack.FireAllLaunchers();
+		Frames(1);
+		Projectile arrow = Object.FindObjectOfType<Projectile>();
+		Assert.Same(Hero, arrow.launcher.owner);
+		TriggerEnter(arrow, slime.GetComponent<Collider>());
+		Assert.True(slime.health.dead);
+		Assert.Equal(1, TutorialManager.GetCustomTutorialQuestForRoom(0).currentProgress);
 		Die();
 		WaitForScreen(InterfaceScreenType.Quests, 120);
 		Assert.True(GameHost.RunUntil(() => !TutorialManager.IsTutorialInProgress, 300));

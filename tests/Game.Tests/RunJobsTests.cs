@@ -65,7 +65,7 @@ public class RunJobsTests : GameTest
 	[Fact]
 	public void TheHeroMovesByTouchAndKeysAroundBlockersOntoPadsAndLevers()
 	{
-		BootAfterTutorial();
+		BootAfterTutorial(6);
 		Play();
 		Room room = Hero.room;
 
@@ -85,19 +85,26 @@ public class RunJobsTests : GameTest
 		Application.isEditor = false;
 		Assert.Equal(new IntVector2(3, 2), Hero.gridPos);
 
-		// A rock stops the hero; a pad feels him; a lever under his step opens the wireless door.
+		// A pad feels the hero; a rock stops him.
 		GridObject pad = room.AddGridObject(Prefab("Prefabs/Props/PressurePad"), new IntVector2(4, 2), true);
-		GridObject lever = room.AddGridObject(Prefab("Prefabs/Props/Lever"), new IntVector2(4, 3), true);
-		GridObject door = room.AddGridObject(Prefab("Prefabs/Props/WirelessDoor"), new IntVector2(1, 6), true);
 		Swipe(IntVector2.right);
 		Assert.True(pad.GetComponent<PlayerPressurePad>().OccupiedByPlayer);
 		Swipe(IntVector2.up);
 		Assert.Equal(new IntVector2(4, 3), Hero.gridPos);
-		Assert.True(door.animator.GetBool("activate"));
 		Assert.False(pad.GetComponent<PlayerPressurePad>().OccupiedByPlayer);
 		Swipe(IntVector2.up);
 		Swipe(IntVector2.up);
 		Assert.Equal(new IntVector2(4, 3), Hero.gridPos);
+
+		// In the next room, the lever under his step signals the room's wireless door to open.
+		LeaveRoom();
+		GridObject lever = Hero.room.gridObjects.Single(x => x.id == "lever");
+		GridObject door = Hero.room.gridObjects.Single(x => x.id == "wireless_door");
+		WalkTo(lever.gridPos + IntVector2.down);
+		Assert.False(door.animator.GetBool("activate"));
+		Swipe(IntVector2.up);
+		Assert.Equal(lever.gridPos, Hero.gridPos);
+		Assert.True(door.animator.GetBool("activate"));
 		AssertNoExceptions();
 	}
 
@@ -124,30 +131,36 @@ public class RunJobsTests : GameTest
 
 		LeaveRoom();
 		Room room = hero.room;
-		GridObject slime = room.gridObjects.Single(x => x.type == GridObjectType.Monster && x.gridPos == new IntVector2(0, 3));
 		int slain = SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster);
 
-		// A slime tile holds the hero that steps in: the next swipe only shakes it off.
-		GridObject sticky = room.AddGridObject(Prefab("Prefabs/EffectTiles/SlimeTile"), hero.gridPos + IntVector2.up, true);
-		Swipe(IntVector2.up);
-		TriggerEnter(sticky.GetComponent<EffectTile>(), hero.GetComponent<Collider>());
-		Assert.Equal(sticky.gridPos, hero.gridPos);
-		Assert.Same(sticky.GetComponent<EffectTile>(), hero.movement.stuckInTile);
-		Swipe(IntVector2.left);
-		Assert.Equal(sticky.gridPos, hero.gridPos);
-		Assert.Null(hero.movement.stuckInTile);
+		// The slime nearby hunts the hero down, and its blow takes one of his two hearts.
+		GridObject slime = room.gridObjects.Where(x => x.type == GridObjectType.Monster).OrderBy(x => IntVector2.GridDistance(x.gridPos, hero.gridPos)).First();
+		Assert.True(GameHost.RunUntil(() => slime.animator.GetBool("attack"), 90));
+		LandBlow(slime);
+		Assert.Equal(1, hero.health.hearts);
 
-		// A blow at the slime ahead slays it.
-		WalkTo(new IntVector2(0, 2));
-		Swipe(IntVector2.up);
+		// A blow back at the slime beside him slays it.
+		Swipe(slime.gridPos - hero.gridPos);
 		LandBlow(hero);
 		Assert.True(slime.health.dead);
 		Frames(30);
 		Assert.DoesNotContain(slime, room.gridObjects);
 		Assert.Equal(slain + 1, SaveManager.Instance.Stats.GetStatAmount(QuestEventType.DefeatMonster));
 
-		// An arrow trap's shot flies up the column into the other slime; with the last monster
-		// gone the door opens.
+		// Where the slime crept it left sticky tiles: one holds the hero that steps in, and the next swipe
+		// only shakes it off (he stepped in mucus).
+		GridObject sticky = room.gridObjects.Single(x => x.id == "slime_tile" && x.gridPos == new IntVector2(2, 1));
+		WalkTo(sticky.gridPos);
+		TriggerEnter(sticky.GetComponent<EffectTile>(), hero.GetComponent<Collider>());
+		Assert.Same(sticky.GetComponent<EffectTile>(), hero.movement.stuckInTile);
+		Swipe(IntVector2.left);
+		Assert.Equal(sticky.gridPos, hero.gridPos);
+		Assert.Null(hero.movement.stuckInTile);
+		Assert.True(PlayerManager.Instance.StepMucus);
+
+		// The room's own arrow trap has started its attack on its timer (the animation's event shoots). An arrow
+		// trap's shot flies up the column into the other slime; with the last monster gone the door opens.
+		Assert.True(room.gridObjects.Single(x => x.id == "arrow_trap").animator.GetBool("attack"));
 		GridObject other = room.gridObjects.Single(x => x.type == GridObjectType.Monster);
 		GridObject trap = room.AddGridObject(Prefab("Prefabs/Traps/ArrowTrap"), other.gridPos + IntVector2.down * 2, true);
 		trap.attack.LaunchProjectiles();
@@ -159,7 +172,7 @@ public class RunJobsTests : GameTest
 		Assert.False(room.door.locked);
 
 		// A pit gives way under the hero who steps in; its fall turns it perilous, and it hurts him
-		// for its damage (kept from dying here, his one heart then comes back).
+		// for its damage (kept from dying here, his last heart then comes back).
 		GridObject pit = room.AddGridObject(Prefab("Prefabs/Traps/Pitfall"), hero.gridPos + IntVector2.up, true);
 		Swipe(IntVector2.up);
 		TriggerEnter(pit.GetComponentInChildren<PitfallTrigger>(), hero.GetComponent<Collider>());
@@ -202,7 +215,7 @@ public class RunJobsTests : GameTest
 	[Fact]
 	public void CoinsAndChestsPayTheHero()
 	{
-		BootAfterTutorial(7);
+		BootAfterTutorial(9);
 		Play();
 		int saved = SaveManager.Instance.Coins;
 		GridObject coin = Hero.room.gridObjects.Single(x => x.id == "coin");
