@@ -87,14 +87,15 @@ public class HeroJobsTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// With enough coins, pulls the prize machine (seeded to give the hero at that place in the draw) and waits for the hero shown.
+	// With enough coins, goes to the prize machine and pulls it (seeded to give the hero at that place in the draw) and waits for the hero shown.
 	static CharacterUnlockedInterfaceScreen Pull(int draw)
 	{
 		if (!SaveManager.Instance.CanAffordToUnlockCharacter)
 		{
 			SaveManager.Instance.AddCoins(SaveManager.Instance.CostToUnlockNewCharacter - SaveManager.Instance.Coins, CoinSourceReason.Quest);
 		}
-		Press("Prize Machine Button");
+		// From the start screen, or again from the hero just pulled.
+		Press(Screen == InterfaceScreenType.CharacterUnlocked ? "normalButtonsGroup/prizeMachineButton" : "Prize Machine Button");
 		WaitForScreen(InterfaceScreenType.PrizeMachine);
 		PrizeMachineInterfaceScreen machine = Current<PrizeMachineInterfaceScreen>();
 		Assert.True(GameHost.Get<LootyButton>(machine, "useMachineButton").interactable);
@@ -141,6 +142,19 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(2, SaveManager.Instance.GetHeroLevel(knight));
 		Assert.Equal(1, SaveManager.Instance.GetHeroCostumeIndex(knight));
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
+
+		// More of him bring level 3, whose reward is health: the hero shown has a heart more.
+		do
+		{
+			unlocked = Pull(0);
+		}
+		while (SaveManager.Instance.GetHeroLevel(knight) < 3);
+		Press("levelUpButtonsGroup/Level Up Button");
+		WaitForScreen(InterfaceScreenType.LevelUp);
+		levelUp = Current<LevelUpInterfaceScreen>();
+		Assert.Equal("improved", GameHost.Get<LootyText>(levelUp, "_upgradeText").LocalizationID);
+		Assert.Equal(3, GameHost.Get<Player>(levelUp, "hero").health.MaxHearts);
+		AssertNoExceptions();
 	}
 
 	// From the hero just pulled, on to the heroes and back to the start with him, and plays: the hero stands in the
@@ -187,18 +201,23 @@ public class HeroJobsTests : GameTest
 	public void SlainSlimesAndAFreedCageUnlockTheirHeroesAtTheRunsEnd()
 	{
 		BootAfterTutorial();
+		// A crate in the run's rooms may hide the secret hero's cage instead (here it always does); the player takes
+		// the knight from the heroes into a new run.
+		PlayerManager.Instance.secretBlockerSpawnChance = 1f;
+		Press("Heroes Button");
+		WaitForScreen(InterfaceScreenType.CharacterSelect);
+		Random.InitState(6);
+		Press("selectCharacterButton");
 		Play(false);
 		Player knight = Hero;
-		// On through the first room (the game's E key), to where a crate may hide the secret hero's cage instead (here it
-		// always does); the knight breaks the cage and slays three slimes.
+		// On through the first room (the game's E key), to the cage in the place of the next room's crate; the knight
+		// breaks the cage and slays three slimes.
 		Input.Press(KeyCode.E);
 		Assert.True(GameHost.RunUntil(() => knight.room != null && knight.room.roomNumber == 1 && !knight.TransitioningRooms && !CameraManager.instance.IsTransitioningToRoom, 150));
-		PlayerManager.Instance.secretBlockerSpawnChance = 1f;
-		GridObject crate = knight.room.AddGridObject(Prefab("Prefabs/Decoration/Crate"), new IntVector2(4, 5), true);
-		Assert.True(crate.poolable);
 		Assert.True(PlayerManager.Instance.SecretHeroBlockerSpawnedThisRun);
+		Assert.DoesNotContain(knight.room.gridObjects, x => x.id == "crate");
 		GridObject cage = knight.room.gridObjects.Single(x => x.id == "secret_cage");
-		Assert.Equal(new IntVector2(4, 5), cage.gridPos);
+		Assert.Equal(new IntVector2(0, 4), cage.gridPos);
 		cage.health.DamageHealth(knight.attack, cage.health.hearts, false);
 		for (int i = 0; i < 3; i++)
 		{

@@ -60,14 +60,20 @@ public class QuestJobsTests : GameTest
 		Assert.Equal(TutorialManager.Instance.KnightId, Hero.id);
 		Assert.Equal(RoomFragmentType.TutorialKnight1, Hero.room.fragments[0].type);
 
-		// The first room's quest: five steps forward.
+		// The first room's quest: five steps forward. Its hint shows as the knight stands in the room's first row (his
+		// collider meets its trigger), beside its theater room, until his first step.
 		Quest walk = TutorialManager.GetCustomTutorialQuestForRoom(0);
 		Assert.Equal(QuestEventType.MoveForward, walk.Data.Type);
+		TriggerEnter(Hero.room.gridObjects.Single(x => x.id == "walk_hint").GetComponent<TutorialUITrigger>(), Hero.GetComponent<Collider>());
+		Assert.True(TutorialUIOverlay.Instance.Launched);
+		Assert.Equal("Tap to step forward.", GameHost.Get<LootyText>(TutorialUIOverlay.Instance, "text").TextMesh.text);
+		Assert.NotNull(Object.FindObjectOfType<TheaterRoom>());
 		for (int i = 0; i < 8 && !walk.completed; i++)
 		{
 			Tap();
 		}
 		Assert.True(walk.completed);
+		Assert.False(TutorialUIOverlay.Instance.Launched);
 
 		// The knight dies: his quests pay their keys, then the prize machine gives the archer.
 		Die();
@@ -97,6 +103,22 @@ public class QuestJobsTests : GameTest
 		Play();
 		Assert.Equal(TutorialManager.Instance.ArcherId, Hero.id);
 		Assert.Equal(RoomFragmentType.TutorialArcher1, Hero.room.fragments[0].type);
+		// She walks up to a slime and turns to it: her attack's event shoots the arrow that slays it.
+		for (int i = 0; i < 5; i++)
+		{
+			Tap();
+		}
+		Swipe(IntVector2.left);
+		GridObject slime = Hero.room.gridObjects.Single(x => x.type == GridObjectType.Monster && x.gridPos == Hero.gridPos + IntVector2.up);
+		Swipe(IntVector2.up);
+		Assert.True(Hero.animator.GetBool("attack"));
+		Hero.attack.FireAllLaunchers();
+		Frames(1);
+		Projectile arrow = Object.FindObjectOfType<Projectile>();
+		Assert.Same(Hero, arrow.launcher.owner);
+		TriggerEnter(arrow, slime.GetComponent<Collider>());
+		Assert.True(slime.health.dead);
+		Assert.Equal(1, TutorialManager.GetCustomTutorialQuestForRoom(0).currentProgress);
 		Die();
 		WaitForScreen(InterfaceScreenType.Quests, 120);
 		Assert.True(GameHost.RunUntil(() => !TutorialManager.IsTutorialInProgress, 300));
