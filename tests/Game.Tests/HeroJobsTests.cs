@@ -50,7 +50,7 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(2, rows.Length);
 		Assert.False(GameHost.Get<LootyButton>(rows[0], "_selectButton").disabledAndHidden);
 		Assert.True(GameHost.Get<LootyButton>(rows[1], "_selectButton").disabledAndHidden);
-		GameHost.Get<LootyButton>(rows[0], "_selectButton").onClick.Invoke();
+		Press("_selectButton", rows[0]);
 		Frames(25);
 		Assert.Equal(0f, GameHost.Get<CanvasGroup>(screen, "costumeOverlayGroup").alpha);
 		// Shown on the cutout's middle tile, he turns to each side in turn.

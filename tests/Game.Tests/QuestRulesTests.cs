@@ -128,7 +128,7 @@ public class QuestRulesTests : GameTest
 			// With no ad to watch, the skip is not offered at all.
 			Assert.Equal(!adWatched, GameHost.Get<LootyButton>(panel, "skip").disabledAndHidden);
 			Quest quest = panel.quest;
-			GameHost.Get<LootyButton>(panel, "skip").onClick.Invoke();
+			Press("skip", panel);
 			Press("confirmButton", dialog);
 			Frames(40);
 			Assert.Equal(!adWatched, QuestsManager.Instance.SortedQuests.Contains(quest));
