@@ -215,7 +215,11 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 			if (gridObject != null && gridObject.room != null)
 			{
 				spawned = gridObject.room.AddGridObject(objectToSpawn, gridObject.gridPos, true, gridObject);
-				MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
+				// The room refuses a tile where another may not be replaced.
+				if (spawned != null)
+				{
+					MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
+				}
 			}
 			else
 			{
@@ -247,7 +251,10 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 		if (this.gridObject != null && this.gridObject.room != null)
 		{
 			gridObject = this.gridObject.room.AddGridObject(objectToSpawn, gridPos, true, this.gridObject);
-			MitabexHelper.SetLayerRecursively(gridObject, base.gameObject.layer);
+			if (gridObject != null)
+			{
+				MitabexHelper.SetLayerRecursively(gridObject, base.gameObject.layer);
+			}
 		}
 		else
 		{

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules a run rests on: spawn chances, path finding through a room, and health.
+// The rules a run rests on: spawn chances, path finding through a room, health, and one effect tile a cell.
 public class RunRulesTests : GameTest
 {
 	[Fact]
@@ -82,5 +82,27 @@ public class RunRulesTests : GameTest
 		hero.DamageHealth(blow, 1, false, true);
 		Assert.True(hero.dead);
 		Assert.Equal(0, hero.hearts);
+	}
+
+	[Fact]
+	public void ASlimeLeavesOneStickyTileACellAndMovesOnWhereTheRoomRefusesASecond()
+	{
+		BootAfterTutorial();
+		Room room = Hero.room;
+		GridObject slime = room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(1, 2), true);
+		// Moved by the test alone, not by its hunt.
+		slime.GetComponent<Chaser>().StopAllCoroutines();
+		IntVector2 cell = slime.gridPos;
+		IntVector2 beside = cell + IntVector2.right;
+
+		// Off its cell, back, and off again: a sticky tile already lies there, so the second is refused.
+		foreach (IntVector2 to in new[] { beside, cell, beside })
+		{
+			slime.movement.MoveTo(to);
+			Frames(20);
+		}
+		Assert.Equal(beside, slime.gridPos);
+		Assert.Single(room.gridObjects, x => x.id == "slime_tile" && x.gridPos == cell);
+		AssertNoExceptions();
 	}
 }
