@@ -32,7 +32,8 @@ public static class PlaceholderPrefabs
 		Boss.ExperienceType = ExperienceRewardType.EasyBoss;
 		Hearts(Boss, 3);
 		Make<GridObject>("Prefabs/Monsters/Dummy", "Dummy", "dummy", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(BoxCollider)).canSpawn = false;
-		Make<GridObject>("Prefabs/Treasure/Coin", "Coin", CoinId, GridObjectType.Treasure, typeof(Pickup), typeof(BoxCollider));
+		// A coin (as a slime's tile below) feels the hero step in: its collider is a trigger.
+		Make<GridObject>("Prefabs/Treasure/Coin", "Coin", CoinId, GridObjectType.Treasure, typeof(Pickup), typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
 		GridObject chest = Make<GridObject>("Prefabs/Treasure/Chest", "Chest", "chest", GridObjectType.Treasure, typeof(Animator), typeof(Chest));
 		Make<GridObject>("Prefabs/Decoration/Rock", "Rock", "rock", GridObjectType.Decoration, typeof(MovementBlocker)).GetComponent<MovementBlocker>().isDynamic = false;
 		GridObject slimeTile = Make<GridObject>("Prefabs/EffectTiles/SlimeTile", "Slime Tile", "slime_tile", GridObjectType.EffectTile, typeof(BoxCollider), typeof(Rigidbody), typeof(EffectTile));
@@ -84,10 +85,12 @@ public static class PlaceholderPrefabs
 		shield.BlockMeleeFront = true;
 		// A slime leaves a sticky tile where it moves; a hero who shakes one off has stepped in mucus.
 		slimeTile.GetComponent<EffectTile>().type = EffectTileType.Sticky;
+		slimeTile.GetComponent<BoxCollider>().isTrigger = true;
 		slimeTile.deathQuestType = QuestEventType.StepMucus;
 		slime.GetComponent<SpawnOnEvent>().objectToSpawn = slimeTile;
-		Projectile arrow = Make<Projectile>("Prefabs/Projectiles/Arrow", "Arrow", "arrow", GridObjectType.Projectile, typeof(Attack), typeof(Rigidbody), typeof(BoxCollider));
-		arrow.GetComponent<BoxCollider>().isTrigger = true;
+		// An arrow's collider (the one a projectile requires, with its Rigidbody) is a trigger.
+		Projectile arrow = Make<Projectile>("Prefabs/Projectiles/Arrow", "Arrow", "arrow", GridObjectType.Projectile, typeof(Attack));
+		arrow.GetComponent<Collider>().isTrigger = true;
 		// The arrow trap and the archer shoot arrows from the tile ahead.
 		foreach (GridObject shooter in new[] { arrowTrap, archer })
 		{

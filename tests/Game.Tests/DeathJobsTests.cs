@@ -14,8 +14,7 @@ public class DeathJobsTests : GameTest
 		Play();
 		Yodo1Manager.adsAvailableForTests = true;
 		Die();
-		Assert.Equal(InterfaceScreenType.Continue, Screen);
-		Frames(15);
+		WaitForScreen(InterfaceScreenType.Continue);
 		Press("adButton");
 
 		Assert.Contains("ShowVideoAd watched", Yodo1Manager.requests);
@@ -71,7 +70,8 @@ public class DeathJobsTests : GameTest
 		Assert.Equal(score, Part<LootyText>("scoreText").UnlocalizedTitle);
 		Assert.Equal(score, Part<LootyText>("lootyScoreText").UnlocalizedTitle);
 		Assert.Equal(new[] { "Total " + score }, Yodo1Manager.leaderboardScores);
-		Press("Leaderboard Button");
+		WaitForScreen(InterfaceScreenType.Highscore);
+		Press("leaderboardGroup/Leaderboard Button");
 		Assert.Contains("OpenLeaderboard Total", Yodo1Manager.requests);
 
 		// The game opened again reads the highscore back from its save.
@@ -81,46 +81,66 @@ public class DeathJobsTests : GameTest
 	}
 
 	[Fact]
-	public void GameOverActionsRefuseTheAdAndTheUnpaidSaleAndHandOnRateShareAndLeaderboards()
+	public void GameOverActionsShowEachOfferInItsRowAndHandOnDoubleGoldRateSaleShareAndLeaderboards()
 	{
 		BootAfterTutorial();
-		Play();
-		// A sale is offered every third game over.
-		for (int loop = 1; loop <= 3; loop++)
+		Yodo1Manager.adsAvailableForTests = true;
+		// Each loop's game over: a coin taken, the continue turned down, on through the score.
+		for (int loop = 1; loop <= 4; loop++)
 		{
 			if (loop > 1)
 			{
 				Press("Replay Button");
 				Frames(1);
 				Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
-				Play();
+			}
+			Play();
+			SaveManager.Instance.AddCoins(loop == 4 ? 10 : 1, CoinSourceReason.Pickup);
+			// A third hero unlocked (after the knight) brings the rating prompt to the next game over.
+			if (loop == 2)
+			{
+				SaveManager.Instance.UnlockSpecificCharacter("farmer");
+				SaveManager.Instance.UnlockSpecificCharacter("captain");
 			}
 			Die();
+			WaitForScreen(InterfaceScreenType.Continue);
+			Press("No Thanks Button");
 			NextFromScore();
 			Assert.True(PassTo(InterfaceScreenType.GameOverActions, 300));
-			Assert.Equal(loop == 3, Part<CanvasGroup>("saleGroup").alpha == 1);
+			// Double gold wants 10 coins this run; the rating prompt wins over the sale, offered every third game over.
+			Assert.Equal(loop == 4, Pressable("doubleGoldRowGroup/doubleGoldButtonGroup/Double Gold Button"));
+			Assert.Equal(loop == 2, Pressable("rateGameGroup/Rate Button"));
+			Assert.Equal(loop == 3, Pressable("saleGroup/saleButton"));
+			Yodo1Manager.requests.Clear();
+			if (loop == 1)
+			{
+				Press("leaderboardGroup/Leaderboards Button");
+				Press("Share Button");
+				Press("deathGroup/Share Button", Object.FindObjectOfType<ShareOverlay>());
+				Assert.Equal("OpenLeaderboard all", Yodo1Manager.requests[0]);
+				Assert.StartsWith("Share ", Yodo1Manager.requests[1]);
+				Assert.EndsWith(" with image", Yodo1Manager.requests[1]);
+			}
+			if (loop == 2)
+			{
+				Press("rateGameGroup/Rate Button");
+				Assert.Equal(new[] { "RateGame" }, Yodo1Manager.requests);
+			}
+			// The sale's purchase answers unpaid: the pirate stays locked and the screen stays.
+			if (loop == 3)
+			{
+				Press("saleGroup/saleButton");
+				Assert.Equal(new[] { "Purchase pirate_package unpaid" }, Yodo1Manager.requests);
+				Assert.False(SaveManager.Instance.IsHeroUnlocked("pirate"));
+				Assert.Equal(InterfaceScreenType.GameOverActions, Screen);
+			}
 		}
-		int coins = SaveManager.Instance.Coins;
-		Yodo1Manager.requests.Clear();
-
-		// No ad: the double gold row is not offered, and its button is refused.
-		Assert.Equal(0, Part<CanvasGroup>("doubleGoldRowGroup").alpha);
-		Press("Double Gold Button");
+		// The watched ad pays the run's coins once more, and the offer is gone.
+		int coins = SaveManager.Instance.Coins + SaveManager.Instance.coinsThisRun;
+		Press("doubleGoldRowGroup/doubleGoldButtonGroup/Double Gold Button");
+		Assert.Equal(new[] { "ShowVideoAd watched" }, Yodo1Manager.requests);
 		Assert.Equal(coins, SaveManager.Instance.Coins);
-		Assert.True(Object.FindObjectOfType<DialogOverlay>().IsActive);
-
-		// The sale's purchase answers unpaid: the pirate stays locked and the screen stays.
-		Press("saleButton");
-		Assert.False(SaveManager.Instance.IsHeroUnlocked("pirate"));
-		Assert.Equal(InterfaceScreenType.GameOverActions, Screen);
-
-		Press("Rate Button");
-		Press("Leaderboards Button");
-		Press("Share Button");
-		Press("deathGroup/Share Button", Object.FindObjectOfType<ShareOverlay>());
-		Assert.Equal(new[] { "ShowVideoAd not ready", "Purchase pirate_package unpaid", "RateGame", "OpenLeaderboard all" }, Yodo1Manager.requests.Take(4));
-		Assert.StartsWith("Share ", Yodo1Manager.requests[4]);
-		Assert.EndsWith(" with image", Yodo1Manager.requests[4]);
+		Assert.False(Pressable("doubleGoldRowGroup/doubleGoldButtonGroup/Double Gold Button"));
 		AssertNoExceptions();
 	}
 

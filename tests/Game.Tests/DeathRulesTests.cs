@@ -93,9 +93,9 @@ public class DeathRulesTests : GameTest
 		Input.Press(KeyCode.Escape);
 		Frames(1);
 		Assert.True(GameHost.RunUntil(() => ScreenIsIn, 60));
-		Assert.Equal(1f, Part<CanvasGroup>("quitButtonGroup").alpha);
+		Assert.Equal(1f, Part<CanvasGroup>("Buttons/quitButtonGroup").alpha);
 
-		Press("quitButtonGroup/Quit Button");
+		Press("Buttons/quitButtonGroup/Quit Button");
 		Assert.Null(Hero);
 		Assert.Equal(InterfaceScreenType.ScoreResults, Screen);
 		Assert.Equal(1f, Time.timeScale);

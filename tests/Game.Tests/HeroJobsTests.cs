@@ -29,7 +29,7 @@ public class HeroJobsTests : GameTest
 		Assert.Equal("knight", screen.SelectedPlayer.id);
 		Scroll(-1f);
 		Assert.Equal("pirate", screen.SelectedPlayer.id);
-		Press("selectCharacterButton");
+		Press("buttonGroup/selectCharacterButton");
 		Frames(5);
 		Assert.Equal(1f, GameHost.Get<CanvasGroup>(screen, "specialGroup").alpha);
 		Assert.Equal("Pirate + Gold", GameHost.Get<LootyText>(screen, "specialTitle").TextMesh.text);
@@ -44,12 +44,13 @@ public class HeroJobsTests : GameTest
 		// The knight's costumes: the base one, and one that his level 2 brings.
 		Scroll(1f);
 		Assert.Equal("knight", screen.SelectedPlayer.id);
-		Press("selectCharacterCostumeButton");
+		Press("buttonGroup/selectCharacterCostumeButton");
 		Frames(5);
 		CostumeSelectRow[] rows = GameHost.Get<Transform>(screen, "costumesRowContainer").GetComponentsInChildren<CostumeSelectRow>();
 		Assert.Equal(2, rows.Length);
 		Assert.False(GameHost.Get<LootyButton>(rows[0], "_selectButton").disabledAndHidden);
 		Assert.True(GameHost.Get<LootyButton>(rows[1], "_selectButton").disabledAndHidden);
+		Assert.Equal("Unlocks at level 2", GameHost.Get<LootyText>(rows[1], "_lockedText").TextMesh.text);
 		Press("_selectButton", rows[0]);
 		Frames(25);
 		Assert.Equal(0f, GameHost.Get<CanvasGroup>(screen, "costumeOverlayGroup").alpha);
@@ -57,7 +58,7 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(new IntVector2(2, 3), screen.SelectedPlayer.gridPos);
 		Assert.True(GameHost.RunUntil(() => screen.SelectedPlayer.facingDirection == IntVector2.right, 90));
 
-		Press("selectCharacterButton");
+		Press("buttonGroup/selectCharacterButton");
 		Frames(30);
 		Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
 		Assert.Equal("knight", SaveManager.Instance.CurrentCharacterID);
@@ -94,8 +95,10 @@ public class HeroJobsTests : GameTest
 		{
 			SaveManager.Instance.AddCoins(SaveManager.Instance.CostToUnlockNewCharacter - SaveManager.Instance.Coins, CoinSourceReason.Quest);
 		}
-		// From the start screen, or again from the hero just pulled.
-		Press(Screen == InterfaceScreenType.CharacterUnlocked ? "normalButtonsGroup/prizeMachineButton" : "Prize Machine Button");
+		// From the start screen, or again from the hero just pulled, once its button is in.
+		string button = Screen == InterfaceScreenType.CharacterUnlocked ? "normalButtonsGroup/prizeMachineButton" : "Prize Machine Button";
+		Assert.True(GameHost.RunUntil(() => Pressable(button), 90));
+		Press(button);
 		WaitForScreen(InterfaceScreenType.PrizeMachine);
 		PrizeMachineInterfaceScreen machine = Current<PrizeMachineInterfaceScreen>();
 		Assert.True(GameHost.Get<LootyButton>(machine, "useMachineButton").interactable);
@@ -163,7 +166,7 @@ public class HeroJobsTests : GameTest
 	{
 		Press("normalButtonsGroup/heroSelectButton");
 		WaitForScreen(InterfaceScreenType.CharacterSelect);
-		Press("selectCharacterButton");
+		Press("buttonGroup/selectCharacterButton");
 		Play(false);
 		return Hero;
 	}
@@ -207,7 +210,7 @@ public class HeroJobsTests : GameTest
 		Press("Heroes Button");
 		WaitForScreen(InterfaceScreenType.CharacterSelect);
 		Random.InitState(6);
-		Press("selectCharacterButton");
+		Press("buttonGroup/selectCharacterButton");
 		Play(false);
 		Player knight = Hero;
 		// On through the first room (the game's E key), to the cage in the place of the next room's crate; the knight

@@ -52,16 +52,11 @@ public class OptionsJobsTests : GameTest
 		Assert.Same(GameHost.Get<Sprite>(options, "playMusicOff"), GameHost.Get<LootyButton>(options, "playMusicButton").IconSprite);
 		Assert.False(GameHost.Get<LootyButton>(options, "playMusicButton").interactable);
 
-		// Recording asks the player to sign in first; the stand-in refuses, and recording stays off.
-		Press("recordingGroup/recordingButton");
-		DialogOverlay dialog = Any<DialogOverlay>();
-		Assert.True(dialog.IsActive);
-		Assert.Equal("Sign in to use this feature?", GameHost.Get<LootyText>(dialog, "title").TextMesh.text);
-		Press("confirmButton", dialog);
+		// This machine cannot record: the recording row is hidden. Sign-in is refused by the stand-in.
+		Assert.False(Pressable("recordingGroup/recordingButton"));
 		Press("loginGroup/loginButton");
 		Frames(2);
-		Assert.Equal(new[] { "Sign-in failed.", "Sign-in failed." }, Yodo1Manager.toasts);
-		Assert.False(RecordingManager.EnabledRecording);
+		Assert.Equal(new[] { "Sign-in failed." }, Yodo1Manager.toasts);
 		Assert.Equal("Sign in", GameHost.Get<LootyButton>(options, "loginButton").LootyText.TextMesh.text);
 
 		Press("Restore Button");
@@ -162,8 +157,7 @@ public class OptionsJobsTests : GameTest
 		Press("qualityButton");
 		Press("qualityButton");
 		Press("playSoundsButton");
-		Press("recordingGroup/recordingButton");
-		Assert.Equal(new[] { "Design ButtonClicked:Options:SetQuality:Extra", "Design ButtonClicked:Options:SetQuality:Fast", "Design ButtonClicked:Options:SetMuted:True", "Design ButtonClicked:Options:SetRecording:False" }, GameAnalytics.events);
+		Assert.Equal(new[] { "Design ButtonClicked:Options:SetQuality:Extra", "Design ButtonClicked:Options:SetQuality:Fast", "Design ButtonClicked:Options:SetMuted:True" }, GameAnalytics.events);
 
 		Press("Close Button");
 		WaitForScreen(InterfaceScreenType.StartOfRun);

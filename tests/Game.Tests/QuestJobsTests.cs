@@ -41,7 +41,7 @@ public class QuestJobsTests : GameTest
 		Assert.Equal(0, SaveManager.Instance.LevelKeys);
 		Assert.All(quests, x => Assert.True(x.rewarded));
 
-		Press("openChestButton");
+		Press("chestLargeGroup/openChestButton");
 		Frames(150);
 		Assert.Equal(coins + 50, SaveManager.Instance.Coins);
 		Assert.Equal(1, SaveManager.Instance.RewardedLevel);
@@ -95,7 +95,7 @@ public class QuestJobsTests : GameTest
 		Press("normalButtonsGroup/heroSelectButton");
 		WaitForScreen(InterfaceScreenType.CharacterSelect, 200);
 		Assert.Equal(TutorialManager.Instance.ArcherId, Current<CharacterSelectInterfaceScreen>().SelectedPlayer.id);
-		Press("selectCharacterButton");
+		Press("buttonGroup/selectCharacterButton");
 		Assert.Equal(TutorialStage.ArcherTutorial, TutorialManager.CurrentStage);
 		WaitForScreen(InterfaceScreenType.StartOfRun, 200);
 

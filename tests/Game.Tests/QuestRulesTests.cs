@@ -126,15 +126,18 @@ public class QuestRulesTests : GameTest
 			Frames(60);
 			QuestPanel panel = GameHost.Get<List<QuestPanel>>(InterfaceManager.Instance.CurrentScreen, "questPanels")[0];
 			// With no ad to watch, the skip is not offered at all.
-			Assert.Equal(!adWatched, GameHost.Get<LootyButton>(panel, "skip").disabledAndHidden);
-			Quest quest = panel.quest;
-			Press("skip", panel);
-			Press("confirmButton", dialog);
-			Frames(40);
-			Assert.Equal(!adWatched, QuestsManager.Instance.SortedQuests.Contains(quest));
-			Assert.Equal(adWatched, panel.quest != quest);
-			Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count);
-			Press("continueButtonGroup/continueButton");
+			Assert.Equal(adWatched, Pressable("skip", panel));
+			if (adWatched)
+			{
+				Quest quest = panel.quest;
+				Press("skip", panel);
+				Press("confirmButton", dialog);
+				Frames(40);
+				Assert.DoesNotContain(quest, QuestsManager.Instance.SortedQuests);
+				Assert.NotSame(quest, panel.quest);
+				Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count);
+			}
+			Press(QuestsContinue);
 		}
 		AssertNoExceptions();
 	}
