@@ -80,67 +80,69 @@ public class DeathJobsTests : GameTest
 		AssertNoExceptions();
 	}
 
+	const string DoubleGold = "doubleGoldRowGroup/doubleGoldButtonGroup/Double Gold Button";
+
+	// A run from the start screen in which the hero takes coins and falls; with an ad ready the player turns the continue
+	// down, and goes on through the score to the game over actions. The offers that can be pressed: double gold, rating, sale.
+	static bool[] GameOverOffers(int coinsTaken)
+	{
+		Play();
+		SaveManager.Instance.AddCoins(coinsTaken, CoinSourceReason.Pickup);
+		Die();
+		WaitForScreen(InterfaceScreenType.Continue);
+		Press("No Thanks Button");
+		NextFromScore();
+		Assert.True(PassTo(InterfaceScreenType.GameOverActions, 300));
+		Yodo1Manager.requests.Clear();
+		return new[] { Pressable(DoubleGold), Pressable("rateGameGroup/Rate Button"), Pressable("saleGroup/saleButton") };
+	}
+
+	static void Replay()
+	{
+		Press("Replay Button");
+		Frames(1);
+		Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
+	}
+
 	[Fact]
 	public void GameOverActionsShowEachOfferInItsRowAndHandOnDoubleGoldRateSaleShareAndLeaderboards()
 	{
 		BootAfterTutorial();
 		Yodo1Manager.adsAvailableForTests = true;
-		// Each loop's game over: a coin taken, the continue turned down, on through the score.
-		for (int loop = 1; loop <= 4; loop++)
-		{
-			if (loop > 1)
-			{
-				Press("Replay Button");
-				Frames(1);
-				Assert.Equal(InterfaceScreenType.StartOfRun, Screen);
-			}
-			Play();
-			SaveManager.Instance.AddCoins(loop == 4 ? 10 : 1, CoinSourceReason.Pickup);
-			// A third hero unlocked (after the knight) brings the rating prompt to the next game over.
-			if (loop == 2)
-			{
-				SaveManager.Instance.UnlockSpecificCharacter("farmer");
-				SaveManager.Instance.UnlockSpecificCharacter("captain");
-			}
-			Die();
-			WaitForScreen(InterfaceScreenType.Continue);
-			Press("No Thanks Button");
-			NextFromScore();
-			Assert.True(PassTo(InterfaceScreenType.GameOverActions, 300));
-			// Double gold wants 10 coins this run; the rating prompt wins over the sale, offered every third game over.
-			Assert.Equal(loop == 4, Pressable("doubleGoldRowGroup/doubleGoldButtonGroup/Double Gold Button"));
-			Assert.Equal(loop == 2, Pressable("rateGameGroup/Rate Button"));
-			Assert.Equal(loop == 3, Pressable("saleGroup/saleButton"));
-			Yodo1Manager.requests.Clear();
-			if (loop == 1)
-			{
-				Press("leaderboardGroup/Leaderboards Button");
-				Press("Share Button");
-				Press("deathGroup/Share Button", Object.FindObjectOfType<ShareOverlay>());
-				Assert.Equal("OpenLeaderboard all", Yodo1Manager.requests[0]);
-				Assert.StartsWith("Share ", Yodo1Manager.requests[1]);
-				Assert.EndsWith(" with image", Yodo1Manager.requests[1]);
-			}
-			if (loop == 2)
-			{
-				Press("rateGameGroup/Rate Button");
-				Assert.Equal(new[] { "RateGame" }, Yodo1Manager.requests);
-			}
-			// The sale's purchase answers unpaid: the pirate stays locked and the screen stays.
-			if (loop == 3)
-			{
-				Press("saleGroup/saleButton");
-				Assert.Equal(new[] { "Purchase pirate_package unpaid" }, Yodo1Manager.requests);
-				Assert.False(SaveManager.Instance.IsHeroUnlocked("pirate"));
-				Assert.Equal(InterfaceScreenType.GameOverActions, Screen);
-			}
-		}
-		// The watched ad pays the run's coins once more, and the offer is gone.
+		// Double gold wants 10 coins this run; leaderboards and sharing are always offered.
+		Assert.Equal(new[] { false, false, false }, GameOverOffers(1));
+		Press("leaderboardGroup/Leaderboards Button");
+		Press("Share Button");
+		Press("deathGroup/Share Button", Object.FindObjectOfType<ShareOverlay>());
+		Assert.Equal("OpenLeaderboard all", Yodo1Manager.requests[0]);
+		Assert.StartsWith("Share ", Yodo1Manager.requests[1]);
+		Assert.EndsWith(" with image", Yodo1Manager.requests[1]);
+
+		// A third hero unlocked (after the knight) brings the rating prompt to the next game over.
+		Replay();
+		SaveManager.Instance.UnlockSpecificCharacter("farmer");
+		SaveManager.Instance.UnlockSpecificCharacter("captain");
+		Assert.Equal(new[] { false, true, false }, GameOverOffers(1));
+		Press("rateGameGroup/Rate Button");
+		Assert.Equal(new[] { "RateGame" }, Yodo1Manager.requests);
+
+		// A sale is offered every third game over (the rating prompt wins over it). Its purchase answers unpaid: the
+		// pirate stays locked and the screen stays.
+		Replay();
+		Assert.Equal(new[] { false, false, true }, GameOverOffers(1));
+		Press("saleGroup/saleButton");
+		Assert.Equal(new[] { "Purchase pirate_package unpaid" }, Yodo1Manager.requests);
+		Assert.False(SaveManager.Instance.IsHeroUnlocked("pirate"));
+		Assert.Equal(InterfaceScreenType.GameOverActions, Screen);
+
+		// With 10 coins the watched ad pays the run's coins once more, and the offer is gone.
+		Replay();
+		Assert.Equal(new[] { true, false, false }, GameOverOffers(10));
 		int coins = SaveManager.Instance.Coins + SaveManager.Instance.coinsThisRun;
-		Press("doubleGoldRowGroup/doubleGoldButtonGroup/Double Gold Button");
+		Press(DoubleGold);
 		Assert.Equal(new[] { "ShowVideoAd watched" }, Yodo1Manager.requests);
 		Assert.Equal(coins, SaveManager.Instance.Coins);
-		Assert.False(Pressable("doubleGoldRowGroup/doubleGoldButtonGroup/Double Gold Button"));
+		Assert.False(Pressable(DoubleGold));
 		AssertNoExceptions();
 	}
 
