@@ -109,7 +109,9 @@ public class EffectTile : MonoBehaviour, IPoolableComponent {
         // Pooled tiles come back dead, so the flag must be cleared before reuse.
         dead = false;
         if (diesImmediately) {
-            animator.SetTriggerIfExists("die");
+            if (animator) {
+                animator.SetTriggerIfExists("die");
+            }
             Die();
         } else {
             if (animator) {

@@ -136,9 +136,8 @@ public class GridObjectSpawner : MonoBehaviour {
             foreach (Behaviour behaviour in preview.GetComponentsInChildren<Behaviour>()) {
                 behaviour.enabled = false;
             }
-            foreach (Renderer renderer in newGhost.GetComponentsInChildren<Renderer>()) {
-                // Keys are the prefab's renderers, not the ghost copies, so RecolorGhost's lookup
-                // on ghost renderers only restores materials if the two are the same objects.
+            foreach (Renderer renderer in preview.GetComponentsInChildren<Renderer>()) {
+                // Keys are the ghost copies' renderers, which RecolorGhost looks up to restore.
                 originalMaterials.Add(renderer, renderer.sharedMaterial);
             }
             currentGhost.gameObject.AddComponent(typeof(DestroyOnLoad));

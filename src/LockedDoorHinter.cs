@@ -28,8 +28,6 @@ public class LockedDoorHinter : MonoBehaviour
         for (int i = 0; i < monsters.Count; i++)
         {
             Animator markerAnimator;
-            // Markers left from a larger earlier call are neither hidden nor retargeted when fewer
-            // monsters are passed.
             if (i < monsterMarkers.Count)
             {
                 markerAnimator = monsterMarkers[i];
@@ -45,6 +43,12 @@ public class LockedDoorHinter : MonoBehaviour
             markerAnimator.transform.position = monsters[i].transform.position;
             markerAnimator.SetTrigger("show");
         }
+        // Markers left from a larger earlier call are destroyed when fewer monsters are passed.
+        for (int i = monsters.Count; i < monsterMarkers.Count; i++)
+        {
+            Destroy(monsterMarkers[i].gameObject);
+        }
+        monsterMarkers.RemoveRange(monsters.Count, monsterMarkers.Count - monsters.Count);
     }
 
     public void Hide()

@@ -677,7 +677,7 @@ public class Room : MonoBehaviour {
 			path.Add(pos);
 		}
 
-		return new PathResult(resultType, path, costSoFar[costSoFar.Keys.Last()], offender);
+		return new PathResult(resultType, path, costSoFar[goalPos], offender);
 	}
 
 	private IntVector2 DequeueLowestPriority(List<PriorityLocation> priorityQueue) {

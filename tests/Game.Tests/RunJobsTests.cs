@@ -205,6 +205,18 @@ public class RunJobsTests : GameTest
 		Assert.Equal("1", GameHost.Get<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<GameplayInterface>(), "doorsText").text);
 		Assert.Equal(second.transform.position.x + 2, CameraManager.instance.transform.position.x, 1);
 		Assert.True(second.door.locked);
+
+		// Stepping out through the locked door points out the monsters still standing: with one fewer, one marker fewer.
+		LockedDoorHinter hinter = new GameObject("Hinter", typeof(Animator), typeof(LockedDoorHinter)).GetComponent<LockedDoorHinter>();
+		hinter.transform.SetParent(second.door.transform, false);
+		hinter.MonsterMarkerPrefab = new GameObject("Marker", typeof(Animator), typeof(FollowGameObject));
+		List<GridObject> monsters = second.gridObjects.Where(x => x.type == GridObjectType.Monster).ToList();
+		IntVector2 exit = second.door.gridObject.gridPos + IntVector2.up;
+		Assert.False(second.CanMoveToPos(exit, Hero));
+		monsters[0].BecomePoolableAndDisableComponents();
+		Assert.False(second.CanMoveToPos(exit, Hero));
+		Frames(1);
+		Assert.Equal(monsters.Skip(1).Select(x => x.transform), Object.FindObjectsOfType<FollowGameObject>().Select(x => x.target).Where(x => monsters.Any(m => m.transform == x)));
 		// The room after it is built, and the one left behind is cleared away.
 		Assert.Contains(Resources.FindObjectsOfTypeAll<Room>(), x => x.roomNumber == 2);
 		Frames(150);

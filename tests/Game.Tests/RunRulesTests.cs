@@ -30,6 +30,8 @@ public class RunRulesTests : GameTest
 		PathResult around = room.GetPathToGridPos(new IntVector2(0, 3), new IntVector2(0, 5), null);
 		Assert.Equal(PathResultType.ReachedGoal, around.resultType);
 		Assert.Equal(4, around.positions.Count);
+		// A path past a rock costs its steps, not the rock's tile.
+		Assert.Equal(2, room.GetPathToGridPos(new IntVector2(1, 3), new IntVector2(1, 5), null).pathCost);
 		Assert.DoesNotContain(new IntVector2(0, 4), around.positions);
 		Assert.Equal(PathResultType.StartIsGoal, room.GetPathToGridPos(new IntVector2(1, 1), new IntVector2(1, 1), null).resultType);
 		Assert.Equal(PathResultType.OutOfBounds, room.GetPathToGridPos(new IntVector2(1, 1), new IntVector2(5, 1), null).resultType);
@@ -103,6 +105,12 @@ public class RunRulesTests : GameTest
 		}
 		Assert.Equal(beside, slime.gridPos);
 		Assert.Single(room.gridObjects, x => x.id == "slime_tile" && x.gridPos == cell);
+
+		// A tile made to die at once dies as it comes from the pool, and goes back to it.
+		Prefab("Prefabs/EffectTiles/SlimeTile").GetComponent<EffectTile>().diesImmediately = true;
+		GridObject brief = room.AddGridObject(Prefab("Prefabs/EffectTiles/SlimeTile"), new IntVector2(3, 3), true);
+		Frames(15);
+		Assert.DoesNotContain(brief, room.gridObjects);
 		AssertNoExceptions();
 	}
 }
