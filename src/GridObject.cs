@@ -226,7 +226,7 @@ public class GridObject : PoolableObject, IPoolable {
     public Action<IntVector2> OnSetFacingDirection;
 
     private void RefreshDetectable() {
-        _detectable = !_stealthed;
+        SetDetectable(!_stealthed);
     }
 
     private void SetDetectable(bool detectable) {

@@ -232,6 +232,8 @@ public class Movement : MonoBehaviour, IPoolableComponent
 			}
 			animator.SetTriggerIfExists("move");
 			StartMovement(gridPos);
+			// A move still running is stopped, so only one routine drives the piece.
+			StopMoveRoutine();
 			moveRoutine = AnimateMoveTo(gridPos);
 			if (base.gameObject.activeInHierarchy)
 			{

@@ -23,6 +23,8 @@ public class RollingBoxMovement : Movement
 	public delegate void SmashHandler();
 	public event SmashHandler onSmash;
 
+	private bool _reversing;
+
 	#region Movement
 
 	public override MovementResult TryMoveTo(IntVector2 toPos, bool andRotate = true, bool checkMovementCooldown = true)
@@ -93,13 +95,17 @@ public class RollingBoxMovement : Movement
 
 		if (blocked)
 		{
-			// On a blocked tile the box reverses and immediately tries to roll the other way; the
-			// cancelled cooldown lets that retry run. If both sides are blocked this recurses
-			// again.
+			// On a blocked tile the box reverses and immediately tries once to roll the other way;
+			// the cancelled cooldown lets that retry run. If both sides are blocked it stays put.
 			gridObject.facingDirection = gridObject.gridPos - toPos;
 
-			Cooldown.Cancel();
-			TryMoveTo(gridObject.facingGridPos);
+			if (!_reversing)
+			{
+				_reversing = true;
+				Cooldown.Cancel();
+				TryMoveTo(gridObject.facingGridPos);
+				_reversing = false;
+			}
 
 			return MovementResult.Turned;
 		}

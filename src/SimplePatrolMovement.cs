@@ -115,14 +115,15 @@ public class SimplePatrolMovement : Movement
 			Cooldown.Cancel();
 
 			// First block turns and retries; a second consecutive block (still stuck after
-			// turning) gives up with Failed instead of bouncing forever.
+			// turning) returns Failed and tries again half a second later, unless pooled by then,
+			// instead of bouncing forever.
 			if (!_checkIfStuck)
 			{
 				_checkIfStuck = true;
 			}
 			else
 			{
-				DelayAction(() => TryMoveTo(gridObject.facingDirection));
+				StartCoroutine(DelayAction(() => { if (enabled) TryMoveTo(gridObject.facingGridPos); }));
 
 				return MovementResult.Failed;
 			}

@@ -68,7 +68,7 @@ public class Wander : MonoBehaviour, IPoolableComponent
 			CreatePath();
 		}
 
-		if (HasWanderPath)
+		if (HasWanderPath && gridObject.movement != null)
 		{
 			var result = gridObject.movement.TryMoveTo(path[0]);
 

@@ -1,8 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules a run rests on: spawn chances, path finding through a room, health, and one effect tile a cell.
+// The rules a run rests on: spawn chances, path finding through a room, health, one effect tile a cell, and movers on the grid.
 public class RunRulesTests : GameTest
 {
 	[Fact]
@@ -111,6 +112,63 @@ public class RunRulesTests : GameTest
 		GridObject brief = room.AddGridObject(Prefab("Prefabs/EffectTiles/SlimeTile"), new IntVector2(3, 3), true);
 		Frames(15);
 		Assert.DoesNotContain(brief, room.gridObjects);
+		AssertNoExceptions();
+	}
+
+	/// <summary>A bare grid object of the game's own components, placed in the room at that tile.</summary>
+	static T Place<T>(Room room, IntVector2 at, params System.Type[] besides) where T : Component
+	{
+		T part = new GameObject(typeof(T).Name, besides.Concat(new[] { typeof(T) }).ToArray()).GetComponent<T>();
+		room.AddGridObject(part.GetComponent<GridObject>(), at);
+		return part;
+	}
+
+	[Fact]
+	public void BlockedMoversStayOrRetryAMoveMidStepEndsOnceAndHidingIsHeard()
+	{
+		BootAfterTutorial();
+		Room room = Hero.room;
+		GridObject rock = Prefab("Prefabs/Decoration/Rock");
+		foreach (IntVector2 at in new[] { new IntVector2(0, 2), new IntVector2(2, 2), new IntVector2(0, 3), new IntVector2(2, 3) })
+		{
+			room.AddGridObject(rock, at, true);
+		}
+
+		RollingBoxMovement box = Place<RollingBoxMovement>(room, new IntVector2(1, 2));
+		SimplePatrolMovement patroller = Place<SimplePatrolMovement>(room, new IntVector2(1, 3));
+		// Placing them started their cooldowns.
+		Frames(10);
+
+		// A rolling box between two rocks turns back once and stays.
+		Assert.Equal(MovementResult.Turned, box.TryMoveTo(new IntVector2(2, 2)));
+		Assert.Equal(new IntVector2(1, 2), box.GetComponent<GridObject>().gridPos);
+
+		// A patroller stuck both ways tries again half a second later, and goes once the way is clear.
+		patroller.TryMoveTo(new IntVector2(2, 3));
+		room.GetGridObjectsAtPos(new IntVector2(2, 3)).Single().BecomePoolableAndDisableComponents();
+		Frames(30);
+		Assert.Equal(new IntVector2(2, 3), patroller.GetComponent<GridObject>().gridPos);
+
+		// A wanderer with no movement of its own stays put.
+		Place<Wander>(room, new IntVector2(3, 2), typeof(GridObject)).BecomeActiveFromPool();
+		Frames(10);
+
+		// A blow that knocks the hero aside mid-step takes over the step: one move ends.
+		int ends = 0;
+		Hero.movement.onMovementEnd += (movement, from, to) => ends++;
+		Hero.movement.MoveTo(Hero.gridPos + IntVector2.up);
+		Frames(1);
+		Hero.movement.TryMoveTo(Hero.gridPos + IntVector2.right, false, false);
+		Frames(15);
+		Assert.Equal(1, ends);
+		Assert.Equal(new IntVector2(3, 0), Hero.gridPos);
+
+		// Those hunting the hero hear him hide and show again.
+		List<bool> heard = new List<bool>();
+		Hero.OnSetDetectable += heard.Add;
+		Hero.SetStealthed(true);
+		Hero.SetStealthed(false);
+		Assert.Equal(new[] { false, true }, heard);
 		AssertNoExceptions();
 	}
 }
