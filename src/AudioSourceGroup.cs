@@ -58,6 +58,8 @@ public class AudioSourceGroup
             }
 
             source.clip     = effect.Clip;
+            // The first source may still hold the loop flag of a looped effect that was stopped.
+            source.loop     = false;
 
             source.Play();
 

@@ -39,9 +39,9 @@ public static class NicePitcher
             return 0.5f;
         }
 
-        // Downward tones mirror the upward ratio and halve it. For example, -5 gives 1.335 * 0.5 =
-        // 0.6675.
-        float returnPitch = (returnTone >= 0) ? halfTonePitches[Mathf.Abs(returnTone)] : halfTonePitches[Mathf.Abs(returnTone)] * 0.5f;
+        // Downward tones take the inverse of the upward ratio. For example, -5 gives 1 / 1.335 =
+        // 0.749.
+        float returnPitch = (returnTone >= 0) ? halfTonePitches[Mathf.Abs(returnTone)] : 1f / halfTonePitches[Mathf.Abs(returnTone)];
 
 		return returnPitch;
 	}
@@ -65,7 +65,7 @@ public static class NicePitcher
         }
 		Debug.Log("try get tone = " + returnTone);
 
-        float returnPitch = (returnTone >= 0) ? wholeTonePitches[Mathf.Abs(returnTone)] : wholeTonePitches[Mathf.Abs(returnTone)] * 0.5f;
+        float returnPitch = (returnTone >= 0) ? wholeTonePitches[Mathf.Abs(returnTone)] : 1f / wholeTonePitches[Mathf.Abs(returnTone)];
 
 		Debug.Log("pitch = " + returnPitch);
 		return returnPitch;

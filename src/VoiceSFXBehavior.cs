@@ -23,8 +23,7 @@ public class VoiceSFXBehavior : MonoBehaviour, IUsesAudioResource {
 	}
 
 	/// <summary>
-	/// Subscribes every time the object is enabled. The shown code never unsubscribes, so enabling
-	/// it again adds more handlers.
+	/// Subscribes every time the object is enabled; OnDisable unsubscribes again.
 	/// </summary>
 	void OnEnable()
 	{
@@ -46,6 +45,29 @@ public class VoiceSFXBehavior : MonoBehaviour, IUsesAudioResource {
 		if (gridObject is Player)
 		{
 			Singleton<PlayerManager>.Instance.onPlayerCompletedRoom += CheerAtCompletedRoom;
+		}
+	}
+
+	void OnDisable()
+	{
+		Attack attack = gridObject.attack;
+		if (attack)
+		{
+			attack.OnDoDamage -= CheerAtDamageDelt;
+			attack.OnAttackStarted -= Attack;
+		}
+
+		Health health = gridObject.health;
+		if (health)
+		{
+			health.OnHurt -= SFX_Voice_Hurt;
+			health.OnDeath -= Die;
+		}
+
+		// The player manager may already be gone when the scene unloads.
+		if (gridObject is Player && Singleton<PlayerManager>.Instance)
+		{
+			Singleton<PlayerManager>.Instance.onPlayerCompletedRoom -= CheerAtCompletedRoom;
 		}
 	}
 

@@ -78,4 +78,34 @@ public class OptionsRulesTests : GameTest
 		Assert.Equal("Drips", ambience.clip.name);
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void AnEffectPlaysOnceOnTheStoppedLoopsSourceTonesBelowTheClipAreInverseRatiosAndAVoiceListensOnlyWhileEnabled()
+	{
+		BootAfterTutorial();
+		AudioSourceGroup group = SoundEffectManager.Instance.SFXMasterGroup;
+		AudioSource first = GameHost.Get<List<AudioSource>>(group, "_sources")[0];
+		group.PlayLoopedEffect(new AudioClip { name = "Wind" });
+		group.PlayLoopedEffect(null);
+		SoundEffectBase hit = new SoundEffectBase();
+		GameHost.Set(hit, "_clip", new AudioClip { name = "Hit", length = 0.5f });
+		group.PlayEffect(hit, 0);
+		Assert.Equal("Hit", first.clip.name);
+		Frames(30);
+		Assert.False(first.isPlaying);
+
+		// One half tone and one whole tone down.
+		Assert.Equal(0.944, NicePitcher.GetRandomHalfTonePitch(-1, 0), 3);
+		Assert.Equal(0.891, NicePitcher.GetRandomWholeTonePitch(-1, 0), 3);
+
+		// The pool disables a hero and enables it again; a destroyed voice hears nothing.
+		VoiceSFXBehavior voice = Hero.gameObject.AddComponent<VoiceSFXBehavior>();
+		Hero.gameObject.SetActive(false);
+		Hero.gameObject.SetActive(true);
+		Assert.Single(PlayerManager.Instance.onPlayerCompletedRoom.GetInvocationList(), x => x.Target == (object)voice);
+		Object.Destroy(voice);
+		Frames(1);
+		Assert.DoesNotContain(PlayerManager.Instance.onPlayerCompletedRoom.GetInvocationList(), x => x.Target == (object)voice);
+		AssertNoExceptions();
+	}
 }
