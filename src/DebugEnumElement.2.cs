@@ -28,14 +28,13 @@ public class DebugEnumElement<T> : DebugEnumElement
     /// </summary>
     public override void OnSetValue(int value)
     {
-        // The boxing round trip turns the dropdown index into T; it works only when T's underlying
-        // type is int, for any other T the unbox throws InvalidCastException.
-        _setter((T)(object)value);
+        // The dropdown index is the position in GetNames, and GetValues lists the members in the
+        // same order.
+        _setter((T)Enum.GetValues(typeof(T)).GetValue(value));
     }
 
     /// <summary>
-    /// Returns the enum's numeric value, not its position in GetNames, so both agree only for enums
-    /// numbered 0, 1, 2 in declaration order.
+    /// Returns the current value's position in GetNames, which is the dropdown index.
     /// </summary>
     public override int GetCurrentValue()
     {
@@ -44,9 +43,9 @@ public class DebugEnumElement<T> : DebugEnumElement
         {
             // Goes through the name string; a value that is no declared name, such as a flags
             // combination, is parsed as its number or, if it prints as a comma list, as the
-            // combined flags.
+            // combined flags, and then has no position (-1).
             Enum currentValue = Enum.Parse(typeof(T), _getter().ToString()) as Enum;
-            int currentValueToInt = Convert.ToInt32(currentValue);
+            int currentValueToInt = Array.IndexOf(Enum.GetValues(typeof(T)), currentValue);
             return currentValueToInt;
 
         }

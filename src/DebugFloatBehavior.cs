@@ -46,9 +46,11 @@ public class DebugFloatBehavior : DebugUIBehavior {
     	Slider.minValue = element.MinValue;
     	Slider.maxValue = element.MaxValue;
 
-    	// Set before assigning the value, so the initial value is also shown in the Value label.
-    	_initialized = true;
+    	// Set after assigning the value, so the slider's clamping does not reach the setter; the
+    	// label shows the variable's own value.
     	Slider.value = element.Getter();
+    	_initialized = true;
+    	Value.text = element.Getter().ToString("N2");
 	}
 
 }

@@ -49,8 +49,10 @@ public class DebugIntBehavior : DebugUIBehavior
         Slider.minValue = (float)element.MinValue;
         Slider.maxValue = (float)element.MaxValue;
 
-        _initialized = true;
+        // Set after assigning the value, so the slider's clamping does not reach the setter.
         Slider.value = (float)element.Getter();
+        _initialized = true;
+        Value.text = ((float)element.Getter()).ToString("N2");
     }
 
 }

@@ -90,7 +90,8 @@ public class DebugUI : MonoBehaviour
         canvasGroup = GetComponent<CanvasGroup>();
         SetPanelActive(false);
         // Other components read the static Builder, so it must be set before any of them call Add.
-        Builder = _builder;
+        // A duplicate leaves it on the live panel's builder.
+        Builder = instance._builder;
     }
 
     void Start()

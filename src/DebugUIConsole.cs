@@ -70,10 +70,6 @@ public class DebugUIConsole : MonoBehaviour
         log.type = type;
         
 		logs.Enqueue(log);
-
-		// This call logs again, which brings Unity back into HandleLog while the console is
-		// subscribed.
-		Debug.Log(logs.Count);
 		
         AddEntry(log);
 	}

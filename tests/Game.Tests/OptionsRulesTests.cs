@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GameAnalyticsSDK;
 using UnityEngine;
 using Xunit;
 
@@ -107,5 +108,15 @@ public class OptionsRulesTests : GameTest
 		Frames(1);
 		Assert.DoesNotContain(PlayerManager.Instance.onPlayerCompletedRoom.GetInvocationList(), x => x.Target == (object)voice);
 		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ADebugEnumRowsDropdownPositionIsTheMembersPlaceNotItsNumber()
+	{
+		GAErrorSeverity severity = GAErrorSeverity.Critical;
+		DebugEnumElement<GAErrorSeverity> row = new DebugEnumElement<GAErrorSeverity>(() => severity, x => severity = x, "Severity");
+		Assert.Equal("Critical", row.GetNames()[row.GetCurrentValue()]);
+		row.OnSetValue(0);
+		Assert.Equal(GAErrorSeverity.Debug, severity);
 	}
 }
