@@ -119,4 +119,26 @@ public class OptionsRulesTests : GameTest
 		row.OnSetValue(0);
 		Assert.Equal(GAErrorSeverity.Debug, severity);
 	}
+
+	[Fact]
+	public void ATweenPastTheSkippedFrameRunsNoFasterAndAMovingTargetsPingpongSwingsBack()
+	{
+		// Over 200 tweens: the animator waits a frame partway through a pass.
+		float[] progress = new float[202];
+		for (int i = 0; i < progress.Length; i++)
+		{
+			int k = i;
+			CoAnimator.Generic(x => progress[k] = x, 10f, 0f, Ease.Linear);
+		}
+		Frames(11);
+		Assert.True(progress[0] > 0f);
+		Assert.True(progress[201] <= progress[0], "the tween after the skip ran ahead");
+
+		Vector3 position = new Vector3(1, 0, 0);
+		CoAnimator.SetPingpong(CoAnimator.LerpNamed("pos", () => position, x => position = x, () => new Vector3(1, 10, 0), 1f, 0f, Ease.Linear), true);
+		Assert.True(GameHost.RunUntil(() => position.y == 10f, 60));
+		Assert.True(GameHost.RunUntil(() => position.y < 5f, 30));
+		Assert.Equal(1f, position.x);
+		AssertNoExceptions();
+	}
 }

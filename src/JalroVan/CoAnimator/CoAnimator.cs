@@ -71,8 +71,8 @@ public class CoAnimator : MonoBehaviour
     {
         var toRemove = new List<CoroutineAnimationBase>();
 
-        // Time that elapsed during skipped frames and has not yet been given to the animations
-        // updated before the skip. It is added on the next pass.
+        // Time that elapsed during skipped frames and has not yet been given to the animations.
+        // It is added on the next pass.
         var deltaTimeOffset = 0f;
         var unscaledDeltaTimeOffset = 0f;
         var aniDeltaTime = 0f;
@@ -112,16 +112,13 @@ public class CoAnimator : MonoBehaviour
                     toRemove.Add(anim);
                 }
 
-                // After every 200 animations, wait a frame. Later entries get that extra frame
-                // time now, and earlier entries get it through the offset next pass. Example: with
-                // 16 ms frames, indices 0 to 200 see 16 ms, the rest see 32 ms, and indices 0 to
-                // 200 see 32 ms on the next pass.
+                // After every 200 animations, wait a frame. Every entry gets that extra frame
+                // time through the offset next pass. Example: with 16 ms frames, all indices see
+                // 16 ms on this pass and 32 ms on the next.
                 if (skipFrame && i > 0 && i % aniCountToSkip == 0)
                 {
                     Debug.LogWarning("Too many animations, skip a frame");
                     yield return null;
-                    deltaTime += Time.deltaTime;
-                    unscaledDeltaTime += Time.unscaledDeltaTime;
 
                     deltaTimeOffset += Time.deltaTime;
                     unscaledDeltaTimeOffset += Time.unscaledDeltaTime;
@@ -344,7 +341,8 @@ public class CoAnimator : MonoBehaviour
     }
 
     /// <summary>
-    /// The target is read from toValueGetter on every update, so the tween follows a moving target.
+    /// The target is read from toValueGetter on every update, so the tween follows a moving target
+    /// until a pingpong reverses it; from then on it swings between the start and that target.
     /// </summary>
     public static string LerpNamed(string name, Func<Vector3> getter, Action<Vector3> setter, Func<Vector3> toValueGetter, float duration, float initialDelay = 0, Ease easing = Ease.EaseInOutBack, bool useUnscaledDeltaTime = false, UnityEngine.Object objectReference = null)
     {
@@ -402,6 +400,11 @@ public class CoAnimator : MonoBehaviour
             return;
         }
 
+        var anim = Instance._GetAnimation(id);
+        if (anim != null)
+        {
+            anim.cancelled = true;
+        }
         Instance._RemoveAnimation(id);
     }
 
@@ -556,6 +559,10 @@ namespace JalroVan.CoAnimator
 
             calledBack = true;
             yield return new WaitForEndOfFrame();
+            if (cancelled)
+            {
+                yield break;
+            }
             callback();
             // Marked completed only after the callback runs, so removal happens on the following
             // pass.
@@ -754,8 +761,9 @@ namespace JalroVan.CoAnimator
         protected override void Pingpong()
         {
             var temp = initalValue;
-            initalValue = toValue;
+            initalValue = toValueGetter == null ? toValue : toValueGetter();
             toValue = temp;
+            toValueGetter = null;
         }
     }
 

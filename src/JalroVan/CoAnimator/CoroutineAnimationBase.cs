@@ -12,6 +12,7 @@ namespace JalroVan.CoAnimator {
 		public bool completed { get; protected set; }
 		public bool useUnscaledDeltaTime { get; protected set; }
 		internal float deltaTime { get; set; }
+		internal bool cancelled { get; set; }
 		public bool pingpong { get; set; }
 		public List<CoroutineAnimationBase> attachedAnimations { get; set; }
 		public Ease easing { get; protected set; }
