@@ -22,8 +22,7 @@ public class MaterialManager : MonoBehaviour
 
 	private void Awake()
 	{
-		// Subscribed in Awake but never removed in OnDestroy, so the static event keeps a
-		// reference to this instance.
+		// Subscribed in Awake and removed in OnDestroy, as the event is static.
 		QualityManager.OnSetQualityLevel += OnSetQualityLevel;
 	}
 
@@ -34,6 +33,7 @@ public class MaterialManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		QualityManager.OnSetQualityLevel -= OnSetQualityLevel;
 		RevertMaterials();
 	}
 

@@ -26,7 +26,7 @@ public class RecordingManager : Singleton<RecordingManager> {
 		}
 	}
 
-	public static bool IsFaceCamRecordingSupported { get { return Everyplay.FaceCamIsAudioRecordingSupported(); } }
+	public static bool IsFaceCamRecordingSupported { get { return Everyplay.FaceCamIsVideoRecordingSupported(); } }
 	public static bool IsMicrophoneRecordingSupported { get { return Everyplay.FaceCamIsAudioRecordingSupported(); } }
 
 	static bool debug_mode = false;
@@ -36,7 +36,8 @@ public class RecordingManager : Singleton<RecordingManager> {
 
 	/// <summary>
 	/// Attempts to start recording (either with Everyplay or ReplayKit).
-	/// If recording is already in progress, it is either discarded or resumed first.
+	/// If recording is already in progress, it is either discarded before a new one starts, or
+	/// resumed in place of a new one.
 	/// </summary>
 	/// <param name="discardPreviousRecording">Whether to discard previous recording or not</param>
 	public static bool StartRecording(bool discardPreviousRecording) {
@@ -48,6 +49,7 @@ public class RecordingManager : Singleton<RecordingManager> {
 					FinishRecording();
 				} else {
 					SetRecordingPaused(false);
+					return true;
 				}
 			}
 

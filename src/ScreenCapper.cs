@@ -19,9 +19,8 @@ public class ScreenCapper : MonoBehaviour {
 		 // Screencaps folder sits beside the Assets folder; the trailing separator lets the file
 		 // name be appended directly.
 		 string foldername = System.IO.Path.GetFullPath(System.IO.Path.Combine(Application.dataPath, @"..\Screencaps\"));
-		 // Only hours, minutes and seconds are used, so two captures within one second share a
-		 // name.
-		 string time = DateTime.Now.ToString("HH-mm-ss");
+		 // The date and the milliseconds keep each capture's name its own.
+		 string time = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss-fff");
          string filename = foldername + "screencap_" +  time + ".png";
          // Does nothing if the folder already exists.
          System.IO.Directory.CreateDirectory(foldername);

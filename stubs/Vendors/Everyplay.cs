@@ -33,6 +33,11 @@ public static class Everyplay
 		return false;
 	}
 
+	public static bool FaceCamIsVideoRecordingSupported()
+	{
+		return false;
+	}
+
 	public static void SetDisableSingleCoreDevices(bool disable)
 	{
 	}
