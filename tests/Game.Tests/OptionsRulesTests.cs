@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GameAnalyticsSDK;
 using UnityEngine;
 using Xunit;
 
@@ -76,6 +77,68 @@ public class OptionsRulesTests : GameTest
 		audio.SetMutedAmbience(false);
 		Assert.True(ambience.isPlaying);
 		Assert.Equal("Drips", ambience.clip.name);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AnEffectPlaysOnceOnTheStoppedLoopsSourceTonesBelowTheClipAreInverseRatiosAndAVoiceListensOnlyWhileEnabled()
+	{
+		BootAfterTutorial();
+		AudioSourceGroup group = SoundEffectManager.Instance.SFXMasterGroup;
+		AudioSource first = GameHost.Get<List<AudioSource>>(group, "_sources")[0];
+		group.PlayLoopedEffect(new AudioClip { name = "Wind" });
+		group.PlayLoopedEffect(null);
+		SoundEffectBase hit = new SoundEffectBase();
+		GameHost.Set(hit, "_clip", new AudioClip { name = "Hit", length = 0.5f });
+		group.PlayEffect(hit, 0);
+		Assert.Equal("Hit", first.clip.name);
+		Frames(30);
+		Assert.False(first.isPlaying);
+
+		// One half tone and one whole tone down.
+		Assert.Equal(0.944, NicePitcher.GetRandomHalfTonePitch(-1, 0), 3);
+		Assert.Equal(0.891, NicePitcher.GetRandomWholeTonePitch(-1, 0), 3);
+
+		// The pool disables a hero and enables it again; a destroyed voice hears nothing.
+		VoiceSFXBehavior voice = Hero.gameObject.AddComponent<VoiceSFXBehavior>();
+		Hero.gameObject.SetActive(false);
+		Hero.gameObject.SetActive(true);
+		Assert.Single(PlayerManager.Instance.onPlayerCompletedRoom.GetInvocationList(), x => x.Target == (object)voice);
+		Object.Destroy(voice);
+		Frames(1);
+		Assert.DoesNotContain(PlayerManager.Instance.onPlayerCompletedRoom.GetInvocationList(), x => x.Target == (object)voice);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ADebugEnumRowsDropdownPositionIsTheMembersPlaceNotItsNumber()
+	{
+		GAErrorSeverity severity = GAErrorSeverity.Critical;
+		DebugEnumElement<GAErrorSeverity> row = new DebugEnumElement<GAErrorSeverity>(() => severity, x => severity = x, "Severity");
+		Assert.Equal("Critical", row.GetNames()[row.GetCurrentValue()]);
+		row.OnSetValue(0);
+		Assert.Equal(GAErrorSeverity.Debug, severity);
+	}
+
+	[Fact]
+	public void ATweenPastTheSkippedFrameRunsNoFasterAndAMovingTargetsPingpongSwingsBack()
+	{
+		// Over 200 tweens: the animator waits a frame partway through a pass.
+		float[] progress = new float[202];
+		for (int i = 0; i < progress.Length; i++)
+		{
+			int k = i;
+			CoAnimator.Generic(x => progress[k] = x, 10f, 0f, Ease.Linear);
+		}
+		Frames(11);
+		Assert.True(progress[0] > 0f);
+		Assert.True(progress[201] <= progress[0], "the tween after the skip ran ahead");
+
+		Vector3 position = new Vector3(1, 0, 0);
+		CoAnimator.SetPingpong(CoAnimator.LerpNamed("pos", () => position, x => position = x, () => new Vector3(1, 10, 0), 1f, 0f, Ease.Linear), true);
+		Assert.True(GameHost.RunUntil(() => position.y == 10f, 60));
+		Assert.True(GameHost.RunUntil(() => position.y < 5f, 30));
+		Assert.Equal(1f, position.x);
 		AssertNoExceptions();
 	}
 }
