@@ -70,6 +70,11 @@ public class DebugUIConsole : MonoBehaviour
         log.type = type;
         
 		logs.Enqueue(log);
+
+		// Logged with this handler off, so the count does not come back into HandleLog.
+		Application.logMessageReceived -= HandleLog;
+		Debug.Log(logs.Count);
+		Application.logMessageReceived += HandleLog;
 		
         AddEntry(log);
 	}
