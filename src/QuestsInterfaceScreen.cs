@@ -567,7 +567,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 			}
 
 			// Until it is unlocked, the reward hero is shown as a black silhouette.
-			if (currentLevelData.RewardHero != string.Empty) {
+			if (currentLevelData.RewardHero != string.Empty && ResourcesManager.GetAllPlayers ().Any (x => x.localizationID == currentLevelData.RewardHero)) {
 				var playerHero = ResourcesManager.GetAllPlayers ().Where (x => x.localizationID == currentLevelData.RewardHero).FirstOrDefault ();
 				hero = ResourcesManager.InstantiatePoolable (playerHero);
 				foreach (var x in hero.GetComponentsInChildren<MeshRenderer> ()) {

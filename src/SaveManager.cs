@@ -395,7 +395,7 @@ public class SaveManager : Singleton<SaveManager>
                 AddCoins(quest.RewardCoins, CoinSourceReason.Quest, "reissue");
                 if (quest.RewardHero != string.Empty)
                 {
-                    var player = ResourcesManager.GetAllPlayers().Where(x => x.localizationID == quest.RewardHero).First();
+                    var player = ResourcesManager.GetAllPlayers().Where(x => x.localizationID == quest.RewardHero).FirstOrDefault();
                     if (player != null)
                     {
                         this.UnlockSpecificCharacter(player.id);

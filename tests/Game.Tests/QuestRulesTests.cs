@@ -43,6 +43,16 @@ public class QuestRulesTests : GameTest
 		Assert.Equal(8, SaveManager.Instance.Level);
 		Assert.Equal(7, SaveManager.Instance.RewardedLevel);
 		Assert.Equal(coins + 50 + 100 + 150 + 200 + 300 + 400 + 50, SaveManager.Instance.Coins);
+
+		// A level whose reward hero names no hero pays its coins all the same, and the quest board shows it without one.
+		QuestsManager.GetQuestLevelData(2).RewardHero = "player_nobody";
+		SaveManager.Instance.SetRewardedLevel(1);
+		SaveManager.Instance.ReissueRewardedLevel();
+		Assert.Equal(7, SaveManager.Instance.RewardedLevel);
+		Assert.Equal(coins + 50 + 2 * (100 + 150 + 200 + 300 + 400 + 50), SaveManager.Instance.Coins);
+		WaitForScreen(InterfaceScreenType.StartOfRun);
+		Press("Quests Button");
+		WaitForScreen(InterfaceScreenType.Quests);
 		AssertNoExceptions();
 	}
 
