@@ -50,8 +50,8 @@ public class SaveFileUpgraderV2 : SaveFileUpgraderBase
         SaveDataV1 saveOneFormat = JsonConvert.DeserializeObject<SaveDataV1>(saveJSON);
 
         Dictionary<string, CharacterSaveDataV2> charactersUnlockedNew = new Dictionary<string, CharacterSaveDataV2>();
-        // A null charactersUnlocked throws here.
-        foreach (var kvp in saveOneFormat.charactersUnlocked)
+        // A save with no charactersUnlocked carries no unlocks over.
+        foreach (var kvp in saveOneFormat.charactersUnlocked ?? new Dictionary<string, bool>())
         {
             var tmp = new CharacterSaveDataV2();
             tmp.unlocked = kvp.Value;

@@ -200,7 +200,9 @@ public class SaveManager : Singleton<SaveManager>
 	{
         if (dynamicConfigs.ContainsKey(group) && dynamicConfigs[group].ContainsKey(key))
         {
-            return (T)dynamicConfigs[group][key];
+            // Read back from the save, a number is a long or double and an object a JSON token.
+            object value = dynamicConfigs[group][key];
+            return value == null || value is T ? (T)value : Newtonsoft.Json.Linq.JToken.FromObject(value).ToObject<T>();
         }
         return defaultValue;
 	}
@@ -827,12 +829,16 @@ public class SaveManager : Singleton<SaveManager>
                 SyncDataCallback(false);
                 SyncDataCallback = null;
             }
+            if (callback != null)
+                callback(false);
             return;
 		}
 
 		// Return if user is not login
 		if (!Yodo1Manager.Instance.UserIsSignedIn())
 		{
+			if (callback != null)
+				callback(false);
 			return;
 		}
 
@@ -841,6 +847,8 @@ public class SaveManager : Singleton<SaveManager>
 		if (span.TotalSeconds >= 0 && span.TotalSeconds < 10)
 		{
 			Debug.Log("Wait a moment to syncdata");
+			if (callback != null)
+				callback(false);
 			return;
 		}
 		lasySyncTime = System.DateTime.Now;
@@ -862,6 +870,10 @@ public class SaveManager : Singleton<SaveManager>
         if (!forceReload && loadedFromCloud)
         {
             var data = SaveData();
+            // A save that could not be written gives no data, and an empty upload would wipe the cloud
+            // save: the timeout reports the failure.
+            if (data == string.Empty)
+                return;
             Yodo1Manager.Instance.SaveGameToCloud(data,
                      (bool success) =>
                      {
@@ -883,7 +895,11 @@ public class SaveManager : Singleton<SaveManager>
 					combine = this.CombineData(value);
 				}
 				if(combine)
+				{
+					// The merged save goes up at once, past the wait between two syncs.
+					lasySyncTime = new DateTime();
 					this.SyncData(null, false, false);
+				}
 				else if (SyncDataCallback != null)
 				{
 					SyncDataCallback(false);
@@ -1119,12 +1135,12 @@ public class SaveManager : Singleton<SaveManager>
 
 	private bool TryLoadSaveData()
 	{
+		SaveDataV2 saveData = null;
 		try
 		{
 			if (File.Exists(this.SaveDataPath))
 			{
 				string contents2;
-				SaveDataV2 saveData = null;
 				if (this.isEncrypt)
 				{
 					byte[] contents = File.ReadAllBytes(this.SaveDataPath);
@@ -1294,6 +1310,8 @@ public class SaveManager : Singleton<SaveManager>
 		{
 			Debug.LogError("Could not load save file...");
 			Debug.LogError(ex.Message);
+			// A save that was read is not taken for no save: the caller would write a new one over it.
+			return saveData != null;
 		}
 		return false;
 	}

@@ -56,17 +56,18 @@ public class SaveJobsTests : GameTest
 		save.SetSelectedPlayer("archer");
 		save.SetQualitySetting(QualityOptionSetting.Fast);
 		AudioManager.Instance.SetMutedByUser(true);
+		save.setConfig("rounds", 3);
 		save.ResaveOptions();
 		string quests = Quests();
 		Assert.NotEmpty(QuestsManager.Instance.SortedQuests);
 		Assert.Equal(420, ReadSave(encrypted).coins);
 		// The options screen's sync button merges with the cloud; with the sign-in refused the sync
-		// stops before it starts, its callback never hears back and the save stays as it was.
+		// stops before it starts, its callback hears that it failed and the save stays as it was.
 		byte[] saved = File.ReadAllBytes(save.SaveDataPath);
 		bool? synced = null;
 		save.SyncData(success => synced = success, true, true);
 		Frames(3);
-		Assert.Null(synced);
+		Assert.True(synced == false);
 		Assert.Equal(saved, File.ReadAllBytes(save.SaveDataPath));
 		// Neither it nor the unlock's cloud sync asks anything of the cloud.
 		Assert.Equal(cloudRequests, Yodo1Manager.requests.Count(x => x.Contains("Cloud")));
@@ -78,6 +79,7 @@ public class SaveJobsTests : GameTest
 		Assert.Equal("archer", save.SelectedPlayer.id);
 		Assert.True(AudioManager.Instance.MutedByUser);
 		Assert.Equal(QualityOptionSetting.Fast, save.optionSettings.quality);
+		Assert.Equal(3, save.getConfig("rounds", 0));
 		Assert.Equal(quests, Quests());
 		Assert.DoesNotContain("Generating quests for the first time", log);
 		Assert.DoesNotContain(log, x => x.StartsWith("Creating save data"));
@@ -86,10 +88,13 @@ public class SaveJobsTests : GameTest
 		AssertNoExceptions();
 	}
 
-	[Fact]
-	public void AnOldVersionSaveIsUpgradedToTheCurrentVersion()
+	[Theory]
+	[InlineData(SaveV1)]
+	// One with no unlock map.
+	[InlineData("{\"version\":1,\"coins\":1234,\"currentCharacter\":\"archer\"}")]
+	public void AnOldVersionSaveIsUpgradedToTheCurrentVersion(string save)
 	{
-		PutSave(SaveV1);
+		PutSave(save);
 		Boot();
 
 		Assert.Contains("Upgrading old save format to version 2", log);
