@@ -232,8 +232,8 @@ public class PlayerManager : Singleton<PlayerManager>
         if (useLastCharacter)
         {
             // This path needs prevPlayerPrefab to be set already, either by an earlier fresh spawn
-            // or by PlayerDied.
-            newPlayer = ResourcesManager.InstantiatePoolable(prevPlayerPrefab);
+            // or by PlayerDied (the fallen hero, so the prefab of his id is taken).
+            newPlayer = ResourcesManager.InstantiatePoolable(ResourcesManager.GetAllPlayers().Where(x => x.id == prevPlayerPrefab.id).FirstOrDefault());
             if (newPlayer.optionalHaloPosition != null)
             {
                 GameObject halo = EffectsManager.instance.SpawnEffect(EffectType.Halo);
@@ -244,6 +244,7 @@ public class PlayerManager : Singleton<PlayerManager>
             else
             {
                 newPlayer.SetHaloEffect(EffectsManager.instance.SpawnEffectOverGridObject(EffectType.Halo, newPlayer));
+                continued = true;
             }
         }
         else
@@ -356,7 +357,7 @@ public class PlayerManager : Singleton<PlayerManager>
         // still see the dead hero.
         onPlayerDied(CurrentPlayer);
         Singleton<InterfaceSoundsList>.Instance.deathJingle.Play();
-        // This records the dead hero as the one to reuse when the next spawn passes
+        // This records the dead hero, whose prefab the next spawn reuses when it passes
         // useLastCharacter.
         prevPlayerPrefab = currentPlayer;
 
@@ -611,8 +612,11 @@ public class PlayerManager : Singleton<PlayerManager>
 
     void Heal()
     {
-        CurrentPlayer.health.BecomeTemporarilyInvincible();
-        CurrentPlayer.health.ReceiveHealth(100);
+        if (CurrentPlayer != null)
+        {
+            CurrentPlayer.health.BecomeTemporarilyInvincible();
+            CurrentPlayer.health.ReceiveHealth(100);
+        }
     }
 
     public void Kill()

@@ -58,6 +58,9 @@ public class QuestPanel : MonoBehaviour
             return;
         }
 
+        if (this.quest != null) {
+            this.quest.onProgress -= QuestProgress;
+        }
         this.quest = quest;
         quest.onProgress += QuestProgress;
         skip.interactable = true;

@@ -145,6 +145,8 @@ public class QuestRulesTests : GameTest
 				Frames(40);
 				Assert.DoesNotContain(quest, QuestsManager.Instance.SortedQuests);
 				Assert.NotSame(quest, panel.quest);
+				// The panel no longer hears the quest it let go.
+				Assert.Null(quest.onProgress);
 				Assert.Equal(3, QuestsManager.Instance.SortedQuests.Count);
 			}
 			Press(QuestsContinue);
