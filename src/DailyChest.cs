@@ -126,7 +126,7 @@ public class DailyChest : MonoBehaviour, IPoolableComponent
             System.DateTime nowTime = UnbiasedTime.Instance.Now();
             if (Singleton<SaveManager>.Instance.DailyChestTimer != null)
             {
-                if ((Singleton<SaveManager>.Instance.DailyChestTimer.Value.Subtract(nowTime)).Seconds > 5)
+                if ((Singleton<SaveManager>.Instance.DailyChestTimer.Value.Subtract(nowTime)).TotalSeconds > 5)
                 {
                     Singleton<SaveManager>.Instance.DailyChestTimer = nowTime.AddSeconds(5);
                 }

@@ -220,7 +220,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 	public override void Exit (bool instant)
 	{
 		base.Exit (instant);
-		StopCoroutine (RefreshCoroutine ());
+		StopCoroutine ("RefreshCoroutine");
 		if (!Application.isPlaying) {
 			chestSmallContainer.gameObject.SetActive (false);
 			chestLargeContainer.gameObject.SetActive (false);
@@ -309,7 +309,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 	{
 		NewQuests ();
 
-		continueButton.IconSprite = nextScreen == InterfaceScreenType.Gameplay ? cancelSprite : continueSprite;
+		continueButton.IconSprite = nextScreen == InterfaceScreenType.PauseGameplay ? cancelSprite : continueSprite;
 
 		if (shouldReward || brandNewQuests) {
 			MitabexHelper.SetVisibleAndInteractable (buttonGroup, false);
@@ -332,7 +332,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 			// Called once now so the text is correct before the coroutine's first tick, about a
 			// second later.
 			RefreshTime ();
-			StartCoroutine (RefreshCoroutine ());
+			StartCoroutine ("RefreshCoroutine");
 		}
 		MitabexHelper.SetVisibleAndInteractable (quitButtonGroup, showQuit, MitabexHelper.LayoutElementAction.IgnoreLayoutOnInvisible);
 	}

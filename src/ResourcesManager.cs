@@ -444,6 +444,7 @@ public partial class ResourcesManager : MonoBehaviour {
         List<PoolableObject> allPooled = new List<PoolableObject>();
 
 		frameCount = 0;
+		dt = Time.unscaledTime - loadTime;
 		loadingTime += dt;
 		loadTime = Time.unscaledTime;
 		// Spawning takes the rest of the bar, so the closing UpdateProgress reaches 1.
