@@ -112,7 +112,7 @@ public class TouchParser : Singleton<TouchParser>
 
 	        //eg touch ended without ended state
 	        //otherwise keep, and LateUpdate can destroy this id
-	        if (_touchData.TouchEnded)
+	        if (!_touchData.TouchEnded)
 	        {
 	            _touchData = null;
 	        }

@@ -69,6 +69,9 @@ public class RunJobsTests : GameTest
 		Play();
 		Room room = Hero.room;
 
+		// A finger lost without ending (the system took it) leaves the next tap free to turn the hero.
+		Input.SetTouches(new Touch { fingerId = 2, position = new Vector2(300, 500), phase = TouchPhase.Began });
+		Frames(2);
 		Tap();
 		Assert.Equal(IntVector2.up, Hero.facingDirection);
 		Tap();
