@@ -114,15 +114,16 @@ public class DialogOverlay : MonoBehaviour {
 		confirmButton.interactable = false;
 		cancelButton.interactable = false;
 		
-		if(confirmCallback != null) {
-			confirmCallback();
+		// Cleared before use, so a later Confirm without a new Setup falls back to Exit, and a
+		// callback that sets up the next dialog keeps that dialog's own callback.
+		Action callback = confirmCallback;
+		confirmCallback = null;
+		if(callback != null) {
+			callback();
 		}
 		else {
 			Exit();
 		}
-		
-		// Cleared after use, so a later Confirm without a new Setup falls back to Exit.
-		confirmCallback = null;
 	}
 	
 	public void Cannel() {
@@ -130,13 +131,13 @@ public class DialogOverlay : MonoBehaviour {
 		confirmButton.interactable = false;
 		cancelButton.interactable = false;
 		
-		if(cancelCallback != null) {
-			cancelCallback();
+		Action callback = cancelCallback;
+		cancelCallback = null;
+		if(callback != null) {
+			callback();
 		}
 		else {
 			Exit();
 		}
-		
-		cancelCallback = null;
 	}
 }

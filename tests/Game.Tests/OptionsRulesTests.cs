@@ -35,6 +35,19 @@ public class OptionsRulesTests : GameTest
 	}
 
 	[Fact]
+	public void ADialogThatAConfirmOpensKeepsItsOwnConfirm()
+	{
+		Boot();
+		DialogOverlay dialog = Object.FindObjectOfType<DialogOverlay>();
+		bool noticeConfirmed = false;
+		InterfaceManager.Instance.ShowConfirmDialog("Watch a video?", () => InterfaceManager.Instance.ShowNoticeDialog("No video", () => noticeConfirmed = true));
+		Press("confirmButton", dialog);
+		Press("confirmButton", dialog);
+		Assert.True(noticeConfirmed);
+		AssertNoExceptions();
+	}
+
+	[Fact]
 	public void ResolutionFollowsQualityButNeverBelowTheMinimumSide()
 	{
 		Boot();
