@@ -99,7 +99,7 @@ public class OptionsInterfaceScreen : InterfaceScreen
 				break;
 		}
 
-		recordingButton.IconSprite = recordingOn;
+		recordingButton.IconSprite = RecordingManager.EnabledRecording ? recordingOn : recordingOff;
 		playSoundsButton.IconSprite = Singleton<AudioManager>.Instance.MutedByUser ? playSoundsOff : playSoundsOn;
 		// Music shows as off whenever all sound is muted, and its button is disabled then, so
 		// ambience can only be toggled with sound on.

@@ -52,8 +52,11 @@ public class OptionsJobsTests : GameTest
 		Assert.Same(GameHost.Get<Sprite>(options, "playMusicOff"), GameHost.Get<LootyButton>(options, "playMusicButton").IconSprite);
 		Assert.False(GameHost.Get<LootyButton>(options, "playMusicButton").interactable);
 
-		// This machine cannot record: the recording row is hidden. Sign-in is refused by the stand-in.
+		// This machine cannot record: the recording row is hidden, its button showing the setting. Sign-in is refused by the stand-in.
 		Assert.False(Pressable("recordingGroup/recordingButton"));
+		options.ToggleRecording();
+		Assert.Same(GameHost.Get<Sprite>(options, "recordingOff"), GameHost.Get<LootyButton>(options, "recordingButton").IconSprite);
+		Press("cancelButton", Object.FindObjectOfType<DialogOverlay>());
 		Press("loginGroup/loginButton");
 		Frames(2);
 		Assert.Equal(new[] { "Sign-in failed." }, Yodo1Manager.toasts);
