@@ -97,9 +97,12 @@ public class TutorialUITrigger : MonoBehaviour, IPoolableComponent
 			return;
 		}
 		_triggered = true;
-		_room = Instantiate(TheaterRoomToSpawn);
-		_room.SetupRoom();
-		_room.Begin();
+		if (TheaterRoomToSpawn) // Show room
+		{
+			_room = Instantiate(TheaterRoomToSpawn);
+			_room.SetupRoom();
+			_room.Begin();
+		}
 		if (TutorialUIOverlay.Instance) // Show overlay
 		{
 			TutorialUIOverlay.Instance.Launch();

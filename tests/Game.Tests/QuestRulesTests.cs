@@ -113,6 +113,19 @@ public class QuestRulesTests : GameTest
 	}
 
 	[Fact]
+	public void AHintWithNoTheaterRoomStillShowsItsText()
+	{
+		Boot();
+		Play();
+		TutorialUITrigger hint = Hero.room.gridObjects.Single(x => x.id == "walk_hint").GetComponent<TutorialUITrigger>();
+		hint.TheaterRoomToSpawn = null;
+		TriggerEnter(hint, Hero.GetComponent<Collider>());
+		Assert.True(TutorialUIOverlay.Instance.Launched);
+		Assert.Equal("Tap to step forward.", GameHost.Get<LootyText>(TutorialUIOverlay.Instance, "text").TextMesh.text);
+		AssertNoExceptions();
+	}
+
+	[Fact]
 	public void AQuestIsSkippedOnlyForAWatchedAd()
 	{
 		BootAfterTutorial();
