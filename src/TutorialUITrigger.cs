@@ -52,6 +52,8 @@ public class TutorialUITrigger : MonoBehaviour, IPoolableComponent
 		if (DisableAfterQuestEvent != QuestEventType.Unknown)
 		{
 			var quest = Singleton<QuestsManager>.Instance.SortedQuests.Where(x => Singleton<QuestsManager>.Instance.GetQuestData(x).Type == DisableAfterQuestEvent).First();
+			// Entering again, during a stay or after reuse from the pool, keeps one subscription.
+			quest.onProgress -= OnQuestProgress;
 			quest.onProgress += OnQuestProgress;
 		}
 
