@@ -59,9 +59,8 @@ public class ResponsiveLayoutGroup : LayoutGroup {
 
         totalMin = padding;
         totalPreferred = padding;
-        // Flexible starts at the padding value too, so the reported flexible size carries the
-        // padding on top of the children's flexible sizes.
-        totalFlexible = padding;
+        // Flexible is a weight shared out by the parent, not a size: padding is no part of it.
+        totalFlexible = 0;
         for (int i = 0; i < activeChildren.Count; i++) {
 			RectTransform rect = activeChildren[i];
             float min = LayoutUtility.GetMinSize(rect, (int)axis);
@@ -101,7 +100,6 @@ public class ResponsiveLayoutGroup : LayoutGroup {
         }
         totalMin += padding;
         totalPreferred += padding;
-        totalFlexible += padding;
     }
 
     /// <summary>
