@@ -27,7 +27,10 @@ public class LootyButton : Button {
         }
         set {
             localizationID = value;
-            LootyText.LocalizationID = value;
+            // Before Awake, or while inactive, the text is not built yet: Refresh gives it the ID then.
+            if (LootyText != null) {
+                LootyText.LocalizationID = value;
+            }
         }
     }
 

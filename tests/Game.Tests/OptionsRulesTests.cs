@@ -27,6 +27,13 @@ public class OptionsRulesTests : GameTest
 		Assert.Equal("New quests in 5m!", text.TextMesh.text);
 		interfaceManager.CurrentLanguage = SystemLanguage.German;
 		Assert.Equal("Neue Quests in 5m!", text.TextMesh.text);
+		// A button given its text's id before it first shows takes it when it shows.
+		GameObject buttonObject = new GameObject("Confirm", typeof(RectTransform));
+		buttonObject.SetActive(false);
+		LootyButton button = buttonObject.AddComponent<LootyButton>();
+		button.LocalizationID = "dialog_confirm";
+		buttonObject.SetActive(true);
+		Assert.Equal("Ja", button.LootyText.TextMesh.text);
 
 		// With no supported system language and no choice, English.
 		Application.systemLanguage = SystemLanguage.Dutch;
