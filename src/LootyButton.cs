@@ -286,11 +286,11 @@ public class LootyButton : Button {
             icon = transform.GetChild(0).GetChild(0).GetComponent<Image>();
             iconLayoutElement = icon.GetComponent<LayoutElement>();
             LootyText = transform.GetChild(0).GetChild(1).GetComponent<LootyText>();
-            // A missing LootyText is only logged, so the GetComponent call after it still throws.
+            // A missing LootyText is logged, and the check below rebuilds the hierarchy.
             if (LootyText == null) {
                 Debug.LogError("here " + this, this);
             }
-            textLayoutElement = LootyText.GetComponent<LayoutElement>();
+            textLayoutElement = LootyText != null ? LootyText.GetComponent<LayoutElement>() : null;
 
             MitabexHelper.SetLayerRecursively(this, LayerMask.NameToLayer("UI"));
 
