@@ -67,13 +67,12 @@ public class AutoLayoutSelecter : UIBehaviour
     /// </summary>
     IEnumerator CheckOrientationCoroutine()
     {
-        // Screen width equal to height passes both checks below, so a square screen always swaps
-        // the layout.
+        // A square screen counts as landscape, so it keeps its layout like any other.
         if (currentLayoutGroup == null)
             yield break;
 
         // if in landscape, and an horizontal layout group - or the opposite, stop here
-        if (Screen.width > Screen.height && (reverseLayout ? isVertical : !isVertical))
+        if (Screen.width >= Screen.height && (reverseLayout ? isVertical : !isVertical))
             yield break;
 
         // if in portrait, and a vertical layout group - or the opposite, stop here
