@@ -509,7 +509,7 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 		if (freeHorizontalMovement != 0)
 		{
 			float multiplier = 1f;
-			if ((freeHorizontalMovement > 0f && allPlayers.Last() == SelectedPlayer) || (freeHorizontalMovement < 0f && allPlayers.First() == SelectedPlayer))
+			if ((freeHorizontalMovement > 0f && currentLineOfPlayers.Last() == SelectedPlayer) || (freeHorizontalMovement < 0f && currentLineOfPlayers.First() == SelectedPlayer))
 			{
 				multiplier = .25f;
 			}
