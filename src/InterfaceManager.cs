@@ -676,7 +676,7 @@ public class InterfaceManager : Singleton<InterfaceManager>
 
     public void OpenShareDeathOverlay()
     {
-        GameAnalytics.NewDesignEvent("Share:View:UnlockedHero");
+        GameAnalytics.NewDesignEvent("Share:View:HeroDeath");
 
         shareOverlay.Enter(true);
     }
