@@ -27,7 +27,10 @@ public class LootyButton : Button {
         }
         set {
             localizationID = value;
-            LootyText.LocalizationID = value;
+            // Before Awake, or while inactive, the text is not built yet: Refresh gives it the ID then.
+            if (LootyText != null) {
+                LootyText.LocalizationID = value;
+            }
         }
     }
 
@@ -283,11 +286,11 @@ public class LootyButton : Button {
             icon = transform.GetChild(0).GetChild(0).GetComponent<Image>();
             iconLayoutElement = icon.GetComponent<LayoutElement>();
             LootyText = transform.GetChild(0).GetChild(1).GetComponent<LootyText>();
-            // A missing LootyText is only logged, so the GetComponent call after it still throws.
+            // A missing LootyText is logged, and the check below rebuilds the hierarchy.
             if (LootyText == null) {
                 Debug.LogError("here " + this, this);
             }
-            textLayoutElement = LootyText.GetComponent<LayoutElement>();
+            textLayoutElement = LootyText != null ? LootyText.GetComponent<LayoutElement>() : null;
 
             MitabexHelper.SetLayerRecursively(this, LayerMask.NameToLayer("UI"));
 

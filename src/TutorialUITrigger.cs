@@ -52,6 +52,8 @@ public class TutorialUITrigger : MonoBehaviour, IPoolableComponent
 		if (DisableAfterQuestEvent != QuestEventType.Unknown)
 		{
 			var quest = Singleton<QuestsManager>.Instance.SortedQuests.Where(x => Singleton<QuestsManager>.Instance.GetQuestData(x).Type == DisableAfterQuestEvent).First();
+			// Entering again, during a stay or after reuse from the pool, keeps one subscription.
+			quest.onProgress -= OnQuestProgress;
 			quest.onProgress += OnQuestProgress;
 		}
 
@@ -97,9 +99,12 @@ public class TutorialUITrigger : MonoBehaviour, IPoolableComponent
 			return;
 		}
 		_triggered = true;
-		_room = Instantiate(TheaterRoomToSpawn);
-		_room.SetupRoom();
-		_room.Begin();
+		if (TheaterRoomToSpawn) // Show room
+		{
+			_room = Instantiate(TheaterRoomToSpawn);
+			_room.SetupRoom();
+			_room.Begin();
+		}
 		if (TutorialUIOverlay.Instance) // Show overlay
 		{
 			TutorialUIOverlay.Instance.Launch();

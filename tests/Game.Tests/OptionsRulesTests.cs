@@ -28,11 +28,31 @@ public class OptionsRulesTests : GameTest
 		Assert.Equal("New quests in 5m!", text.TextMesh.text);
 		interfaceManager.CurrentLanguage = SystemLanguage.German;
 		Assert.Equal("Neue Quests in 5m!", text.TextMesh.text);
+		// A button given its text's id before it first shows takes it when it shows.
+		GameObject buttonObject = new GameObject("Confirm", typeof(RectTransform));
+		buttonObject.SetActive(false);
+		LootyButton button = buttonObject.AddComponent<LootyButton>();
+		button.LocalizationID = "dialog_confirm";
+		buttonObject.SetActive(true);
+		Assert.Equal("Ja", button.LootyText.TextMesh.text);
 
 		// With no supported system language and no choice, English.
 		Application.systemLanguage = SystemLanguage.Dutch;
 		SaveManager.Instance.PreferredLanguage = null;
 		Assert.Equal(SystemLanguage.English, interfaceManager.CurrentLanguage);
+	}
+
+	[Fact]
+	public void ADialogThatAConfirmOpensKeepsItsOwnConfirm()
+	{
+		Boot();
+		DialogOverlay dialog = Object.FindObjectOfType<DialogOverlay>();
+		bool noticeConfirmed = false;
+		InterfaceManager.Instance.ShowConfirmDialog("Watch a video?", () => InterfaceManager.Instance.ShowNoticeDialog("No video", () => noticeConfirmed = true));
+		Press("confirmButton", dialog);
+		Press("confirmButton", dialog);
+		Assert.True(noticeConfirmed);
+		AssertNoExceptions();
 	}
 
 	[Fact]
