@@ -279,7 +279,7 @@ public class Attack : TieredComponent, IPoolableComponent, IUsesAudioResource
 							QuestsManager.HandleQuestEvent( new QuestEvent( QuestEventType.SpecialRoleResistAttack, this.gridObject, 1 ) );
 						}
 
-						return;
+						continue;
 					}
 
 					DoDamage( victim );

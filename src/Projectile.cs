@@ -236,9 +236,8 @@ public class Projectile : GridObject, IPoolable, IUsesAudioResource
                 Die(false);
             }
 
-            // Can run after the blocker branch has already called Die, so Die may be called twice
-            // for one hit.
-            if (dieOnEnityHit)
+            // Skipped when the blocker branch has already called Die, so one hit dies once.
+            if (dieOnEnityHit && !_dead)
             {
                 gridPos = victim.gridPos;
                 Die(false);

@@ -1,10 +1,24 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules a run rests on: spawn chances, path finding through a room, health, and one effect tile a cell.
+// The rules a run rests on: spawn chances, path finding through a room, health, blows and arrows, and one effect
+// tile a cell.
 public class RunRulesTests : GameTest
 {
+	/// <summary>A blank object of the game's components, asleep (as a prefab) until it is woken with all of them on.</summary>
+	static GameObject Build(string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		foreach (Type component in components)
+		{
+			go.AddComponent(component);
+		}
+		return go;
+	}
+
 	[Fact]
 	public void SpawnChancesFollowTheRoomNumberCurveUnlessAlwaysAllowed()
 	{
@@ -103,6 +117,39 @@ public class RunRulesTests : GameTest
 		}
 		Assert.Equal(beside, slime.gridPos);
 		Assert.Single(room.gridObjects, x => x.id == "slime_tile" && x.gridPos == cell);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AShieldSparesOnlyItsBearerFromABlowAndAnArrowBreaksOnceOnABlockerItCannotHurt()
+	{
+		BootAfterTutorial();
+		Play();
+		Player hero = Hero;
+		Room room = hero.room;
+
+		// The shielded hero faces a slime whose blow falls on his tile, where a dummy stands too: the shield
+		// stops the blow for him alone.
+		Tap();
+		GridObject slime = room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), hero.gridPos + hero.facingDirection, true);
+		slime.GetComponent<Chaser>().StopAllCoroutines();
+		GridObject dummy = room.AddGridObject(Prefab("Prefabs/Monsters/Dummy"), hero.gridPos, true);
+		hero.health.InvincibleFromFront = true;
+		slime.attack.DoDamageFromAnimation();
+		Assert.Equal(2, hero.health.hearts);
+		Assert.True(dummy.health.dead);
+
+		// An arrow that strikes a pillar it cannot hurt breaks on it, once.
+		GameObject pillar = Build("Pillar", typeof(BoxCollider), typeof(BlockerHealth));
+		pillar.SetActive(true);
+		GridObject trap = room.AddGridObject(Prefab("Prefabs/Traps/ArrowTrap"), new IntVector2(0, 1), true);
+		trap.attack.LaunchProjectiles();
+		Frames(1);
+		Projectile arrow = UnityEngine.Object.FindObjectsOfType<Projectile>().Single();
+		int pooled = 0;
+		arrow.OnBecomePoolable += x => pooled++;
+		TriggerEnter(arrow, pillar.GetComponent<Collider>());
+		Assert.Equal(1, pooled);
 		AssertNoExceptions();
 	}
 }
