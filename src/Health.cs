@@ -371,7 +371,7 @@ public class Health : TieredComponent, IPoolableComponent
             {
                 CameraManager.instance.Shake(gridObject is Player ? CameraShakeType.PlayerHurt : CameraShakeType.EnemyHurt);
             }
-            // Every hit that is survived starts another invincibility coroutine.
+            // Every hit that is survived starts the invincibility anew.
             BecomeTemporarilyInvincible();
         }
 
@@ -400,13 +400,18 @@ public class Health : TieredComponent, IPoolableComponent
     public void BecomeTemporarilyInvincible()
     {
         cancelInvincibility = false;
-        StartCoroutine(BecomeInvincible(showInvincibleFrames));
+        // A new invincibility replaces a running one, whose flash is undone first.
+        StopCoroutine("BecomeInvincible");
+        RestoreInvincibilityMaterials();
+        StartCoroutine("BecomeInvincible", showInvincibleFrames);
     }
 
     public void BecomeTemporarilyInvincible(bool invincibilityFramesOverride)
     {
         cancelInvincibility = false;
-        StartCoroutine(BecomeInvincible(invincibilityFramesOverride));
+        StopCoroutine("BecomeInvincible");
+        RestoreInvincibilityMaterials();
+        StartCoroutine("BecomeInvincible", invincibilityFramesOverride);
     }
 
     public void CancelTemporaryInvincibility()
@@ -419,9 +424,9 @@ public class Health : TieredComponent, IPoolableComponent
         invincible = true;
         if (invincibilityFrames)
         {
-            // Starting at -deltaTime makes the first pass add up to zero. The first pass also
-            // flips visible to false, so the flash material shows first.
-            float t = -Time.deltaTime;
+            // t counts the time waited, 0.12 s a pass. The first pass flips visible to false, so
+            // the flash material shows first.
+            float t = 0f;
             bool visible = true;
             // The original materials are stored before any swap, so RestoreInvincibilityMaterials
             // can put them back.
@@ -429,7 +434,7 @@ public class Health : TieredComponent, IPoolableComponent
             Material invincibilityMat = EffectsManager.instance.GetEffectMaterial(gridObject is Player ? EffectMaterialType.InvincibilityPlayer : EffectMaterialType.InvincibilityEnemy);
             while (t < invincibilityTimer && !cancelInvincibility)
             {
-                t += Time.deltaTime;
+                t += 0.12f;
                 visible = !visible;
                 foreach (Renderer r in invincibilityMaterials.Keys)
                 {

@@ -152,4 +152,34 @@ public class RunRulesTests : GameTest
 		Assert.Equal(1, pooled);
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void AHitLeavesTheHeroInvincibleForItsTimeAndASecondHitMidFlashStartsItAfreshAndRestoresHisLook()
+	{
+		BootAfterTutorial();
+		Play();
+		Health health = Hero.health;
+		MeshRenderer body = Hero.gameObject.AddComponent<MeshRenderer>();
+		body.material = new Material((Shader)null);
+		Material own = body.material;
+
+		// A blow he survives leaves him flashing, invincible for his 0.25 s (in flashes of 0.12 s), no longer.
+		health.DamageHealth(null, 1, false);
+		Assert.True(health.isInvincible);
+		Assert.True(GameHost.RunUntil(() => !health.isInvincible, 15));
+		Assert.Same(own, body.material);
+
+		// Healed, he is hit again, and mid-flash a fall (which ignores invincibility) hurts him too (kept from dying
+		// here): its invincibility outlasts the first one's, and after it he looks himself.
+		health.ReceiveHealth(1);
+		health.canDie = false;
+		health.DamageHealth(null, 1, false);
+		Frames(9);
+		health.DamageHealth(null, 1, false, true);
+		Frames(8);
+		Assert.True(health.isInvincible);
+		Assert.True(GameHost.RunUntil(() => !health.isInvincible, 10));
+		Assert.Same(own, body.material);
+		AssertNoExceptions();
+	}
 }
