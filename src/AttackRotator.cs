@@ -42,16 +42,16 @@ public class AttackRotator : MonoBehaviour, IPoolableComponent
 
         // Starting one frame back means the first loop pass clamps t to zero, so the curve's start
         // value is applied before any rotation happens.
-        float t = -Time.deltaTime;
+        float t = -Time.deltaTime / turnDuration;
 
         Quaternion start = transform.rotation;
         Quaternion end = GetRotationByTurnType(transform.rotation);
         
-        // Because t is clamped to 1, the last pass sets the exact end rotation and then the loop
-        // exits, so turnDuration has no effect here and a turn always takes about one second.
+        // t runs from 0 to 1 over turnDuration seconds. Because t is clamped to 1, the last pass
+        // sets the exact end rotation and then the loop exits.
         while (t < 1f)
         {
-            t = Mathf.Clamp01(t + Time.deltaTime);
+            t = Mathf.Clamp01(t + Time.deltaTime / turnDuration);
 
             transform.rotation = Quaternion.Lerp(start, end, turnCurve.Evaluate(t));
 
@@ -103,9 +103,9 @@ public class AttackRotator : MonoBehaviour, IPoolableComponent
         turning = false;
 
         var prevRot = transform.localRotation.eulerAngles;
-        // Integer division snaps the yaw down to a multiple of 90, undoing a half-finished turn;
-        // for example 135.7 becomes 90.
-        int newRotY = (int)prevRot.y / 90 * 90;
+        // Rounding snaps the yaw to the nearest multiple of 90, so a finished turn that reads
+        // 89.99 stays at 90 and a half-finished one ends on the nearer side; 135.7 becomes 180.
+        int newRotY = Mathf.RoundToInt(prevRot.y / 90) * 90;
         transform.localRotation = Quaternion.Euler(prevRot.x, newRotY, prevRot.z);
     }
 }

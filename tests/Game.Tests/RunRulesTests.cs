@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules a run rests on: spawn chances, path finding through a room, health, blows and arrows, and one effect
-// tile a cell.
+// The rules a run rests on: spawn chances, path finding through a room, health, blows and arrows, turning traps,
+// and one effect tile a cell.
 public class RunRulesTests : GameTest
 {
 	/// <summary>A blank object of the game's components, asleep (as a prefab) until it is woken with all of them on.</summary>
@@ -180,6 +180,20 @@ public class RunRulesTests : GameTest
 		Assert.True(health.isInvincible);
 		Assert.True(GameHost.RunUntil(() => !health.isInvincible, 10));
 		Assert.Same(own, body.material);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ATrapTurnsAQuarterInItsTurnDurationAfterAnAttack()
+	{
+		GameObject trap = Build("Turning Trap", typeof(GridObject), typeof(Attack), typeof(AttackRotator));
+		trap.GetComponent<AttackRotator>().turnType = AttackRotator.TurnType.Right;
+		trap.SetActive(true);
+
+		// Its attack done, it turns a quarter to the right in its half-second turn (16 frames).
+		trap.GetComponent<Attack>().AttackFinished();
+		Frames(17);
+		Assert.Equal(90f, trap.transform.rotation.eulerAngles.y, 2);
 		AssertNoExceptions();
 	}
 }
