@@ -30,9 +30,10 @@ public class CharmSpell : MonoBehaviour, IPoolableComponent
     public void Init(GridObjectHunter victim, GridObject caster, CharmSettings settings)
     {
         _victim = victim;
-        // Captured before overriding; if a second charm is stacked, it saves the already-charmed
-        // team, and that is what gets restored.
-        _originalTeam = _victim.TargetTeam;
+        // Captured before overriding. A charm stacked on a charmed hunter takes the team saved by
+        // the earliest charm still on it, so each expiry restores the hunter's own team.
+        CharmSpell earliest = _victim.GetComponent<CharmSpell>();
+        _originalTeam = earliest != this ? earliest._originalTeam : _victim.TargetTeam;
         _victim.SetTargetTeam(settings.AttackTeamWhenCharmed);
         // Registered so that pooling the victim ends the charm through BecomePoolableAndDisable.
         _victim.gridObject.AddPoolableComponent(this);

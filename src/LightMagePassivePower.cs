@@ -54,19 +54,17 @@ public class LightMagePassivePower : MonoBehaviour, IPoolableComponent
 			_buff = null;
 		}
 
-		// Launchers are switched together with the effect, so both stay in step.
 		if( wantsBuff && !_loopingVFX )
 		{
 			SetLoopingVFX( BuffedVFX );
-			NormalLauncher.enabled = false;
-			BuffedLauncher.enabled = true;
 		}
 		else if( !wantsBuff && _loopingVFX )
 		{
 			SetLoopingVFX( null );
-			NormalLauncher.enabled = true;
-			BuffedLauncher.enabled = false;
 		}
+		// The launchers follow the buff, also where no effect is shown (no room, or a cutout).
+		NormalLauncher.enabled = !wantsBuff;
+		BuffedLauncher.enabled = wantsBuff;
 	}
 
 	private void SetLoopingVFX( VFXObject vfx )

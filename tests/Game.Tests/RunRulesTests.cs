@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The rules a run rests on: spawn chances, path finding through a room, health, blows and arrows, turning traps,
-// and one effect tile a cell.
+// powers, and one effect tile a cell.
 public class RunRulesTests : GameTest
 {
 	/// <summary>A blank object of the game's components, asleep (as a prefab) until it is woken with all of them on.</summary>
@@ -194,6 +194,48 @@ public class RunRulesTests : GameTest
 		trap.GetComponent<Attack>().AttackFinished();
 		Frames(17);
 		Assert.Equal(90f, trap.transform.rotation.eulerAngles.y, 2);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TwoCharmsOnAHunterEndWithItsOwnTeamAndALightMagesLaunchersFollowItsFullHealth()
+	{
+		BootAfterTutorial();
+		Room room = Hero.room;
+
+		// A slime charmed for a second, and for two more half a second later, hunts monsters, then the hero again.
+		GridObject slime = room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(1, 2), true);
+		Chaser hunter = slime.GetComponent<Chaser>();
+		hunter.StopAllCoroutines();
+		CharmSpell.Cast(hunter, Hero, new CharmSettings { Duration = 1f });
+		Frames(15);
+		CharmSpell.Cast(hunter, Hero, new CharmSettings { Duration = 2f });
+		Assert.Equal(Team.MONSTER, hunter.TargetTeam);
+		Frames(75);
+		Assert.Equal(Team.PLAYER, hunter.TargetTeam);
+
+		// A light mage of two hearts shown on the character select's cutout, at full health, shoots buffed; hurt,
+		// he shoots as normal.
+		Press("Heroes Button");
+		WaitForScreen(InterfaceScreenType.CharacterSelect);
+		GameObject template = Build("Light Mage", typeof(GridObject), typeof(Health), typeof(Attack), typeof(BoxCollider), typeof(LightMagePassivePower));
+		template.GetComponent<GridObject>().type = GridObjectType.Player;
+		GameHost.Set(template.GetComponent<GridObject>(), "_id", "light_mage");
+		GameHost.Set(template.GetComponent<Health>(), "_maxHearts", new TieredInt(2));
+		LightMagePassivePower power = template.GetComponent<LightMagePassivePower>();
+		foreach (string name in new[] { "NormalLauncher", "BuffedLauncher" })
+		{
+			GameObject launcher = new GameObject(name, typeof(ProjectileLauncher));
+			launcher.transform.SetParent(template.transform, false);
+			GameHost.Set(power, name, launcher.GetComponent<ProjectileLauncher>());
+		}
+		GridObject mage = Resources.FindObjectsOfTypeAll<DungeonCutout>().Single().AddGridObject(template.GetComponent<GridObject>(), new IntVector2(1, 3), true);
+		power = mage.GetComponent<LightMagePassivePower>();
+		Assert.True(power.BuffedLauncher.enabled);
+		Assert.False(power.NormalLauncher.enabled);
+		mage.health.DamageHealth(null, 1, false);
+		Assert.False(power.BuffedLauncher.enabled);
+		Assert.True(power.NormalLauncher.enabled);
 		AssertNoExceptions();
 	}
 }
