@@ -112,6 +112,8 @@ public class DuckCompanion : CompanionBase, IPoolable
         // Hunt restarts HuntRoutine, so the first target is chosen only after _enterRoomWaitTime.
         Hunt();
         _isExiting=false;
+        // Each room brings a full attack budget, also to a duck that spent it and was exiting.
+        _attacksRemaining = _attacksPerRoom;
         this.animator.SetTrigger("fly");
         // Cancels a pooling Invoke still pending from an earlier Exit, so a respawned duck is not
         // pooled mid-room.
@@ -274,8 +276,7 @@ public class DuckCompanion : CompanionBase, IPoolable
         base.BecomeActiveFromPool();
         animator.SetTrigger("fly");
         _isExiting = false;
-        // The attack budget is refilled only here, on leaving the pool. SpawnAtOwner does not
-        // reset it.
+        // The attack budget is refilled on leaving the pool, and again by SpawnAtOwner in each room.
         _attacksRemaining = _attacksPerRoom;
     }
 }

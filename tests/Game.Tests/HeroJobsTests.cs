@@ -187,7 +187,9 @@ public class HeroJobsTests : GameTest
 		Assert.Equal(coins + pickups.Count, SaveManager.Instance.Coins);
 		Assert.Equal(stands, captain.gridPos);
 
-		// The next day the player pulls the farmer, whose duck pecks the monster in his room once, then flies off.
+		// The next day the player pulls the farmer, whose duck pecks the monster in his room once, then flies off. Called
+		// back to him before it is gone (as his entering the next room calls it), it pecks a monster once more, and
+		// flies off again.
 		Reboot();
 		Pull(2);
 		Player farmer = PlayFromStart();
@@ -196,6 +198,10 @@ public class HeroJobsTests : GameTest
 		GridObject slime = farmer.room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(0, 5), true);
 		int hearts = slime.health.hearts;
 		Assert.True(GameHost.RunUntil(() => slime.health.hearts < hearts, 150));
+		Assert.True(GameHost.RunUntil(() => GameHost.Get<Animator>(duck, "animator").GetBool("exit"), 45));
+		duck.SpawnAtOwner(farmer);
+		GridObject next = farmer.room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(4, 5), true);
+		Assert.True(GameHost.RunUntil(() => next.health.hearts < hearts, 150));
 		Assert.True(GameHost.RunUntil(() => duck.poolable, 90));
 		AssertNoExceptions();
 	}
