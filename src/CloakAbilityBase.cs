@@ -13,9 +13,12 @@ public class CloakAbilityBase : TieredComponent
     {
         _player = GetComponent<Player>();
         // Copies let the renderer swap between its own instances instead of changing the shared
-        // assets.
-        _normalMaterial = new Material(this.PlayerRenderer.material);
-        _normalMaterial.shader = this.PlayerRenderer.material.shader;
+        // assets. With no renderer there is nothing to swap back to.
+        if (this.PlayerRenderer)
+        {
+            _normalMaterial = new Material(this.PlayerRenderer.material);
+            _normalMaterial.shader = this.PlayerRenderer.material.shader;
+        }
         
         _cloakMaterial = new Material(this.CloakMaterial);
         _cloakMaterial.shader = this.CloakMaterial.shader;
@@ -33,8 +36,8 @@ public class CloakAbilityBase : TieredComponent
 
     protected void SetPlayerCloaked(bool cloaked)
     {
-        // The value returned by SetStealthed decides whether the begin effect plays. The material
-        // swap happens either way.
+        // The value returned by SetStealthed decides whether the begin or exit effect plays. The
+        // material swap happens either way.
         bool playvfx = this._player.SetStealthed(cloaked);
         this.ShowCloakedEffect(cloaked, playvfx);
     }
@@ -49,10 +52,11 @@ public class CloakAbilityBase : TieredComponent
             this.PlayerRenderer.material = targetMaterial;
         }
 
-        if (this.BeginCloakVFX && playvfx)
+        VFXObject vfx = showCloakEffect ? this.BeginCloakVFX : this.ExitCloakVFX;
+        if (vfx && playvfx)
         {
             // The effect is parented to this transform, so it follows the character.
-            ResourcesManager.InstantiatePoolable(this.BeginCloakVFX, this.transform, true, false, false, "Default");
+            ResourcesManager.InstantiatePoolable(vfx, this.transform, true, false, false, "Default");
         }
     }
 

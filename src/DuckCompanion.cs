@@ -230,6 +230,7 @@ public class DuckCompanion : CompanionBase, IPoolable
             if (!room.isActiveAndEnabled)
             {
                 yield return new WaitForSeconds(3f);
+                continue;
             }
             if (_targetHealth == null)
             {

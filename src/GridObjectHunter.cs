@@ -174,8 +174,6 @@ public class GridObjectHunter : MonoBehaviour, IPoolableComponent
             if (distance <= sightRange)
             {
                 SetIsHunting(true);
-                if (showAlertEffect)
-                    EffectsManager.instance.SpawnEffectOverGridObject(EffectType.Alert, gridObject);
             }
         }
         else if (!_target.Detectable)

@@ -41,8 +41,8 @@ public class InspectHealthPower : MonoBehaviour, IPoolableComponent
 			_currentRoom.onAddGridObject -= OnAddGridObject;
 			_currentRoom.onRemoveGridObject -= OnRemoveGridObject;
 		}
-		// Null and DungeonCutout rooms keep the previous room reference, though its events are
-		// already unhooked.
+		// Null and DungeonCutout rooms leave no current room.
+		_currentRoom = null;
 		if( !room )
 			return;
 		if( room is DungeonCutout )
@@ -91,9 +91,11 @@ public class InspectHealthPower : MonoBehaviour, IPoolableComponent
 
 	private void StopTracking( GridObject gridObject )
 	{
-		// Only the tracking list is updated; the hinter removes itself when the target is pooled.
+		// The tracking list and the pooled handler are updated; the hinter removes itself when the
+		// target is pooled.
 		if( _trackedObjects.Contains( gridObject ) )
 			_trackedObjects.Remove( gridObject );
+		gridObject.OnBecomePoolable -= OnTrackedObjectPooled;
 	}
 
 	public void BecomePoolableAndDisable()

@@ -171,6 +171,7 @@ public class ParrotCompanion : CompanionBase, IPoolable
             if (!room.isActiveAndEnabled)
             {
                 yield return new WaitForSeconds(3f);
+                continue;
             }
             if (_targetPickup == null)
             {

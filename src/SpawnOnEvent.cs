@@ -190,9 +190,8 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 		else if (vfxToSpawn)
 		{
 			VFXObject vFXObject = ResourcesManager.InstantiatePoolable(vfxToSpawn, layer: "Default");
-			// Without an override this uses deathPos, which is only recorded in Die, so other
-			// events place the VFX at the zero vector unless a death came first.
-			vFXObject.transform.position = overridePosition ?? deathPos;
+			// Without an override the VFX is placed at this object, where it stands as the event fires.
+			vFXObject.transform.position = overridePosition ?? transform.position;
 		}
 		else
 		{
