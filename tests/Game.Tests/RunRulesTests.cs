@@ -1,11 +1,25 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules a run rests on: spawn chances, path finding through a room, health, one effect tile a cell, and movers on the grid.
+// The rules a run rests on: spawn chances, path finding through a room, health, blows and arrows, turning traps,
+// powers, one effect tile a cell, and movers on the grid.
 public class RunRulesTests : GameTest
 {
+	/// <summary>A blank object of the game's components, asleep (as a prefab) until it is woken with all of them on.</summary>
+	static GameObject Build(string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		foreach (Type component in components)
+		{
+			go.AddComponent(component);
+		}
+		return go;
+	}
+
 	[Fact]
 	public void SpawnChancesFollowTheRoomNumberCurveUnlessAlwaysAllowed()
 	{
@@ -169,6 +183,125 @@ public class RunRulesTests : GameTest
 		Hero.SetStealthed(true);
 		Hero.SetStealthed(false);
 		Assert.Equal(new[] { false, true }, heard);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AShieldSparesOnlyItsBearerFromABlowAndAnArrowBreaksOnceOnABlockerItCannotHurt()
+	{
+		BootAfterTutorial();
+		Play();
+		Player hero = Hero;
+		Room room = hero.room;
+
+		// The shielded hero faces a slime whose blow falls on his tile, where a dummy stands too: the shield
+		// stops the blow for him alone.
+		Tap();
+		GridObject slime = room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), hero.gridPos + hero.facingDirection, true);
+		slime.GetComponent<Chaser>().StopAllCoroutines();
+		GridObject dummy = room.AddGridObject(Prefab("Prefabs/Monsters/Dummy"), hero.gridPos, true);
+		hero.health.InvincibleFromFront = true;
+		slime.attack.DoDamageFromAnimation();
+		Assert.Equal(2, hero.health.hearts);
+		Assert.True(dummy.health.dead);
+
+		// An arrow that strikes a pillar it cannot hurt breaks on it, once.
+		GameObject pillar = Build("Pillar", typeof(BoxCollider), typeof(BlockerHealth));
+		pillar.SetActive(true);
+		GridObject trap = room.AddGridObject(Prefab("Prefabs/Traps/ArrowTrap"), new IntVector2(0, 1), true);
+		trap.attack.LaunchProjectiles();
+		Frames(1);
+		Projectile arrow = UnityEngine.Object.FindObjectsOfType<Projectile>().Single();
+		int pooled = 0;
+		arrow.OnBecomePoolable += x => pooled++;
+		TriggerEnter(arrow, pillar.GetComponent<Collider>());
+		Assert.Equal(1, pooled);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AHitLeavesTheHeroInvincibleForItsTimeAndASecondHitMidFlashStartsItAfreshAndRestoresHisLook()
+	{
+		BootAfterTutorial();
+		Play();
+		Health health = Hero.health;
+		MeshRenderer body = Hero.gameObject.AddComponent<MeshRenderer>();
+		body.material = new Material((Shader)null);
+		Material own = body.material;
+
+		// A blow he survives leaves him flashing, invincible for his 0.25 s (in flashes of 0.12 s), no longer.
+		health.DamageHealth(null, 1, false);
+		Assert.True(health.isInvincible);
+		Assert.True(GameHost.RunUntil(() => !health.isInvincible, 15));
+		Assert.Same(own, body.material);
+
+		// Healed, he is hit again, and mid-flash a fall (which ignores invincibility) hurts him too (kept from dying
+		// here): its invincibility outlasts the first one's, and after it he looks himself.
+		health.ReceiveHealth(1);
+		health.canDie = false;
+		health.DamageHealth(null, 1, false);
+		Frames(9);
+		health.DamageHealth(null, 1, false, true);
+		Frames(8);
+		Assert.True(health.isInvincible);
+		Assert.True(GameHost.RunUntil(() => !health.isInvincible, 10));
+		Assert.Same(own, body.material);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ATrapTurnsAQuarterInItsTurnDurationAfterAnAttack()
+	{
+		GameObject trap = Build("Turning Trap", typeof(GridObject), typeof(Attack), typeof(AttackRotator));
+		trap.GetComponent<AttackRotator>().turnType = AttackRotator.TurnType.Right;
+		trap.SetActive(true);
+
+		// Its attack done, it turns a quarter to the right in its half-second turn (16 frames).
+		trap.GetComponent<Attack>().AttackFinished();
+		Frames(17);
+		Assert.Equal(90f, trap.transform.rotation.eulerAngles.y, 2);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TwoCharmsOnAHunterEndWithItsOwnTeamAndALightMagesLaunchersFollowItsFullHealth()
+	{
+		BootAfterTutorial();
+		Room room = Hero.room;
+
+		// A slime charmed for a second, and for two more half a second later, hunts monsters, then the hero again.
+		GridObject slime = room.AddGridObject(Prefab("Prefabs/Monsters/Slime"), new IntVector2(1, 2), true);
+		Chaser hunter = slime.GetComponent<Chaser>();
+		hunter.StopAllCoroutines();
+		CharmSpell.Cast(hunter, Hero, new CharmSettings { Duration = 1f });
+		Frames(15);
+		CharmSpell.Cast(hunter, Hero, new CharmSettings { Duration = 2f });
+		Assert.Equal(Team.MONSTER, hunter.TargetTeam);
+		Frames(75);
+		Assert.Equal(Team.PLAYER, hunter.TargetTeam);
+
+		// A light mage of two hearts shown on the character select's cutout, at full health, shoots buffed; hurt,
+		// he shoots as normal.
+		Press("Heroes Button");
+		WaitForScreen(InterfaceScreenType.CharacterSelect);
+		GameObject template = Build("Light Mage", typeof(GridObject), typeof(Health), typeof(Attack), typeof(BoxCollider), typeof(LightMagePassivePower));
+		template.GetComponent<GridObject>().type = GridObjectType.Player;
+		GameHost.Set(template.GetComponent<GridObject>(), "_id", "light_mage");
+		GameHost.Set(template.GetComponent<Health>(), "_maxHearts", new TieredInt(2));
+		LightMagePassivePower power = template.GetComponent<LightMagePassivePower>();
+		foreach (string name in new[] { "NormalLauncher", "BuffedLauncher" })
+		{
+			GameObject launcher = new GameObject(name, typeof(ProjectileLauncher));
+			launcher.transform.SetParent(template.transform, false);
+			GameHost.Set(power, name, launcher.GetComponent<ProjectileLauncher>());
+		}
+		GridObject mage = Resources.FindObjectsOfTypeAll<DungeonCutout>().Single().AddGridObject(template.GetComponent<GridObject>(), new IntVector2(1, 3), true);
+		power = mage.GetComponent<LightMagePassivePower>();
+		Assert.True(power.BuffedLauncher.enabled);
+		Assert.False(power.NormalLauncher.enabled);
+		mage.health.DamageHealth(null, 1, false);
+		Assert.False(power.BuffedLauncher.enabled);
+		Assert.True(power.NormalLauncher.enabled);
 		AssertNoExceptions();
 	}
 }
