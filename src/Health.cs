@@ -399,16 +399,13 @@ public class Health : TieredComponent, IPoolableComponent
 
     public void BecomeTemporarilyInvincible()
     {
-        cancelInvincibility = false;
-        // A new invincibility replaces a running one, whose flash is undone first.
-        StopCoroutine("BecomeInvincible");
-        RestoreInvincibilityMaterials();
-        StartCoroutine("BecomeInvincible", showInvincibleFrames);
+        BecomeTemporarilyInvincible(showInvincibleFrames);
     }
 
     public void BecomeTemporarilyInvincible(bool invincibilityFramesOverride)
     {
         cancelInvincibility = false;
+        // A new invincibility replaces a running one, whose flash is undone first.
         StopCoroutine("BecomeInvincible");
         RestoreInvincibilityMaterials();
         StartCoroutine("BecomeInvincible", invincibilityFramesOverride);

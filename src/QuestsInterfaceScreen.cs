@@ -567,8 +567,8 @@ public class QuestsInterfaceScreen : InterfaceScreen
 			}
 
 			// Until it is unlocked, the reward hero is shown as a black silhouette.
-			if (currentLevelData.RewardHero != string.Empty && ResourcesManager.GetAllPlayers ().Any (x => x.localizationID == currentLevelData.RewardHero)) {
-				var playerHero = ResourcesManager.GetAllPlayers ().Where (x => x.localizationID == currentLevelData.RewardHero).FirstOrDefault ();
+			var playerHero = ResourcesManager.GetAllPlayers ().Where (x => x.localizationID == currentLevelData.RewardHero).FirstOrDefault ();
+			if (currentLevelData.RewardHero != string.Empty && playerHero != null) {
 				hero = ResourcesManager.InstantiatePoolable (playerHero);
 				foreach (var x in hero.GetComponentsInChildren<MeshRenderer> ()) {
 					x.material.color = Color.black;
