@@ -38,15 +38,14 @@ public class DebugEnumElement<T> : DebugEnumElement
     /// </summary>
     public override int GetCurrentValue()
     {
-        var dropdownRange = typeof(T);
-        if (dropdownRange.IsEnum)
+        var enumType = typeof(T);
+        if (enumType.IsEnum)
         {
             // Goes through the name string; a value that is no declared name, such as a flags
             // combination, is parsed as its number or, if it prints as a comma list, as the
             // combined flags, and then has no position (-1).
             Enum currentValue = Enum.Parse(typeof(T), _getter().ToString()) as Enum;
-            int currentValueToInt = Array.IndexOf(Enum.GetValues(typeof(T)), currentValue);
-            return currentValueToInt;
+            return Array.IndexOf(Enum.GetValues(typeof(T)), currentValue);
 
         }
         Debug.LogError("Getter does not return a valid Enum.");
