@@ -131,10 +131,10 @@ public class QualityManager : Singleton<QualityManager> {
 
         // Autorotation flags are saved here and restored on both exit paths after SetResolution,
         // so the change leaves them as they were.
-        bool oa = Screen.autorotateToLandscapeLeft;
-        bool ob = Screen.autorotateToLandscapeRight;
-        bool oc = Screen.autorotateToPortrait;
-        bool od = Screen.autorotateToPortraitUpsideDown;
+        bool wasLandscapeLeft = Screen.autorotateToLandscapeLeft;
+        bool wasLandscapeRight = Screen.autorotateToLandscapeRight;
+        bool wasPortrait = Screen.autorotateToPortrait;
+        bool wasPortraitUpsideDown = Screen.autorotateToPortraitUpsideDown;
 
         // Only the current orientation stays allowed while the resolution settles, so a rotation
         // cannot swap width and height and defeat the size check below.
@@ -179,10 +179,10 @@ public class QualityManager : Singleton<QualityManager> {
             if (count > 10) {
                 Debug.Log("Change resolution failed");
 
-                Screen.autorotateToLandscapeLeft = oa;
-                Screen.autorotateToLandscapeRight = ob;
-                Screen.autorotateToPortrait = oc;
-                Screen.autorotateToPortraitUpsideDown = od;
+                Screen.autorotateToLandscapeLeft = wasLandscapeLeft;
+                Screen.autorotateToLandscapeRight = wasLandscapeRight;
+                Screen.autorotateToPortrait = wasPortrait;
+                Screen.autorotateToPortraitUpsideDown = wasPortraitUpsideDown;
                 yield break;
             }
 
@@ -194,10 +194,10 @@ public class QualityManager : Singleton<QualityManager> {
         resolutionScale = targetScale;
         Debug.Log("Change resolution to " + targetWidth + "x" + targetHeight + "@" + framerate);
 
-        Screen.autorotateToLandscapeLeft = oa;
-        Screen.autorotateToLandscapeRight = ob;
-        Screen.autorotateToPortrait = oc;
-        Screen.autorotateToPortraitUpsideDown = od;
+        Screen.autorotateToLandscapeLeft = wasLandscapeLeft;
+        Screen.autorotateToLandscapeRight = wasLandscapeRight;
+        Screen.autorotateToPortrait = wasPortrait;
+        Screen.autorotateToPortraitUpsideDown = wasPortraitUpsideDown;
     }
 
     public void LoadQualityLevel(QualityOptionSetting setting) {
