@@ -9,12 +9,12 @@ public class CheatsManager
 	{
 		if (LootyEnvironment.isUseCheats)
 		{
-			string type2 = type.ToString();
-			if (!PlayerPrefs.HasKey(type2))
+			string key = type.ToString();
+			if (!PlayerPrefs.HasKey(key))
 			{
-				PlayerPrefs.SetInt(type2, 0);
+				PlayerPrefs.SetInt(key, 0);
 			}
-			int ret = PlayerPrefs.GetInt(type2);
+			int ret = PlayerPrefs.GetInt(key);
 			// Returns the old value while storing the next; with max set it wraps to 0 once the
 			// value reaches max-1, so the cycle is 0..max-1 for step 1.
 			if (autoIncrease > 0)
@@ -41,8 +41,8 @@ public class CheatsManager
 	{
 		if (LootyEnvironment.isUseCheats)
 		{
-			string type2 = type.ToString();
-			PlayerPrefs.SetInt(type2, value);
+			string key = type.ToString();
+			PlayerPrefs.SetInt(key, value);
 			PlayerPrefs.Save();
 		}
 	}
@@ -51,13 +51,13 @@ public class CheatsManager
 	{
 		if (LootyEnvironment.isUseCheats)
 		{
-			string type2 = type.ToString();
-			if (!PlayerPrefs.HasKey(type2))
+			string key = type.ToString();
+			if (!PlayerPrefs.HasKey(key))
 			{
-				PlayerPrefs.SetInt(type2, 0);
+				PlayerPrefs.SetInt(key, 0);
 			}
 			// Any non-zero stored int reads as true.
-			return System.Convert.ToBoolean(PlayerPrefs.GetInt(type2));
+			return System.Convert.ToBoolean(PlayerPrefs.GetInt(key));
 		}
 		else
 		{
@@ -68,8 +68,8 @@ public class CheatsManager
 	{
 		if (LootyEnvironment.isUseCheats)
 		{
-			string type2 = type.ToString();
-			PlayerPrefs.SetInt(type2, System.Convert.ToInt32(value));
+			string key = type.ToString();
+			PlayerPrefs.SetInt(key, System.Convert.ToInt32(value));
 			PlayerPrefs.Save();
 		}
 	}
