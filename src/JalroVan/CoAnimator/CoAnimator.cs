@@ -323,7 +323,7 @@ public class CoAnimator : MonoBehaviour
             return null;
         }
 
-        var anim = new FloatLerpAnimation(name.ToString(), getter, setter, toValue, initialDelay, duration, useUnscaledDeltaTime, easing, objectReference);
+        var anim = new FloatLerpAnimation(name, getter, setter, toValue, initialDelay, duration, useUnscaledDeltaTime, easing, objectReference);
         Instance._AddAnimation(anim, true);
         return anim.id;
     }
@@ -408,14 +408,14 @@ public class CoAnimator : MonoBehaviour
         Instance._RemoveAnimation(id);
     }
 
-	public static void SetTimeLeft(string id, float progress)
+	public static void SetTimeLeft(string id, float timeLeft)
 	{
 	    if (!Application.isPlaying)
 	    {
 	        return;
 	    }
 
-	    Instance._SetTimeLeft(id, progress);
+	    Instance._SetTimeLeft(id, timeLeft);
 	}
 
     /// <summary>
