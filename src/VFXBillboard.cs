@@ -24,7 +24,7 @@ public class VFXBillboard : MonoBehaviour, IPoolableComponent
     // The camera facing is read once on spawn; later camera turns are not followed.
     this.cameraDir = Quaternion.Euler( CameraAngle.FaceDirection );
     this.transform.rotation = this.cameraDir;
-    if ( !(bool) (Object) this.R )
+    if ( !this.R )
       return;
     // Setting material makes a per-instance copy, so the queue change stays on this renderer.
     this.R.material.renderQueue = this.Queue;
