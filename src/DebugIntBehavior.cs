@@ -46,11 +46,11 @@ public class DebugIntBehavior : DebugUIBehavior
     {
         _element = element;
         Label.text = element.Caption;
-        Slider.minValue = (float)element.MinValue;
-        Slider.maxValue = (float)element.MaxValue;
+        Slider.minValue = element.MinValue;
+        Slider.maxValue = element.MaxValue;
 
         // Set after assigning the value, so the slider's clamping does not reach the setter.
-        Slider.value = (float)element.Getter();
+        Slider.value = element.Getter();
         _initialized = true;
         Value.text = ((float)element.Getter()).ToString("N2");
     }
