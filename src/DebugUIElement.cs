@@ -24,8 +24,7 @@ public abstract class DebugUIElement
 		}
 
         // The prefab root must carry a DebugUIBehavior; otherwise the result is null.
-        var UIResource = ((GameObject)Object.Instantiate(UIResourcePrefab)).GetComponent<DebugUIBehavior>();
-		return UIResource;
+        return ((GameObject)Object.Instantiate(UIResourcePrefab)).GetComponent<DebugUIBehavior>();
 	}
 
     public void SetCaption(string newCaption)

@@ -41,9 +41,7 @@ public static class NicePitcher
 
         // Downward tones take the inverse of the upward ratio. For example, -5 gives 1 / 1.335 =
         // 0.749.
-        float returnPitch = (returnTone >= 0) ? halfTonePitches[Mathf.Abs(returnTone)] : 1f / halfTonePitches[Mathf.Abs(returnTone)];
-
-		return returnPitch;
+        return (returnTone >= 0) ? halfTonePitches[Mathf.Abs(returnTone)] : 1f / halfTonePitches[Mathf.Abs(returnTone)];
 	}
 
     /// <summary>
