@@ -46,7 +46,7 @@ public class DebugUIConsole : MonoBehaviour
 
 	void OnDisable()
 	{
-		Application.logMessageReceived -= HandleLog; ;
+		Application.logMessageReceived -= HandleLog;
 	}
 
 	// Use this for initialization
@@ -128,7 +128,7 @@ public class DebugUIConsole : MonoBehaviour
         }
 
         // Add the log message
-        RectTransform entry = (RectTransform)Instantiate(TextPrefab);
+        RectTransform entry = Instantiate(TextPrefab);
         entry.gameObject.SetActive(true);
         entry.SetParent(transform, false);
         // Newest entries go first, so the list reads from newest to oldest.
