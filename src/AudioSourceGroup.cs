@@ -131,7 +131,7 @@ public class AudioSourceGroup
         _sources = new List<AudioSource>();
 
         string sourceName = string.Format("source ({0})", AudioMixerGroup.name);
-        Transform f = Singleton<SoundEffectManager>.Instance.transform;
+        Transform parent = Singleton<SoundEffectManager>.Instance.transform;
 
         for (int I = 0; I < MaxAudioSourceCount; I++)
         {
@@ -141,10 +141,10 @@ public class AudioSourceGroup
             {
                 prefab = OverrideAudioSourcePrefab;
             }
-            var source = GameObject.Instantiate(prefab) as AudioSource;
+            var source = GameObject.Instantiate(prefab);
             source.name = sourceName;
 
-            source.transform.parent = f;
+            source.transform.parent = parent;
             source.outputAudioMixerGroup = AudioMixerGroup;
             _sources.Add(source);
         }
