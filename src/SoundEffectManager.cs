@@ -93,12 +93,12 @@ public class SoundEffectManager : Singleton<SoundEffectManager>
         if (Singleton<AudioManager>.Instance.MutedMaster == true) {
             return;
         }
-        AudioClip returnableClip = MitabexHelper.Random(sound.possibleSounds);
+        AudioClip clip = MitabexHelper.Random(sound.possibleSounds);
 
-        if (returnableClip == null) {
+        if (clip == null) {
             return;
         }
-        UIGroup.PlayEffect(returnableClip);
+        UIGroup.PlayEffect(clip);
     }
 
     /// <summary>
