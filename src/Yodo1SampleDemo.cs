@@ -126,10 +126,10 @@ public class Yodo1SampleDemo : MonoBehaviour
 		Log($"AnalyticsEvent");
 		// The selected option's label, not its index, is sent as the event name, so the dropdown
 		// labels must match the event names.
-		string dropDown = analyticsDropdown.captionText.text;
+		string eventName = analyticsDropdown.captionText.text;
 		// Sends the event with no properties; the cast gives the null argument its type.
-		Yodo1Manager.Instance.AnalyticsEvent(dropDown, (Dictionary<string, object>)null);
-		Log($"AnalyticsEvent:{dropDown}");
+		Yodo1Manager.Instance.AnalyticsEvent(eventName, (Dictionary<string, object>)null);
+		Log($"AnalyticsEvent:{eventName}");
 	}
 
 	public void AnalyticsEventDropDown()
