@@ -77,9 +77,8 @@ public class QualityManager : Singleton<QualityManager> {
     IEnumerator ChangeResolution() {
         yield return new WaitForEndOfFrame();
 
-        int framerate = 60;
         // Every tier runs at 30 fps except Extra, which sets 60.
-        framerate = 30;
+        int framerate = 30;
 		
         float targetScale = 1f;
 
