@@ -33,11 +33,11 @@ public class HeroDeathCapturer : MonoBehaviour {
         // Aims half a unit above the hero's pivot so the shot frames the body rather than the
         // feet.
         Camera.transform.LookAt(hero.transform.position + Vector3.up * 0.5F);
-        int score = PlayerManager.Instance.GetTotalScoreForAllTypes();
-        this.score.UnlocalizedTitle = "" + score;
+        int totalScore = PlayerManager.Instance.GetTotalScoreForAllTypes();
+        this.score.UnlocalizedTitle = "" + totalScore;
         // A score equal to the stored best also hides the best label, treating a tie as a new
         // best.
-        if (score >= SaveManager.Instance.GetHighscore(hero)) {
+        if (totalScore >= SaveManager.Instance.GetHighscore(hero)) {
             MitabexHelper.SetVisibleAndInteractable(highscoreGroup, false);
         } else {
             MitabexHelper.SetVisibleAndInteractable(highscoreGroup, true);
