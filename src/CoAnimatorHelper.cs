@@ -71,27 +71,27 @@ public static class CoAnimatorHelper
         return CoAnimator.LerpNamed("pos " + transform.GetInstanceID(), () => transform.position, x => transform.position = x, endPosGetter, duration, delay, easing, useUnscaledDeltaTime, transform);
     }
 
-    public static string LerpLocalScaleTo(this Transform transform, Vector3 endPos, float duration, float delay = 0, Ease easing = Ease.EaseInOutCubic, bool useUnscaledDeltaTime = false)
+    public static string LerpLocalScaleTo(this Transform transform, Vector3 endScale, float duration, float delay = 0, Ease easing = Ease.EaseInOutCubic, bool useUnscaledDeltaTime = false)
     {
         if (transform == null)
         {
             return null;
         }
 
-        return CoAnimator.LerpNamed("scale " + transform.GetInstanceID(), () => transform.localScale, x => transform.localScale = x, endPos, duration, delay, easing, useUnscaledDeltaTime, transform);
+        return CoAnimator.LerpNamed("scale " + transform.GetInstanceID(), () => transform.localScale, x => transform.localScale = x, endScale, duration, delay, easing, useUnscaledDeltaTime, transform);
     }
 
-    public static string LerpRotationTo(this Transform transform, Quaternion endPos, float duration, float delay = 0, Ease easing = Ease.EaseInOutCubic, bool useUnscaledDeltaTime = false)
+    public static string LerpRotationTo(this Transform transform, Quaternion endRotation, float duration, float delay = 0, Ease easing = Ease.EaseInOutCubic, bool useUnscaledDeltaTime = false)
     {
         if (transform == null)
         {
             return null;
         }
 
-        return CoAnimator.LerpNamed("rot " + transform.GetInstanceID(), () => transform.rotation, x => transform.rotation = x, endPos, duration, delay, easing, useUnscaledDeltaTime, transform);
+        return CoAnimator.LerpNamed("rot " + transform.GetInstanceID(), () => transform.rotation, x => transform.rotation = x, endRotation, duration, delay, easing, useUnscaledDeltaTime, transform);
     }
 
-    public static string LerpLocalRotationTo(this Transform transform, Quaternion endPos, float duration, float delay = 0, Ease easing = Ease.EaseInOutCubic, bool useUnscaledDeltaTime = false)
+    public static string LerpLocalRotationTo(this Transform transform, Quaternion endRotation, float duration, float delay = 0, Ease easing = Ease.EaseInOutCubic, bool useUnscaledDeltaTime = false)
     {
         if (transform == null)
         {
@@ -100,7 +100,7 @@ public static class CoAnimatorHelper
 
         // This uses the same "rot " name as LerpRotationTo, so a local and a world rotation cannot
         // run together on one transform. The newer one wins.
-        return CoAnimator.LerpNamed("rot " + transform.GetInstanceID(), () => transform.localRotation, x => transform.localRotation = x, endPos, duration, delay, easing, useUnscaledDeltaTime, transform);
+        return CoAnimator.LerpNamed("rot " + transform.GetInstanceID(), () => transform.localRotation, x => transform.localRotation = x, endRotation, duration, delay, easing, useUnscaledDeltaTime, transform);
     }
 
     public static string LerpBackgroundColorTo(this Camera camera, Color endColor, float duration, float delay = 0, Ease easing = Ease.EaseInOutCubic, bool useUnscaledDeltaTime = true)
