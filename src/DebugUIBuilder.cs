@@ -41,9 +41,9 @@ public class DebugUIBuilder
 	    return element;
 	}
 
-    public DebugMethodCallElement AddMethodCall(Action action, string nickname)
+    public DebugMethodCallElement AddMethodCall(Action action, string caption)
     {
-        DebugMethodCallElement element = new DebugMethodCallElement(action, nickname);
+        DebugMethodCallElement element = new DebugMethodCallElement(action, caption);
         _elements.Add(element);
         return element;
     }

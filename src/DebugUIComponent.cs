@@ -98,14 +98,14 @@ public class DebugUIComponent : MonoBehaviour
     	return element;
     }
 
-    public DebugUIElement AddMethodCall(System.Action action, string nickname)
+    public DebugUIElement AddMethodCall(System.Action action, string caption)
     {
         if (LootyEnvironment.isProductionBuild)
         {
             return null;
         }
         
-    	DebugMethodCallElement element = DebugUI.Builder.AddMethodCall(action, nickname);
+    	DebugMethodCallElement element = DebugUI.Builder.AddMethodCall(action, caption);
     	_debugElements.Add(element);
     	return element;
     }
