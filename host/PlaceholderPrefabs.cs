@@ -24,7 +24,7 @@ public static class PlaceholderPrefabs
 		root = prefabRoot;
 		Player knight = Hero("Prefabs/Heroes/Knight", "Knight", "knight");
 		Player archer = Hero("Prefabs/Heroes/Archer", "Archer", "archer");
-		// Jobs 4, 8, 13: monsters hunt the hero and are worth their kind's score; the boss takes three blows.
+		// Monsters hunt the hero and are worth their kind's score; the boss takes three blows.
 		GridObject slime = Make<GridObject>("Prefabs/Monsters/Slime", "Slime Enemy", "slime", GridObjectType.Monster, typeof(Health), typeof(Movement), typeof(Attack), typeof(Chaser), typeof(ChanceToSpawn), typeof(BoxCollider), typeof(SpawnOnEvent));
 		slime.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
 		slime.ExperienceType = ExperienceRewardType.EasyMonster;
@@ -39,13 +39,13 @@ public static class PlaceholderPrefabs
 		GridObject slimeTile = Make<GridObject>("Prefabs/EffectTiles/SlimeTile", "Slime Tile", "slime_tile", GridObjectType.EffectTile, typeof(BoxCollider), typeof(Rigidbody), typeof(EffectTile));
 		GridObject arrowTrap = Make<GridObject>("Prefabs/Traps/ArrowTrap", "Arrow Trap", "arrow_trap", GridObjectType.Trap, typeof(Animator), typeof(Attack), typeof(AttackTimer), typeof(ChanceToSpawn));
 		Make<GridObject>("Prefabs/Props/VendingMachine", "Vending Machine", "vending_machine", GridObjectType.VendingMachine, typeof(Animator), typeof(VendingMachine));
-		// Job 14: the starting room's daily chest and mailbox, opened by bumping into them.
+		// The starting room's daily chest and mailbox, opened by bumping into them.
 		Make<GridObject>("Prefabs/Props/DailyChest", "Daily Chest", "daily_chest", GridObjectType.Decoration, typeof(Animator), typeof(InteractableMovementBlocker), typeof(DailyChest));
 		Make<GridObject>("Prefabs/Props/MailBox", "Mail Box", "mail_box", GridObjectType.Decoration, typeof(Animator), typeof(InteractableMovementBlocker), typeof(MailBox));
 		GridObject floor = Make<GridObject>("Prefabs/Environment/FloorTile", "Floor Tile", "floor", GridObjectType.Structure);
 		GridObject wall = Make<GridObject>("Prefabs/Environment/Wall", "Wall", "wall", GridObjectType.Structure);
 		GridObject door = Make<GridObject>("Prefabs/Environment/Door", "Door", "door", GridObjectType.Structure, typeof(RoomDoor));
-		// The heroes of jobs 10-12, 15 and 16: one sold in a package, a secret one freed from its cage, one unlocked by
+		// More heroes: one sold in a package, a secret one freed from its cage, one unlocked by
 		// defeating slimes, and two with a companion (a duck that pecks monsters, a parrot that fetches coins).
 		RandomHero = Make<Player>("Prefabs/Heroes/Random", "Random", RandomHeroId, GridObjectType.Player, typeof(BoxCollider));
 		RandomHero.localizationID = "player_random";
@@ -74,7 +74,7 @@ public static class PlaceholderPrefabs
 		List("Lists/Treasure Chests", "Treasure Chests", chest.gameObject);
 		Resources.Register("Environments/Dungeon", Dungeon);
 
-		// Jobs 2-6 (a run): a hero's or a monster's blow lands on the tile ahead of it; a pressure pad, and a
+		// In a run, a hero's or a monster's blow lands on the tile ahead of it; a pressure pad, and a
 		// lever tile whose signal opens a wireless door.
 		foreach (GridObject fighter in root.GetComponentsInChildren<Player>(true).Concat(new[] { slime, Boss }))
 		{
@@ -110,7 +110,7 @@ public static class PlaceholderPrefabs
 		// Traps are placed in any room.
 		arrowTrap.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = pit.GetComponent<ChanceToSpawn>().alwaysAllowedToSpawn = true;
 
-		// Job 17: each tutorial room's hint, shown as its hero enters the room's first row (a trigger the room's width)
+		// Each tutorial room's hint, shown as its hero enters the room's first row (a trigger the room's width)
 		// beside a theater room where its hero stands, and closed by the first step of the room's quest.
 		TheaterRoom knightTheater = Theater("Knight Theater", knight);
 		Hint("Walk", QuestEventType.MoveForward, knightTheater);
@@ -131,7 +131,7 @@ public static class PlaceholderPrefabs
 		hero.localizationID = "player_" + id;
 		GameHost.Set(hero, "_levelRewards", new[] { LevelUpRewardType.Costume, LevelUpRewardType.Health });
 		GameHost.Set(hero, "_costumeIdleDisplays", idles);
-		// Job 12: a hero's hearts rise with its tier (the level 3 reward). Jobs 7, 8: the pool keeps the fallen hero
+		// A hero's hearts rise with its tier (the level 3 reward). The pool keeps the fallen hero
 		// (and the copies its screens show) when it clears an overload.
 		Hearts(hero, 2, 3);
 		hero.maxPoolAmount = 3;
