@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A run to die in, and the ways on from the death (jobs 7-9 and 18).
+/// A run to die in, and the ways on from the death (continue, score, game over, pause).
 /// </summary>
 public class DeathJobsTests : GameTest
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules under jobs 7-9 and 18: what the score adds up, whose highscore counts, and when the
+/// The rules under death and the score: what the score adds up, whose highscore counts, and when the
 /// run may go on after a death.
 /// </summary>
 public class DeathRulesTests : GameTest

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10-12, 15 and 16: heroes, their unlocks and levels, and their companions.
+// Heroes, their unlocks and levels, and their companions.
 public class HeroJobsTests : GameTest
 {
 	// The arrow key held for a frame scrolls the line of heroes by one.

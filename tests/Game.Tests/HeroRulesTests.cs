@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-// The rules the hero jobs rest on: experience and levels, and the prize machine's draw.
+// The rules heroes rest on: experience and levels, and the prize machine's draw.
 public class HeroRulesTests : GameTest
 {
 	[Fact]

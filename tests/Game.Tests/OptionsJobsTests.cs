@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 19-21 and 23-26: options, language, cheats and debug UI, analytics, sharing and recording,
+/// Options, language, cheats and debug UI, analytics, sharing and recording,
 /// graphics settings, the SDK sample panel.
 /// </summary>
 public class OptionsJobsTests : GameTest

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the options, language and graphics jobs rest on, and their error paths.
+/// The rules the options, language and graphics rest on, and their error paths.
 /// </summary>
 public class OptionsRulesTests : GameTest
 {
