@@ -44,19 +44,19 @@ public class GameObjectList : ScriptableObject
 
 	public GridObject RandomGridObject()
 	{
-		var componentList = Random();
+		var prefab = Random();
 		// An empty list also reaches this branch, because Random returns null for it.
-		if (componentList == null)
+		if (prefab == null)
 		{
 			Debug.LogError("Empty prefab in list! " + this);
 			return null;
 		}
-		GridObject c = componentList.GetComponent<GridObject>();
-		if (c == null)
+		GridObject gridObject = prefab.GetComponent<GridObject>();
+		if (gridObject == null)
 		{
 			Debug.LogError("Object in list was not grid object!");
 			return null;
 		}
-		return c;
+		return gridObject;
 	}
 }
