@@ -30,7 +30,7 @@ public class GameObjectList : ScriptableObject
 
 	    // The cached weights are rebuilt only when the cache is empty or its count differs from
 	    // the list's.
-	    if (dictionary.Count == 0f || dictionary.Count != gameObjectPrefabs.Count)
+	    if (dictionary.Count == 0 || dictionary.Count != gameObjectPrefabs.Count)
 	    {
 		    dictionary.Clear();
 			for (int i = 0; i < gameObjectPrefabs.Count; i++)
