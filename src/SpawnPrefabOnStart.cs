@@ -30,7 +30,7 @@ public class SpawnPrefabOnStart : MonoBehaviour {
         // Spawning again destroys the previous spawn, so at most one spawned object is tracked.
         ClearSpawn();
 
-        currentGameObject = Instantiate(prefab, transform.position, Quaternion.identity) as GameObject;
+        currentGameObject = Instantiate(prefab, transform.position, Quaternion.identity);
 
         // Strips the clone suffix so the spawned object carries the prefab's name.
         currentGameObject.name = currentGameObject.name.Replace("(Clone)", string.Empty);

@@ -10,7 +10,7 @@ public class TrailRendererPoolBehavior : MonoBehaviour, IPoolableComponent
 
   private void Awake()
   {
-    if ( !(bool) trailRenderer )
+    if ( !trailRenderer )
       trailRenderer = GetComponent<TrailRenderer>();
     defaultTrailTime = trailRenderer.time;
   }
