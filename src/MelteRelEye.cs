@@ -203,9 +203,7 @@ public class MelteRelEye : MonoBehaviour {
     // The limit follows the MaxIrisOffset ellipse: with (2, 1), looking right allows 2 and looking
     // up allows 1.
     var maxOffset = Vector2.Scale(dir, MaxIrisOffset).magnitude;
-    var rValue = Vector2.ClampMagnitude(direction * IrisOffsetStrength, maxOffset);
-    
-    return rValue;
+    return Vector2.ClampMagnitude(direction * IrisOffsetStrength, maxOffset);
   }
 
   //Determines the gazed-at position given an iris offset (reverse of PositionToGaze())
