@@ -126,10 +126,10 @@ public class MelteRelEye : MonoBehaviour {
   }
 
   void UpdateEyelid() {
-    var c = new Vector3(XCurve.Evaluate(CloseAmount), YCurve.Evaluate(CloseAmount), RCurve.Evaluate(CloseAmount));
+    var circle = new Vector3(XCurve.Evaluate(CloseAmount), YCurve.Evaluate(CloseAmount), RCurve.Evaluate(CloseAmount));
     
     // The shader gets the eyelid circle as x, y, radius from the curves, with Tilt in w.
-    DynamicEyelid.material.SetVector("_Circle", new Vector4(c.x, c.y, c.z, Tilt));
+    DynamicEyelid.material.SetVector("_Circle", new Vector4(circle.x, circle.y, circle.z, Tilt));
   }
 
   IEnumerator BackToNeutralGazeRoutine() {
@@ -209,9 +209,9 @@ public class MelteRelEye : MonoBehaviour {
   //Determines the gazed-at position given an iris offset (reverse of PositionToGaze())
   Vector3 GazeToPosition(Vector2 gaze) {
     // IrisOffsetStrength must not be zero, or this divides by zero.
-    var p1 = gaze / IrisOffsetStrength;
+    var offset = gaze / IrisOffsetStrength;
     
-    return CenterEyeTransform.position + (Vector3)p1;
+    return CenterEyeTransform.position + (Vector3)offset;
   }
 
   void SetGaze(Vector2 gaze) {
