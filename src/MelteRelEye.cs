@@ -126,10 +126,10 @@ public class MelteRelEye : MonoBehaviour {
   }
 
   void UpdateEyelid() {
-    var c = new Vector3(XCurve.Evaluate(CloseAmount), YCurve.Evaluate(CloseAmount), RCurve.Evaluate(CloseAmount));
+    var circle = new Vector3(XCurve.Evaluate(CloseAmount), YCurve.Evaluate(CloseAmount), RCurve.Evaluate(CloseAmount));
     
     // The shader gets the eyelid circle as x, y, radius from the curves, with Tilt in w.
-    DynamicEyelid.material.SetVector("_Circle", new Vector4(c.x, c.y, c.z, Tilt));
+    DynamicEyelid.material.SetVector("_Circle", new Vector4(circle.x, circle.y, circle.z, Tilt));
   }
 
   IEnumerator BackToNeutralGazeRoutine() {
@@ -203,17 +203,15 @@ public class MelteRelEye : MonoBehaviour {
     // The limit follows the MaxIrisOffset ellipse: with (2, 1), looking right allows 2 and looking
     // up allows 1.
     var maxOffset = Vector2.Scale(dir, MaxIrisOffset).magnitude;
-    var rValue = Vector2.ClampMagnitude(direction * IrisOffsetStrength, maxOffset);
-    
-    return rValue;
+    return Vector2.ClampMagnitude(direction * IrisOffsetStrength, maxOffset);
   }
 
   //Determines the gazed-at position given an iris offset (reverse of PositionToGaze())
   Vector3 GazeToPosition(Vector2 gaze) {
     // IrisOffsetStrength must not be zero, or this divides by zero.
-    var p1 = gaze / IrisOffsetStrength;
+    var offset = gaze / IrisOffsetStrength;
     
-    return CenterEyeTransform.position + (Vector3)p1;
+    return CenterEyeTransform.position + (Vector3)offset;
   }
 
   void SetGaze(Vector2 gaze) {
