@@ -20,9 +20,9 @@ public class GrayableInterface : MonoBehaviour
         }
 
         var allTexts = GetComponentsInChildren<TextMeshProUGUI>();
-        foreach (var tut in allTexts)
+        foreach (var text in allTexts)
         {
-            texts.Add(tut, tut.color);
+            texts.Add(text, text.color);
         }
     }
 

@@ -45,14 +45,14 @@ public class InterfaceButton : MonoBehaviour
         }
         var texts = GetComponentsInChildren<TextMeshProUGUI>();
 
-        foreach (var tutt in texts)
+        foreach (var text in texts)
         {
-            if (tutt.gameObject == gameObject)
+            if (text.gameObject == gameObject)
             {
                 continue;
             }
 
-            contentColor = tutt.color;
+            contentColor = text.color;
             break;
         }
     }
@@ -99,14 +99,14 @@ public class InterfaceButton : MonoBehaviour
             }
             var texts = GetComponentsInChildren<TextMeshProUGUI>();
 
-            foreach (var tutt in texts)
+            foreach (var text in texts)
             {
-                if (tutt.gameObject == gameObject)
+                if (text.gameObject == gameObject)
                 {
                     continue;
                 }
 
-                tutt.color = contentColor;
+                text.color = contentColor;
             }
         }
         else
@@ -129,13 +129,13 @@ public class InterfaceButton : MonoBehaviour
             }
             var texts = GetComponentsInChildren<TextMeshProUGUI>();
 
-            foreach (var tutt in texts)
+            foreach (var text in texts)
             {
-                if (tutt.gameObject == gameObject)
+                if (text.gameObject == gameObject)
                 {
                     continue;
                 }
-                tutt.color = MitabexHelper.Grayscale(contentColor);
+                text.color = MitabexHelper.Grayscale(contentColor);
             }
         }
     }
@@ -172,15 +172,15 @@ public class InterfaceButton : MonoBehaviour
             }
             var texts = GetComponentsInChildren<TextMeshProUGUI>();
 
-            foreach (var tutt in texts)
+            foreach (var text in texts)
             {
-                if (tutt.gameObject == gameObject)
+                if (text.gameObject == gameObject)
                 {
                     continue;
                 }
 
-                tutt.color = style.contentColor;
-                tutt.fontSize = style.buttonFontSize;
+                text.color = style.contentColor;
+                text.fontSize = style.buttonFontSize;
             }
 
             GetComponent<LayoutElement>().preferredHeight = style.height;
