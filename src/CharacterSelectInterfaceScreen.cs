@@ -390,16 +390,16 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 		{
 			if (player.id == Singleton<TutorialManager>.Instance.KnightId || player.id == Singleton<TutorialManager>.Instance.ArcherId)
 			{
-				foreach (var sprite in player.GetComponentsInChildren<MeshRenderer>())
+				foreach (var meshRenderer in player.GetComponentsInChildren<MeshRenderer>())
 				{
-					sprite.material.color = Color.white;
+					meshRenderer.material.color = Color.white;
 				}	
 			}
 			else
 			{
-				foreach (var sprite in player.GetComponentsInChildren<MeshRenderer>())
+				foreach (var meshRenderer in player.GetComponentsInChildren<MeshRenderer>())
 				{
-					sprite.material.color = Color.black;
+					meshRenderer.material.color = Color.black;
 				}
 			}
 		}
@@ -409,23 +409,23 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 			// that are neither unlocked nor purchasable are black.
 			if (Singleton<SaveManager>.Instance.IsHeroUnlocked(player) || (SelectedPlayer == player && (player.availableForPurchase || player.availableInVendingMachine)))
 			{
-				foreach (var sprite in player.GetComponentsInChildren<MeshRenderer>())
+				foreach (var meshRenderer in player.GetComponentsInChildren<MeshRenderer>())
 				{
-					sprite.material.color = Color.white;
+					meshRenderer.material.color = Color.white;
 				}	
 			}
 			else if (player.availableForPurchase || player.availableInVendingMachine)
 			{
-				foreach (var sprite in player.GetComponentsInChildren<MeshRenderer>())
+				foreach (var meshRenderer in player.GetComponentsInChildren<MeshRenderer>())
 				{
-					sprite.material.color = greyColor;
+					meshRenderer.material.color = greyColor;
 				}
 			}
 			else
 			{
-				foreach (var sprite in player.GetComponentsInChildren<MeshRenderer>())
+				foreach (var meshRenderer in player.GetComponentsInChildren<MeshRenderer>())
 				{
-					sprite.material.color = Color.black;
+					meshRenderer.material.color = Color.black;
 				}
 			}
 		}
@@ -946,9 +946,9 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 		}
 		else
 		{
-			string praedo = hero.CustomHeroUnlock != null ? hero.CustomHeroUnlock.GetAmountRemaining() + "" : string.Empty;
+			string amountRemaining = hero.CustomHeroUnlock != null ? hero.CustomHeroUnlock.GetAmountRemaining() + "" : string.Empty;
 			characterDescription.LocalizationID = hero.localizationQuestID;
-			characterDescription.ReplaceNumber100 = "" + praedo;
+			characterDescription.ReplaceNumber100 = amountRemaining;
 			costumeText.UnlocalizedTitle = "1";
 		}
 
