@@ -473,7 +473,7 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 						usedInput = true;
 						// Tapping the left half of the screen moves to the previous hero; the
 						// right half moves to the next.
-						SelectNextPlayer(touch.Position.x < (float)Screen.width * .5f ? -1 : 1);
+						SelectNextPlayer(touch.Position.x < Screen.width * .5f ? -1 : 1);
 					}
 
 					lastTapWasValid = false;
@@ -791,7 +791,7 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 			}
 			// Heroes on either side step 1.5 units away from the selected one. The index
 			// difference is clamped to ±1, so a hero three places right still moves only +1.5.
-			var offset = ((float)Mathf.Clamp(currentLineOfPlayers.IndexOf(x) - currentLineOfPlayers.IndexOf(SelectedPlayer), -1, 1) * Vector3.right) * 1.5f;
+			var offset = (Mathf.Clamp(currentLineOfPlayers.IndexOf(x) - currentLineOfPlayers.IndexOf(SelectedPlayer), -1, 1) * Vector3.right) * 1.5f;
 			if (!spread)
 			{
 				offset = Vector3.zero;
@@ -920,7 +920,7 @@ public class CharacterSelectInterfaceScreen : InterfaceScreen
 			MitabexHelper.SetVisibleAndInteractable(experienceBarGroup, Singleton<SaveManager>.Instance.IsHeroUnlocked(hero), MitabexHelper.LayoutElementAction.NoAction);
 			// Fraction of the way to the next level. For example, 30 of 120 gives 0.25; at max
 			// level the bar is forced full below.
-			experienceBar.value = (float)experience / (float)experienceToLevelUp;
+			experienceBar.value = (float)experience / experienceToLevelUp;
 			
 			// The costume index is stored from zero and shown from one.
 			costumeText.UnlocalizedTitle = "" + (Singleton<SaveManager>.Instance.GetHeroCostumeIndex(hero) + 1);

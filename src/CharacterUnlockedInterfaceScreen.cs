@@ -144,7 +144,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 			{
 				// Fraction of the current level, e.g. 30 of 120 experience gives 0.25; both bars
 				// start at the same fill.
-				_oldExperienceBar.value = (float)oldExperience / (float)oldExperienceToGo;
+				_oldExperienceBar.value = (float)oldExperience / oldExperienceToGo;
 				_newExperienceBar.value = _oldExperienceBar.value;
 			}
 
@@ -169,7 +169,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 					(
 						() => _newExperienceBar.value,
 						x => _newExperienceBar.value = x,
-						(float)newExperience / (float)newExperienceToGo,
+						(float)newExperience / newExperienceToGo,
 						0.25f,
 						duration,
 						Ease.EaseInOutQuad
@@ -212,7 +212,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 							(
 								() => _newExperienceBar.value,
 								x => _newExperienceBar.value = x,
-								(float)newExperience / (float)newExperienceToGo,
+								(float)newExperience / newExperienceToGo,
 								0.25f,
 								0f,
 								Ease.EaseInOutQuad

@@ -53,7 +53,7 @@ public class TouchSimulator : MonoBehaviour
 	        _touchVector = Vector3.zero;
 	        // Each press restarts at the origin, so DragVector equals the accumulated mouse axis
 	        // movement.
-	        _touchData = new TouchData((Vector2)Vector3.zero);
+	        _touchData = new TouchData(Vector2.zero);
 	        Handle.localPosition = Vector3.zero;
 	    }
 	    else if (keepI)
