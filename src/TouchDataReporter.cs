@@ -9,7 +9,7 @@ public class TouchDataReporter : Singleton<TouchDataReporter>
     public bool ShowReport { get; private set; }
     
     //popul on awake
-    private Text Text;
+    private Text text;
 
     protected override void Awake()
     {
@@ -17,7 +17,7 @@ public class TouchDataReporter : Singleton<TouchDataReporter>
     
         // Requires a Text component on the same object; SetShowReport and ReportTouch use it
         // without a null check.
-        this.Text = GetComponent<Text>();
+        this.text = GetComponent<Text>();
     }
     
     // Use this for initialization
@@ -41,18 +41,17 @@ public class TouchDataReporter : Singleton<TouchDataReporter>
     public void SetShowReport(bool show)
     {
         ShowReport = show;
-        Text.enabled = show;
+        text.enabled = show;
     }
     
     public void ReportTouch(TouchData touchData)
     {
-        string ReportString = string.Format(
+        text.text = string.Format(
     	"Pos:{0}\nVel:{1}  \nW. Vel:{2}\ndeltaPos:{3}\naction direction:{4}",
                                             touchData.Position.ToString("0.0"),
                                             touchData.Velocity.ToString("0.0"),
                                             touchData.WeightedVelocity.ToString("0.0"),
                                             touchData.DeltaPosition.ToString("0.0"),
                                             touchData.ActionDirection.ToString());
-        Text.text = ReportString;
     }
 }

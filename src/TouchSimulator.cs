@@ -44,11 +44,11 @@ public class TouchSimulator : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{   
-	    bool getI      = Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Z);
-	    bool keepI     = (Input.GetMouseButton(0) || Input.GetKey(KeyCode.Z)) && _touchData != null;
+	    bool pressed   = Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Z);
+	    bool held      = (Input.GetMouseButton(0) || Input.GetKey(KeyCode.Z)) && _touchData != null;
 	    
 	    //new touch
-	    if (getI)
+	    if (pressed)
 	    {          
 	        _touchVector = Vector3.zero;
 	        // Each press restarts at the origin, so DragVector equals the accumulated mouse axis
@@ -56,7 +56,7 @@ public class TouchSimulator : MonoBehaviour
 	        _touchData = new TouchData(Vector2.zero);
 	        Handle.localPosition = Vector3.zero;
 	    }
-	    else if (keepI)
+	    else if (held)
 	    {
 	        // Mouse axes are per-frame deltas, so summing them gives the total drag since the
 	        // press began.
