@@ -40,10 +40,10 @@ public class DialogOverlay : MonoBehaviour {
 		}
 		else {
 			// The fade to zero starts after a 0.3 second delay and lasts 0.3 seconds.
-			var btnAnim = CoAnimatorHelper.LerpAlphaTo(group, 0, 0.3f, 0.3f, Ease.EaseInOutCubic, true);
+			var fadeOut = CoAnimatorHelper.LerpAlphaTo(group, 0, 0.3f, 0.3f, Ease.EaseInOutCubic, true);
 			// Hides only if no Enter came during the fade; otherwise a reopened dialog would be
 			// switched off under the user.
-			CoAnimator.SetCallbackAfter(btnAnim, () => { if(!active) {MitabexHelper.SetVisibleAndInteractable(group, false, MitabexHelper.LayoutElementAction.NoAction);} }, null);
+			CoAnimator.SetCallbackAfter(fadeOut, () => { if(!active) {MitabexHelper.SetVisibleAndInteractable(group, false, MitabexHelper.LayoutElementAction.NoAction);} }, null);
 			
 			GetComponentsInChildren<AnimateInterfaceElement>().ForEach(x => x.Exit(InterfaceManager.Instance.CurrentScreen));
 		}

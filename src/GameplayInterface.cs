@@ -99,8 +99,8 @@ public class GameplayInterface : MonoBehaviour {
         while (coinsDisplay < coinsTarget) {
             // Example: from 50 toward 150 the steps are 12, 11, 9 and so on, never below 2 per
             // frame.
-            int dt = Mathf.Max((coinsTarget - coinsDisplay) / 8, 2);
-            coinsDisplay += dt;
+            int step = Mathf.Max((coinsTarget - coinsDisplay) / 8, 2);
+            coinsDisplay += step;
             if (coinsDisplay > coinsTarget)
                 coinsDisplay = coinsTarget;
             coinsText.text = "" + coinsDisplay;

@@ -50,10 +50,10 @@ public class HighscoreInterfaceScreen : InterfaceScreen
 
 		// The looty score is read only after this run's highscore is saved.
 		SaveManager.Instance.SaveHighscore (player, score);
-		var lScore = SaveManager.Instance.GetLootyScore();
+		var lootyScore = SaveManager.Instance.GetLootyScore();
 
 		scoreText.UnlocalizedTitle = string.Empty + score;
-		lootyScoreText.UnlocalizedTitle = string.Empty + lScore;
+		lootyScoreText.UnlocalizedTitle = string.Empty + lootyScore;
 		lootyScoreLabel.ReplaceNumber100 = InterfaceManager.Instance.GetLocalizedString("looty_score");
 		lootyScoreTip.LocalizationID = "looty_score_tip" + Random.Range(1, 2);
 
