@@ -271,7 +271,7 @@ public class LootyButton : Button {
     /// and recreated.
     /// </summary>
     private void RebuildIfNeeded(bool enforceReset) {
-        InterfaceManager m = Singleton<InterfaceManager>.Instance;
+        InterfaceManager interfaceManager = Singleton<InterfaceManager>.Instance;
 
         // Restore rect transform if deleted
         if (rectTransform == null) {
@@ -331,11 +331,11 @@ public class LootyButton : Button {
             if (background == null) {
                 background = gameObject.AddComponent<Image>();
             }
-            background.sprite = CustomSprite != null ? CustomSprite : m.backgroundSprite;
+            background.sprite = CustomSprite != null ? CustomSprite : interfaceManager.backgroundSprite;
             background.type = Image.Type.Sliced;
             // The background is a darkened copy of the light color, at the midpoint between it and
             // black. It shows below the raised foreground as a drop edge.
-            background.color = Color.Lerp(m.lightColor, Color.black, 0.5f);
+            background.color = Color.Lerp(interfaceManager.lightColor, Color.black, 0.5f);
 
             // Create needed children
             foregroundContainer = new GameObject("Foreground", new Type[] { typeof(RectTransform), typeof(Image), typeof(HorizontalLayoutGroup) }).GetComponent<RectTransform>();
@@ -349,26 +349,26 @@ public class LootyButton : Button {
             // Opaque buttons start raised by 6 units, matching the Normal offset in
             // RefreshStateUI. Transparent buttons stay flat at 0.
             foregroundContainer.anchoredPosition3D = Vector2.up * 6f * (!transparent ? 1 : 0);
-            var hcon = foregroundContainer.GetComponent<HorizontalLayoutGroup>();
-            hcon.spacing = 5f;
-            hcon.childAlignment = TextAnchor.MiddleCenter;
-            hcon.childForceExpandHeight = false;
-            hcon.childForceExpandWidth = false;
+            var layoutGroup = foregroundContainer.GetComponent<HorizontalLayoutGroup>();
+            layoutGroup.spacing = 5f;
+            layoutGroup.childAlignment = TextAnchor.MiddleCenter;
+            layoutGroup.childForceExpandHeight = false;
+            layoutGroup.childForceExpandWidth = false;
             foreground = foregroundContainer.GetComponent<Image>();
-            foreground.sprite = CustomSprite != null ? CustomSprite : m.backgroundSprite;
+            foreground.sprite = CustomSprite != null ? CustomSprite : interfaceManager.backgroundSprite;
             foreground.type = Image.Type.Sliced;
-            foreground.color = m.lightColor;
+            foreground.color = interfaceManager.lightColor;
             icon = new GameObject("Icon", new Type[] { typeof(Image), typeof(LayoutElement) }).GetComponent<Image>();
             icon.rectTransform.SetParent(foregroundContainer, false);
             icon.GetComponent<Image>().sprite = iconSprite;
             icon.raycastTarget = false;
-            icon.color = Transparent && !DarkColorForTransparent ? m.lightColor : m.darkColor;
+            icon.color = Transparent && !DarkColorForTransparent ? interfaceManager.lightColor : interfaceManager.darkColor;
             iconLayoutElement = icon.GetComponent<LayoutElement>();
             iconLayoutElement.preferredHeight = iconSize;
             iconLayoutElement.preferredWidth = iconSize;
             LootyText = new GameObject("Text", new Type[] { typeof(LootyText), typeof(LayoutElement) }).GetComponent<LootyText>();
             LootyText.transform.SetParent(foregroundContainer, false);
-            LootyText.TextMesh.color = Transparent && !DarkColorForTransparent ? m.lightColor : m.darkColor;
+            LootyText.TextMesh.color = Transparent && !DarkColorForTransparent ? interfaceManager.lightColor : interfaceManager.darkColor;
             // The old notice went with the destroyed children, so clearing the reference lets
             // Refresh create a new one.
             notice = null;
@@ -397,8 +397,8 @@ public class LootyButton : Button {
             return; // Prevent null references on initialization
         }
         
-        InterfaceManager m = Singleton<InterfaceManager>.Instance;
-        if (!m) {
+        InterfaceManager interfaceManager = Singleton<InterfaceManager>.Instance;
+        if (!interfaceManager) {
             Debug.LogWarning("LootyButton could not find InterfaceManager, ignoring this refresh.");
             return;
         }
@@ -419,26 +419,26 @@ public class LootyButton : Button {
         LootyText.TextMesh.alignment = TMPro.TextAlignmentOptions.Center;
         // Other enum values leave the font size unchanged.
         if (textSize == LootyTextSize.Small) {
-            LootyText.TextMesh.fontSize = m.smallTextSize;
+            LootyText.TextMesh.fontSize = interfaceManager.smallTextSize;
         }
         if (textSize == LootyTextSize.Normal) {
-            LootyText.TextMesh.fontSize = m.normalTextSize;
+            LootyText.TextMesh.fontSize = interfaceManager.normalTextSize;
         }
         if (textSize == LootyTextSize.Large) {
-            LootyText.TextMesh.fontSize = m.largeTextSize;
+            LootyText.TextMesh.fontSize = interfaceManager.largeTextSize;
         }
 
         // Icon
         icon.enabled = iconSprite != null;
         // Without an icon, the layout ignores the slot so the text centers with no 5-unit gap.
         iconLayoutElement.ignoreLayout = iconSprite == null;
-        icon.color = Transparent && !DarkColorForTransparent ? m.lightColor : m.darkColor;
+        icon.color = Transparent && !DarkColorForTransparent ? interfaceManager.lightColor : interfaceManager.darkColor;
         if (icon.enabled) {
             icon.sprite = iconSprite;
         }
 
         LootyText.TextMesh.enabled = !string.IsNullOrEmpty(unlocalizedTitle) || !string.IsNullOrEmpty(localizationID);
-        LootyText.TextMesh.color = Transparent && !DarkColorForTransparent ? m.lightColor : m.darkColor;
+        LootyText.TextMesh.color = Transparent && !DarkColorForTransparent ? interfaceManager.lightColor : interfaceManager.darkColor;
         textLayoutElement.ignoreLayout = string.IsNullOrEmpty(unlocalizedTitle) && string.IsNullOrEmpty(localizationID);
 
         // Transparency only ever clears the colors here. The opaque colors are set only on a
@@ -451,8 +451,8 @@ public class LootyButton : Button {
         // Add notice
         if (showNotice && notice == null && foregroundContainer != null) {
             notice = new GameObject("Notice", new Type[] { typeof(RectTransform), typeof(Image), typeof(LayoutElement) }).GetComponent<Image>();
-            notice.sprite = m.buttonNoticeSprite;
-            notice.color = m.buttonNoticeColor;
+            notice.sprite = interfaceManager.buttonNoticeSprite;
+            notice.color = interfaceManager.buttonNoticeColor;
             notice.rectTransform.SetParent(foregroundContainer.transform, false);
             notice.rectTransform.pivot = Vector2.one * 0.5f;
             // Equal min and max offsets with a top-right anchor place the 14x14 badge about 10
@@ -485,11 +485,11 @@ public class LootyButton : Button {
             return;
         }
         // Multiplies every vertical offset, so transparent buttons never move.
-        int t = transparent == true ? 0 : 1;
+        int offsetScale = transparent == true ? 0 : 1;
 
         // Disabled or non-interactable buttons sink to 2 units and fade to half alpha.
         if (currentSelectionState == Selectable.SelectionState.Disabled || !interactable) {
-            var pos = Vector2.up * 2f * t;
+            var pos = Vector2.up * 2f * offsetScale;
             if (instant) {
                 foregroundContainer.anchoredPosition3D = pos;
             } else {
@@ -497,7 +497,7 @@ public class LootyButton : Button {
             }
             canvasGroup.alpha = 0.5f;
         } else if (currentSelectionState == Selectable.SelectionState.Highlighted && LootyEnvironment.usesControllerInput) {
-            var pos = Vector2.up * 8f * t;
+            var pos = Vector2.up * 8f * offsetScale;
             canvasGroup.alpha = 1f;
             if (instant) {
                 foregroundContainer.anchoredPosition3D = pos;
@@ -505,7 +505,7 @@ public class LootyButton : Button {
                 CoAnimatorHelper.LerpAnchoredPositionTo(foregroundContainer, pos, 0.125f, 0, Ease.EaseInOutBack);
             }
         } else if (currentSelectionState == Selectable.SelectionState.Pressed) {
-            var pos = Vector2.up * 2f * t;
+            var pos = Vector2.up * 2f * offsetScale;
             canvasGroup.alpha = 1f;
             if (instant) {
                 foregroundContainer.anchoredPosition3D = pos;
@@ -514,7 +514,7 @@ public class LootyButton : Button {
             }
         } else {
             // Normal
-            var pos = Vector2.up * 6f * t;
+            var pos = Vector2.up * 6f * offsetScale;
             canvasGroup.alpha = 1f;
             if (instant) {
                 foregroundContainer.anchoredPosition3D = pos;

@@ -52,9 +52,9 @@ public class TogglableLootyButton : LootyButton {
 
         // Transparent buttons get no lift at all; otherwise unselected sits 6 up and selected 2
         // up.
-        int selectedHack = Transparent ? 0 : 1;
-        Vector2 unSelectedOffset = Vector2.up * 6 * selectedHack;
-        Vector2 selectedOffset = Vector2.up * 2 * selectedHack;
+        int offsetScale = Transparent ? 0 : 1;
+        Vector2 unSelectedOffset = Vector2.up * 6 * offsetScale;
+        Vector2 selectedOffset = Vector2.up * 2 * offsetScale;
         Vector2 offset = Selected ? selectedOffset : unSelectedOffset;
 
         // With controller input the highlighted button rises 4 more than its selection offset.
