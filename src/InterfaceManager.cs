@@ -120,19 +120,19 @@ public class InterfaceManager : Singleton<InterfaceManager>
                 return (SystemLanguage)SaveManager.Instance.PreferredLanguage.Value;
             }
 
-            SystemLanguage l = Application.systemLanguage;
+            SystemLanguage language = Application.systemLanguage;
 
-            if (l == SystemLanguage.Chinese)
+            if (language == SystemLanguage.Chinese)
             {
-                l = SystemLanguage.ChineseSimplified;
+                language = SystemLanguage.ChineseSimplified;
             }
 
-            if (SupportedLanguages.Contains(l))
+            if (SupportedLanguages.Contains(language))
             {
-                return l;
+                return language;
             }
 
-            Debug.Log("Supported langauges does not contain system language: " + l + ". Going with English.");
+            Debug.Log("Supported langauges does not contain system language: " + language + ". Going with English.");
             return SystemLanguage.English;
         }
         set
@@ -1382,9 +1382,9 @@ public class InterfaceManager : Singleton<InterfaceManager>
             displayedQuest = mostProgressed;
 
             questOverlayContainer.DestroyChildren();
-            QuestPanel qp = QuestsManager.InstantiateQuestPanel(mostProgressed, questOverlayContainer, false);
-            qp.AnimateOnProgress = true;
-            qp.Refresh(false);
+            QuestPanel questPanel = QuestsManager.InstantiateQuestPanel(mostProgressed, questOverlayContainer, false);
+            questPanel.AnimateOnProgress = true;
+            questPanel.Refresh(false);
         }
         else
         {
