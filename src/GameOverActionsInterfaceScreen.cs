@@ -138,7 +138,7 @@ public class GameOverActionsInterfaceScreen : InterfaceScreen
             // Passed to HandleSaleScreen as forceShowSale. It stays true only when neither the
             // double-gold row nor the coins-to-go row is shown, so a sale fills the empty slot and
             // skips the every-third-loop rule.
-            bool shouldRefreshGoldToGo = true;
+            bool forceShowSale = true;
 
             // Offers double gold only with at least minGold coins this run (10 by default) and an
             // ad ready.
@@ -146,14 +146,14 @@ public class GameOverActionsInterfaceScreen : InterfaceScreen
             {
                 doubleGoldRowGroup.SetVisibleAndInteractable(true, MitabexHelper.LayoutElementAction.IgnoreLayoutOnInvisible);
                 doubleGoldButtonGroup.SetVisibleAndInteractable(true, MitabexHelper.LayoutElementAction.IgnoreLayoutOnInvisible);
-                shouldRefreshGoldToGo = false;
+                forceShowSale = false;
             }
 
             // Passes true because this is the one place the coins-to-go row may be switched on.
             if (!SaveManager.Instance.CanAffordToUnlockCharacter)
             {
                 RefreshGoldToGo(true);
-                shouldRefreshGoldToGo = false;
+                forceShowSale = false;
             }
 
             // The share prompt needs 5 or more shares counted and the flag set. Both are reset
@@ -170,7 +170,7 @@ public class GameOverActionsInterfaceScreen : InterfaceScreen
             if(SaveManager.Instance.ShouldShowRateTheGame){
                 rateGameGroup.SetVisibleAndInteractable(true, MitabexHelper.LayoutElementAction.IgnoreLayoutOnInvisible);
                 SaveManager.Instance.ShouldShowRateTheGame = false;
-            }else if(HandleSaleScreen(loops,shouldRefreshGoldToGo)){
+            }else if(HandleSaleScreen(loops,forceShowSale)){
                 animationDelay = animationDelay + 1;
             }
 
