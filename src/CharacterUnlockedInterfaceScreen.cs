@@ -295,20 +295,20 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 		// Clears any model left from a previous display before the new one is instantiated.
 		heroPrefabContainer.DestroyChildren();
 
-		Player heroPrefab = ResourcesManager.InstantiatePoolable<Player>(ResourcesManager.GetAllPlayers().Where(x => x.id == playerID).FirstOrDefault(), heroPrefabContainer, true, true, true, "Inactive Room");
-		hero = heroPrefab;
+		Player heroInstance = ResourcesManager.InstantiatePoolable<Player>(ResourcesManager.GetAllPlayers().Where(x => x.id == playerID).FirstOrDefault(), heroPrefabContainer, true, true, true, "Inactive Room");
+		hero = heroInstance;
 		hero.isDummy = true;
 		
-		heroName.LocalizationID = heroPrefab.localizationID;
+		heroName.LocalizationID = heroInstance.localizationID;
 		
 		// Example: localizationID "knight" gives "quest_knight_unlocked".
-		string id = "quest_" + heroPrefab.localizationID + "_unlocked";
+		string id = "quest_" + heroInstance.localizationID + "_unlocked";
 
 		if (Singleton<InterfaceManager>.Instance.DoesLocalizationIDExist(id))
 		{
 			description.LocalizationID = id;
 			
-			var customHeroUnlock = heroPrefab.GetComponent<CustomHeroUnlock>();
+			var customHeroUnlock = heroInstance.GetComponent<CustomHeroUnlock>();
 			
 			// Only heroes with a CustomHeroUnlock supply a number for the description text.
 			if (customHeroUnlock != null)
