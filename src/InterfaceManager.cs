@@ -1218,12 +1218,12 @@ public class InterfaceManager : Singleton<InterfaceManager>
         {
             displays.ForEach(display =>
             {
-                float time1 = UnityEngine.Random.Range(0.2f, 0.4f);
+                float spreadDuration = UnityEngine.Random.Range(0.2f, 0.4f);
                 Vector3 pos = startPos + coinFrenzyContainer.rotation * UnityEngine.Random.insideUnitCircle * spreadDist;
-                display.transform.CoLerpPositionTo(pos, time1, 0, Ease.EaseOutBack).SetCallbackAfter(() =>
+                display.transform.CoLerpPositionTo(pos, spreadDuration, 0, Ease.EaseOutBack).SetCallbackAfter(() =>
                 {
                     float delay = UnityEngine.Random.Range(0.25f, 0.45f);
-                    float time2 = UnityEngine.Random.Range(0.4f, 0.8f);
+                    float flyDuration = UnityEngine.Random.Range(0.4f, 0.8f);
 
                     float lerper = UnityEngine.Random.value;
 
@@ -1237,7 +1237,7 @@ public class InterfaceManager : Singleton<InterfaceManager>
                         return Vector3.Lerp(endTransformA.position, endTransformB.position, lerper);
                     };
 
-                    display.transform.CoLerpPositionTo(posGetter, time2, delay, Ease.Spring).SetCallbackAfter(() =>
+                    display.transform.CoLerpPositionTo(posGetter, flyDuration, delay, Ease.Spring).SetCallbackAfter(() =>
                     {
                         display.transform.localScale = Vector3.one;
                         sound.Play();
