@@ -144,7 +144,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 			{
 				// Fraction of the current level, e.g. 30 of 120 experience gives 0.25; both bars
 				// start at the same fill.
-				_oldExperienceBar.value = (float)oldExperience / (float)oldExperienceToGo;
+				_oldExperienceBar.value = (float)oldExperience / oldExperienceToGo;
 				_newExperienceBar.value = _oldExperienceBar.value;
 			}
 
@@ -169,7 +169,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 					(
 						() => _newExperienceBar.value,
 						x => _newExperienceBar.value = x,
-						(float)newExperience / (float)newExperienceToGo,
+						(float)newExperience / newExperienceToGo,
 						0.25f,
 						duration,
 						Ease.EaseInOutQuad
@@ -212,7 +212,7 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 							(
 								() => _newExperienceBar.value,
 								x => _newExperienceBar.value = x,
-								(float)newExperience / (float)newExperienceToGo,
+								(float)newExperience / newExperienceToGo,
 								0.25f,
 								0f,
 								Ease.EaseInOutQuad
@@ -295,20 +295,20 @@ public class CharacterUnlockedInterfaceScreen : InterfaceScreen
 		// Clears any model left from a previous display before the new one is instantiated.
 		heroPrefabContainer.DestroyChildren();
 
-		Player heroPrefab = ResourcesManager.InstantiatePoolable<Player>(ResourcesManager.GetAllPlayers().Where(x => x.id == playerID).FirstOrDefault(), heroPrefabContainer, true, true, true, "Inactive Room");
-		hero = heroPrefab;
+		Player heroInstance = ResourcesManager.InstantiatePoolable<Player>(ResourcesManager.GetAllPlayers().Where(x => x.id == playerID).FirstOrDefault(), heroPrefabContainer, true, true, true, "Inactive Room");
+		hero = heroInstance;
 		hero.isDummy = true;
 		
-		heroName.LocalizationID = heroPrefab.localizationID;
+		heroName.LocalizationID = heroInstance.localizationID;
 		
 		// Example: localizationID "knight" gives "quest_knight_unlocked".
-		string id = "quest_" + heroPrefab.localizationID + "_unlocked";
+		string id = "quest_" + heroInstance.localizationID + "_unlocked";
 
 		if (Singleton<InterfaceManager>.Instance.DoesLocalizationIDExist(id))
 		{
 			description.LocalizationID = id;
 			
-			var customHeroUnlock = heroPrefab.GetComponent<CustomHeroUnlock>();
+			var customHeroUnlock = heroInstance.GetComponent<CustomHeroUnlock>();
 			
 			// Only heroes with a CustomHeroUnlock supply a number for the description text.
 			if (customHeroUnlock != null)
