@@ -3,16 +3,16 @@ using UnityEngine;
 [RequireComponent(typeof(Player))]
 public class CustomHeroUnlock : MonoBehaviour
 {
-	Player _p;
+	Player _player;
 	public Player Player
 	{
 		get
 		{
-			if (_p == null)
+			if (_player == null)
 			{
-				_p = GetComponent<Player>();
+				_player = GetComponent<Player>();
 			}
-			return _p;
+			return _player;
 		}
 	}
 

@@ -44,7 +44,7 @@ public class Player : GridObject
 	public CharacterSelectDisplay upDisplay;
 	public CharacterSelectDisplay leftDisplay;
 	
-	private CustomHeroUnlock _chu;
+	private CustomHeroUnlock _customHeroUnlock;
 	#endregion Character Select
 
 	public float turnWaitTimeOverride = -1f;
@@ -134,12 +134,12 @@ public class Player : GridObject
 	{
 		get
 		{
-			if (_chu == null)
+			if (_customHeroUnlock == null)
 			{
-				_chu = GetComponent<CustomHeroUnlock>();
+				_customHeroUnlock = GetComponent<CustomHeroUnlock>();
 			}
 
-			return _chu;
+			return _customHeroUnlock;
 		}
 	}
 
