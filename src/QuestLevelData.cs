@@ -28,29 +28,29 @@ public class QuestLevelData
 	public QuestLevelData(int level, string dataString)
 	{
 		Level = level;
-		string[] array = dataString.Split('\t');
-		if (array.Length < 4)
+		string[] fields = dataString.Split('\t');
+		if (fields.Length < 4)
 		{
 			Level = 0;
 			Debug.LogWarning("QuestLevelData error data " + level);
 			return;
 		}
-		int num = 0;
-		NeedKeys = Convert.ToInt32(array[num++]);
-		DifficultyLevel = Convert.ToInt32(array[num++]);
+		int column = 0;
+		NeedKeys = Convert.ToInt32(fields[column++]);
+		DifficultyLevel = Convert.ToInt32(fields[column++]);
 		// The reward field is "coins" or "coins;hero"; without a hero part RewardHero becomes
 		// empty, not null.
-		string[] array2 = array[num++].Split(';');
-		RewardCoins = Convert.ToInt32(array2[0]);
-		if (array2.Length > 1)
+		string[] reward = fields[column++].Split(';');
+		RewardCoins = Convert.ToInt32(reward[0]);
+		if (reward.Length > 1)
 		{
-			RewardHero = array2[1];
+			RewardHero = reward[1];
 		}
 		else
 		{
 			RewardHero = string.Empty;
 		}
-		LocalizationId = array[num++];
+		LocalizationId = fields[column++];
 	}
 
 	/// <summary>
@@ -73,69 +73,69 @@ public class QuestLevelData
 	/// </summary>
 	public QuestDifficulty GetDifficulty(int easyCount, int mediumCount, int hardCount)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int easyLeft = 0;
+		int mediumLeft = 0;
+		int hardLeft = 0;
 		WeightedDictionary<QuestDifficulty> weightedDictionary = new WeightedDictionary<QuestDifficulty>();
 		switch (DifficultyLevel)
 		{
 		case 1:
-			num = 3;
-			num2 = 0;
-			num3 = 0;
+			easyLeft = 3;
+			mediumLeft = 0;
+			hardLeft = 0;
 			weightedDictionary.Set(QuestDifficulty.Easy, 6f);
 			break;
 		case 2:
-			num = 3;
-			num2 = 1;
-			num3 = 0;
+			easyLeft = 3;
+			mediumLeft = 1;
+			hardLeft = 0;
 			weightedDictionary.Set(QuestDifficulty.Easy, 5f);
 			weightedDictionary.Set(QuestDifficulty.Medium, 1f);
 			break;
 		case 3:
-			num = 3;
-			num2 = 2;
-			num3 = 0;
+			easyLeft = 3;
+			mediumLeft = 2;
+			hardLeft = 0;
 			weightedDictionary.Set(QuestDifficulty.Easy, 4f);
 			weightedDictionary.Set(QuestDifficulty.Medium, 2f);
 			break;
 		case 4:
-			num = 3;
-			num2 = 3;
-			num3 = 0;
+			easyLeft = 3;
+			mediumLeft = 3;
+			hardLeft = 0;
 			weightedDictionary.Set(QuestDifficulty.Easy, 3f);
 			weightedDictionary.Set(QuestDifficulty.Medium, 3f);
 			break;
 		case 5:
-			num = 2;
-			num2 = 3;
-			num3 = 1;
+			easyLeft = 2;
+			mediumLeft = 3;
+			hardLeft = 1;
 			weightedDictionary.Set(QuestDifficulty.Easy, 2f);
 			weightedDictionary.Set(QuestDifficulty.Medium, 3f);
 			weightedDictionary.Set(QuestDifficulty.Hard, 1f);
 			break;
 		case 6:
-			num = 2;
-			num2 = 3;
-			num3 = 2;
+			easyLeft = 2;
+			mediumLeft = 3;
+			hardLeft = 2;
 			weightedDictionary.Set(QuestDifficulty.Easy, 2f);
 			weightedDictionary.Set(QuestDifficulty.Medium, 3f);
 			weightedDictionary.Set(QuestDifficulty.Hard, 2f);
 			break;
 		}
-		num -= easyCount;
-		num2 -= mediumCount;
-		num3 -= hardCount;
+		easyLeft -= easyCount;
+		mediumLeft -= mediumCount;
+		hardLeft -= hardCount;
 		System.Collections.Generic.List<QuestDifficulty> list = new System.Collections.Generic.List<QuestDifficulty>();
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < easyLeft; i++)
 		{
 			list.Add(QuestDifficulty.Easy);
 		}
-		for (int j = 0; j < num2; j++)
+		for (int j = 0; j < mediumLeft; j++)
 		{
 			list.Add(QuestDifficulty.Medium);
 		}
-		for (int k = 0; k < num3; k++)
+		for (int k = 0; k < hardLeft; k++)
 		{
 			list.Add(QuestDifficulty.Hard);
 		}
