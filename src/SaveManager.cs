@@ -534,20 +534,19 @@ public class SaveManager : Singleton<SaveManager>
 		Dictionary<string, CharacterSaveDataV2> defaults = new Dictionary<string, CharacterSaveDataV2>();
 		foreach (Player player in ResourcesManager.GetAllPlayers())
 		{
-			CharacterSaveDataV2 characterSaveDataV = new CharacterSaveDataV2();
-			characterSaveDataV.unlocked = this.startingCharacters.Contains(player.id);
-			defaults.Add(player.id, characterSaveDataV);
+			CharacterSaveDataV2 characterData = new CharacterSaveDataV2();
+			characterData.unlocked = this.startingCharacters.Contains(player.id);
+			defaults.Add(player.id, characterData);
 		}
 		return defaults;
 	}
 
 	private void EnsureDefaultsAreUnlocked()
 	{
-		string[] array = this.startingCharacters;
 		bool dirty = false;
-		foreach (string text in array)
+		foreach (string characterId in this.startingCharacters)
 		{
-			if (UnlockCharacterSaveDataAndSave(text, false))
+			if (UnlockCharacterSaveDataAndSave(characterId, false))
 			{
 				dirty = true;
 			}
@@ -843,7 +842,7 @@ public class SaveManager : Singleton<SaveManager>
 		}
 
 		// Filter many button click
-		TimeSpan span = System.DateTime.Now - lasySyncTime;
+		TimeSpan span = System.DateTime.Now - lastSyncTime;
 		if (span.TotalSeconds >= 0 && span.TotalSeconds < 10)
 		{
 			Debug.Log("Wait a moment to syncdata");
@@ -851,7 +850,7 @@ public class SaveManager : Singleton<SaveManager>
 				callback(false);
 			return;
 		}
-		lasySyncTime = System.DateTime.Now;
+		lastSyncTime = System.DateTime.Now;
 
 		// Start count down callback
 		if(startTimeout)
@@ -897,7 +896,7 @@ public class SaveManager : Singleton<SaveManager>
 				if(combine)
 				{
 					// The merged save goes up at once, past the wait between two syncs.
-					lasySyncTime = new DateTime();
+					lastSyncTime = new DateTime();
 					this.SyncData(null, false, false);
 				}
 				else if (SyncDataCallback != null)
@@ -913,7 +912,7 @@ public class SaveManager : Singleton<SaveManager>
 
     private Action<bool> SyncDataCallback;
 
-    private DateTime lasySyncTime = new DateTime();
+    private DateTime lastSyncTime = new DateTime();
     
     private bool CombineData(string value, bool autoSave = true)
     {
@@ -1020,26 +1019,26 @@ public class SaveManager : Singleton<SaveManager>
 				{
                     if (saveData.stats.statItems != null)
                     {
-                        foreach (StatsSaveDataItemV2 element2 in saveData.stats.statItems)
+                        foreach (StatsSaveDataItemV2 statItem in saveData.stats.statItems)
                         {
-							if (this.Stats.GetStatAmount(element2.type, element2.gridObjectID) < element2.amount)
+							if (this.Stats.GetStatAmount(statItem.type, statItem.gridObjectID) < statItem.amount)
 							{
-                                this.Stats.SetStatAmount(element2.type, element2.gridObjectID, element2.amount);
+                                this.Stats.SetStatAmount(statItem.type, statItem.gridObjectID, statItem.amount);
 							}
                         }
                     }
                     if (saveData.stats.dupedBoys != null)
                     {
-						foreach (KeyValuePair<string, int> element3 in saveData.stats.dupedBoys)
+						foreach (KeyValuePair<string, int> dupedEntry in saveData.stats.dupedBoys)
 						{
 
-	                        if (this.Stats.dupedBoys.ContainsKey(element3.Key))
+	                        if (this.Stats.dupedBoys.ContainsKey(dupedEntry.Key))
 							{
-								this.Stats.dupedBoys[element3.Key] = Math.Max(this.Stats.dupedBoys[element3.Key], element3.Value);
+								this.Stats.dupedBoys[dupedEntry.Key] = Math.Max(this.Stats.dupedBoys[dupedEntry.Key], dupedEntry.Value);
 							}
 							else
 							{
-		                        this.Stats.dupedBoys[element3.Key] = element3.Value;
+		                        this.Stats.dupedBoys[dupedEntry.Key] = dupedEntry.Value;
 							}
 						}
                     }
@@ -1080,15 +1079,15 @@ public class SaveManager : Singleton<SaveManager>
 	{
 		UTF8Encoding utf8Encoding = new UTF8Encoding();
 		byte[] bytes = utf8Encoding.GetBytes(str);
-		byte[] bytes2 = utf8Encoding.GetBytes(this.sceretKey);
-        return this.EncryptBytes(bytes, bytes2);
+		byte[] keyBytes = utf8Encoding.GetBytes(this.sceretKey);
+        return this.EncryptBytes(bytes, keyBytes);
 	}
 
 	public string DecryptString(byte[] bytes)
 	{
 		UTF8Encoding utf8Encoding = new UTF8Encoding();
-		byte[] bytes2 = utf8Encoding.GetBytes(this.sceretKey);
-        var newBytes = this.DecryptBytes(bytes, bytes2);
+		byte[] keyBytes = utf8Encoding.GetBytes(this.sceretKey);
+        var newBytes = this.DecryptBytes(bytes, keyBytes);
         return utf8Encoding.GetString(newBytes);
 	}
 
@@ -1140,24 +1139,24 @@ public class SaveManager : Singleton<SaveManager>
 		{
 			if (File.Exists(this.SaveDataPath))
 			{
-				string contents2;
+				string json;
 				if (this.isEncrypt)
 				{
-					byte[] contents = File.ReadAllBytes(this.SaveDataPath);
-					contents2 = this.DecryptString(contents);
-					saveData = this.saveFileUpgradeManager.HandleSaveDataJSON(contents2);
+					byte[] encrypted = File.ReadAllBytes(this.SaveDataPath);
+					json = this.DecryptString(encrypted);
+					saveData = this.saveFileUpgradeManager.HandleSaveDataJSON(json);
 
                     if (saveData == null && mergeUnencrypt)
                     {
 						Debug.LogWarning("Load data failed, try to load without decrypt");
-						contents2 = File.ReadAllText(this.SaveDataPath, Encoding.UTF8);
-						saveData = this.saveFileUpgradeManager.HandleSaveDataJSON(contents2);
+						json = File.ReadAllText(this.SaveDataPath, Encoding.UTF8);
+						saveData = this.saveFileUpgradeManager.HandleSaveDataJSON(json);
                     }
 				}
 				else
 				{
-					contents2 = File.ReadAllText(this.SaveDataPath, Encoding.UTF8);
-					saveData = this.saveFileUpgradeManager.HandleSaveDataJSON(contents2);
+					json = File.ReadAllText(this.SaveDataPath, Encoding.UTF8);
+					saveData = this.saveFileUpgradeManager.HandleSaveDataJSON(json);
 				}
 				if (saveData == null)
 				{
@@ -1373,7 +1372,7 @@ public class SaveManager : Singleton<SaveManager>
 		Formatting formatting = Application.isEditor ? Formatting.Indented : Formatting.None;
 		try
 		{
-			string contents2 = JsonConvert.SerializeObject(new SaveDataV2(3, Singleton<CollusionManager>.Instance.VersionNumber, 
+			string json = JsonConvert.SerializeObject(new SaveDataV2(3, Singleton<CollusionManager>.Instance.VersionNumber, 
 			                                                               this.level, this.levelKeys, this.rewardedLevel, this.coins,
 			                                                               this.tutorialCompleted,
 			                                                               this.ratedTheGame, this.CurrentCharacterID,
@@ -1386,19 +1385,19 @@ public class SaveManager : Singleton<SaveManager>
                                                                            this.dynamicConfigs, false, false), formatting);
 			if (this.isEncrypt)
 			{
-				File.WriteAllBytes(this.SaveDataPath, this.EncryptString(contents2));
+				File.WriteAllBytes(this.SaveDataPath, this.EncryptString(json));
 				if (Application.isEditor)
 				{
-					File.WriteAllText(this.SaveDataPath + ".txt", contents2, Encoding.UTF8);
+					File.WriteAllText(this.SaveDataPath + ".txt", json, Encoding.UTF8);
 				}
 			}
 			else
 			{
-				File.WriteAllText(this.SaveDataPath, contents2, Encoding.UTF8);
+				File.WriteAllText(this.SaveDataPath, json, Encoding.UTF8);
 			}
 			this.autoSave = true;
 
-            return contents2;
+            return json;
 		}
 		catch (Exception ex)
 		{
@@ -1505,8 +1504,8 @@ public class SaveManager : Singleton<SaveManager>
 
 		if (newUnlock)
 		{
-			int num = GetAllUnlockedPlayers().Count;
-			if (num % 3 == 0)
+			int unlockedCount = GetAllUnlockedPlayers().Count;
+			if (unlockedCount % 3 == 0)
 			{
 				ShouldShowRateTheGame = !ratedTheGame;
 			}
