@@ -61,7 +61,7 @@ public class Quest
     {
         get
         {
-            return ((float)this.currentProgress) / ((float)this.progressGoal);
+            return (float)this.currentProgress / this.progressGoal;
         }
     }
 

@@ -107,7 +107,7 @@ public class SaveManager : Singleton<SaveManager>
 	{
 		get
 		{
-			return Mathf.Max(Mathf.CeilToInt((float)Singleton<PlayerManager>.Instance.RoomsCompleted * 5.0f), 1);
+			return Mathf.Max(Mathf.CeilToInt(Singleton<PlayerManager>.Instance.RoomsCompleted * 5.0f), 1);
 		}
 	}
 
@@ -771,7 +771,7 @@ public class SaveManager : Singleton<SaveManager>
 		{
 			this.charactersSaveData[player.id].highscore = score;
 			Singleton<CollusionManager>.Instance.ReportScoreToLeaderboard(player);
-			GameAnalyticsSDK.GameAnalytics.NewDesignEvent("NewHighscore:" + player.name, (float)score);
+			GameAnalyticsSDK.GameAnalytics.NewDesignEvent("NewHighscore:" + player.name, score);
 			SaveData();
 		}
 	}
@@ -1051,7 +1051,7 @@ public class SaveManager : Singleton<SaveManager>
 					}
 					else
 					{
-						this.DailyChestTimer = new System.DateTime?(System.DateTime.FromBinary(saveData.dailyChestTimer));
+						this.DailyChestTimer = System.DateTime.FromBinary(saveData.dailyChestTimer);
 					}
 				}
                 if (autoSave)
@@ -1189,7 +1189,7 @@ public class SaveManager : Singleton<SaveManager>
 				}
 				else
 				{
-					this.DailyChestTimer = new System.DateTime?(System.DateTime.FromBinary(saveData.dailyChestTimer));
+					this.DailyChestTimer = System.DateTime.FromBinary(saveData.dailyChestTimer);
 				}
                 if (saveData.rewardedBonusCoinsForPirate)
                 {
