@@ -111,16 +111,15 @@ public class QuestPanel : MonoBehaviour
 
         // Before animation the panel shows run-start progress, so the count-up begins from there.
         // Live mode always shows current progress.
-        int value1 = beforeAnimation ? quest.progressAtStartOfRun : quest.currentProgress;
+        int shownProgress = beforeAnimation ? quest.progressAtStartOfRun : quest.currentProgress;
         if (AnimateOnProgress) {
-            value1 = quest.currentProgress;
+            shownProgress = quest.currentProgress;
         }
-        progressTitle.Prefix = value1 + " ";
+        progressTitle.Prefix = shownProgress + " ";
         progressTitle.Suffix = " " + quest.progressGoal;
 
         // Example: 3 of 10 gives 0.3.
-        float value2 = (float) value1 / quest.progressGoal;
-        progressBar.value = value2;
+        progressBar.value = (float) shownProgress / quest.progressGoal;
 
         if (quest.rewarded) {
             GetComponent<CanvasGroup>().alpha = 0.5f;
