@@ -85,8 +85,8 @@ public class QuestsManager : Singleton<QuestsManager> {
 
 	void Start()
 	{
-		DebugUIComponent ducom = gameObject.AddComponent<DebugUIComponent>();
-		ducom.AddMethodCall(() =>
+		DebugUIComponent debugUI = gameObject.AddComponent<DebugUIComponent>();
+		debugUI.AddMethodCall(() =>
 			{
 				ResetQuests(true);
 			}, "Force Reset Quests (get new)");
@@ -252,10 +252,10 @@ public class QuestsManager : Singleton<QuestsManager> {
 
 			// Counted after removal, so only the freed slots are refilled; for example 1 visible
 			// quest gives 2 new ones.
-			int num = Singleton<QuestsManager>.Instance.SortedQuests.Count;
-			if(num < 3)
+			int visibleCount = Singleton<QuestsManager>.Instance.SortedQuests.Count;
+			if(visibleCount < 3)
 			{
-				for(int i = 0; i < 3 - num; ++i) {
+				for(int i = 0; i < 3 - visibleCount; ++i) {
 					Singleton<QuestsManager>.Instance.CreateQuest();
 				}
 				if(onNewQuestsGenerated != null) onNewQuestsGenerated();
@@ -383,10 +383,10 @@ public class QuestsManager : Singleton<QuestsManager> {
 			// cheat
 			if (CheatsManager.GetSwitch(CheatSwitchType.QuestSequence))
 			{
-				List<QuestEventType> invalide = new List<QuestEventType>() { QuestEventType.Unknown, QuestEventType.CollectCoin, QuestEventType._CompleteQuest, QuestEventType._PlayerDied, QuestEventType._BumpedIntoProp };
+				List<QuestEventType> excludedTypes = new List<QuestEventType>() { QuestEventType.Unknown, QuestEventType.CollectCoin, QuestEventType._CompleteQuest, QuestEventType._PlayerDied, QuestEventType._BumpedIntoProp };
 				int id = CheatsManager.GetValue(CheatValueType.QuestSequenceIndex, 1, allData.Count);
 				// Draws again until the type is not on the excluded list.
-				while (invalide.Contains(allData[id].Type))
+				while (excludedTypes.Contains(allData[id].Type))
 				{
 					id = CheatsManager.GetValue(CheatValueType.QuestSequenceIndex, 1, allData.Count);
 				}
@@ -490,8 +490,7 @@ public class QuestsManager : Singleton<QuestsManager> {
 	public QuestData GetQuestData(int dataId)
 	{
 		try {
-			var questData = allData[dataId];
-			return questData;
+			return allData[dataId];
 		}
 		catch (Exception e) {
 			Debug.LogWarning("Group Type not found for quest : " + dataId + ", " + e.Message);
