@@ -120,13 +120,13 @@ public class QuestsInterfaceScreen : InterfaceScreen
 		foreach (var quest in quests) {
 			// A skip option shows only when ads are allowed and the quest is neither completed nor
 			// rewarded.
-			var qp = QuestsManager.InstantiateQuestPanel (quest, questPanelsContainer, showSkip && !quest.completed && !quest.rewarded);
+			var panel = QuestsManager.InstantiateQuestPanel (quest, questPanelsContainer, showSkip && !quest.completed && !quest.rewarded);
 			// Panels are refreshed here only when no reward pass follows. Otherwise
 			// UpdateLevelKeys animates their progress.
 			if (!shouldReward) {
-				qp.Refresh (false, -1);
+				panel.Refresh (false, -1);
 			}
-			questPanels.Add (qp);
+			questPanels.Add (panel);
 		}
 	}
 
@@ -380,7 +380,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 		});
 	}
 
-	private bool CheckNotifiactionDialog ()
+	private bool CheckNotificationDialog ()
 	{
 		if (TutorialManager.IsTutorialInProgress) {
 			return false;
@@ -415,7 +415,7 @@ public class QuestsInterfaceScreen : InterfaceScreen
 		if (buttonGroup.alpha == 0 || continueButtonGroup.alpha == 0 || !continueAvailable) {
 			return;
 		}
-		if (!CheckNotifiactionDialog ()) {
+		if (!CheckNotificationDialog ()) {
 			NextScreen ();
 		}
 		Singleton<InterfaceManager>.Instance.ScheduleQuestNotifications ();
@@ -439,17 +439,17 @@ public class QuestsInterfaceScreen : InterfaceScreen
 	private void UpdateLevelKeys (bool animateProgress)
 	{
 		var ownedKeys = Singleton<SaveManager>.Instance.LevelKeys;
-		var levelKeys = currentLevelData.NeedKeys;
+		var neededKeys = currentLevelData.NeedKeys;
 		var needUpgrade = false;
 		// Progress animations are staggered 0.25s per panel and key rewards start after the last
 		// one. With 3 panels, progress plays at 0, 0.25 and 0.5, and keys fly at 0.75, 0.95 and so
 		// on.
 		var timer = animateProgress ? questPanels.Count * 0.25f : 0;
 		for (int i = 0; i < questPanels.Count; i++) {
-			var x = questPanels [i];
-			var quest = x.quest;
+			var panel = questPanels [i];
+			var quest = panel.quest;
 			if (animateProgress) {
-				x.AnimateProgress (i * 0.25f);
+				panel.AnimateProgress (i * 0.25f);
 			}
 			if (quest.completed && !quest.rewarded) {
 				// The loop stops as soon as the level's keys are full. Keys still owed to later
@@ -458,10 +458,10 @@ public class QuestsInterfaceScreen : InterfaceScreen
 				while (!needUpgrade && quest.keyReward > 0) {
 					// ownedKeys is the index of the next unlit key, so it must stay below
 					// keysImage.Count.
-					x.AnimateAndReward (timer, keysImage [ownedKeys]);
+					panel.AnimateAndReward (timer, keysImage [ownedKeys]);
 					timer += 0.2f;
 					ownedKeys += 1;
-					if (ownedKeys >= levelKeys) {
+					if (ownedKeys >= neededKeys) {
 						needUpgrade = true;
 					}
 				}
