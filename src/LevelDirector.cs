@@ -282,7 +282,7 @@ public partial class LevelDirector : Singleton<LevelDirector>
 
         CameraManager.instance.TransitionToRoom(roomToTransitionTo);
 
-        player.BeginTransitiongRooms();
+        player.BeginTransitioningRooms();
         player.CompleteRoom();
         oldRoom.RemoveGridObject(player);
 

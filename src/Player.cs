@@ -799,7 +799,7 @@ public class Player : GridObject
 		ClearQueuedTouch();
 	}
 
-	public void BeginTransitiongRooms()
+	public void BeginTransitioningRooms()
 	{
 		TransitioningRooms = true;
 		InterruptPowers();
