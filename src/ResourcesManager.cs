@@ -217,8 +217,8 @@ public partial class ResourcesManager : MonoBehaviour {
         // in the later lists it is a Resources path.
         foreach (JValue v in fragmentList)
         {
-            RoomFragmentData tmp = JsonConvert.DeserializeObject<RoomFragmentData>(v.ToString());
-            fragments.Add(tmp);
+            RoomFragmentData fragment = JsonConvert.DeserializeObject<RoomFragmentData>(v.ToString());
+            fragments.Add(fragment);
             count++;
             // count runs across all lists, so the fraction is of every resource, not of this phase
             // alone.
@@ -490,7 +490,7 @@ public partial class ResourcesManager : MonoBehaviour {
         canClearPool = true;
     }
 
-    static bool waitingPoolALlObjects = false;
+    static bool waitingPoolAllObjects = false;
 
 
     /// <summary>
@@ -508,7 +508,7 @@ public partial class ResourcesManager : MonoBehaviour {
             poolObj.transform.SetParent(Instance.poolTypeContainer[poolObj.id], false);
         }
         // Reset so the next PreparePoolable schedules another batch.
-        waitingPoolALlObjects = false;
+        waitingPoolAllObjects = false;
     }
 
     /// <summary>
@@ -602,9 +602,9 @@ public partial class ResourcesManager : MonoBehaviour {
         poolable.transform.localPosition += Vector3.down * 30f;
         MitabexHelper.SetLayerRecursively(poolable, LayerMask.NameToLayer("PooledAndInvisible"));
         // The static flag keeps only one batch callback pending at a time.
-        if (!waitingPoolALlObjects)
+        if (!waitingPoolAllObjects)
         {
-            waitingPoolALlObjects = true;
+            waitingPoolAllObjects = true;
             CoAnimator.CallbackNamed("PoolAllObjects", PoolAllObjects, 2);
         }
     }
