@@ -47,22 +47,22 @@ public class SaveFileUpgraderV2 : SaveFileUpgraderBase
     {
         // Only coins, currentCharacter and per-character unlock flags carry over. Options, quests
         // and stats start from fixed defaults.
-        SaveDataV1 saveOneFormat = JsonConvert.DeserializeObject<SaveDataV1>(saveJSON);
+        SaveDataV1 oldSave = JsonConvert.DeserializeObject<SaveDataV1>(saveJSON);
 
         Dictionary<string, CharacterSaveDataV2> charactersUnlockedNew = new Dictionary<string, CharacterSaveDataV2>();
         // A save with no charactersUnlocked carries no unlocks over.
-        foreach (var kvp in saveOneFormat.charactersUnlocked ?? new Dictionary<string, bool>())
+        foreach (var kvp in oldSave.charactersUnlocked ?? new Dictionary<string, bool>())
         {
-            var tmp = new CharacterSaveDataV2();
-            tmp.unlocked = kvp.Value;
-            charactersUnlockedNew.Add(kvp.Key, tmp);
+            var characterData = new CharacterSaveDataV2();
+            characterData.unlocked = kvp.Value;
+            charactersUnlockedNew.Add(kvp.Key, characterData);
         }
 
-        OptionsSaveDataV2 oldOptions = new OptionsSaveDataV2(QualityOptionSetting.Unspecified, 5, false, false, false);
-        QuestSaveDataV2 oldQuests = new QuestSaveDataV2("1.0", null, 0, 0);
+        OptionsSaveDataV2 defaultOptions = new OptionsSaveDataV2(QualityOptionSetting.Unspecified, 5, false, false, false);
+        QuestSaveDataV2 defaultQuests = new QuestSaveDataV2("1.0", null, 0, 0);
 
         return new SaveDataV2(outputVersion, "1.0.0", 1, 0, 1,
-                              saveOneFormat.coins, 0, false, saveOneFormat.currentCharacter, charactersUnlockedNew, oldOptions, oldQuests,
+                              oldSave.coins, 0, false, oldSave.currentCharacter, charactersUnlockedNew, defaultOptions, defaultQuests,
                               new StatsSaveDataV2());
     }
 

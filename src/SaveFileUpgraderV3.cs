@@ -48,11 +48,11 @@ public class SaveFileUpgraderV3 : SaveFileUpgraderBase
         // option defaults differ from those of the V2 upgrader.
         Dictionary<string, CharacterSaveDataV2> charactersUnlockedNew = new Dictionary<string, CharacterSaveDataV2>();
 
-        OptionsSaveDataV2 oldOptions = new OptionsSaveDataV2(QualityOptionSetting.Unspecified, 2, true, false, false);
-        QuestSaveDataV2 oldQuests = new QuestSaveDataV2("1.0", null, 0, 0);
+        OptionsSaveDataV2 defaultOptions = new OptionsSaveDataV2(QualityOptionSetting.Unspecified, 2, true, false, false);
+        QuestSaveDataV2 defaultQuests = new QuestSaveDataV2("1.0", null, 0, 0);
 
         return new SaveDataV2(outputVersion, "1.0.0", 1, 0, 1, 
-                              0, 0, false, null, charactersUnlockedNew, oldOptions, oldQuests,
+                              0, 0, false, null, charactersUnlockedNew, defaultOptions, defaultQuests,
                               new StatsSaveDataV2());
     }
 
