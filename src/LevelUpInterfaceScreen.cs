@@ -82,9 +82,9 @@ public class LevelUpInterfaceScreen : InterfaceScreen
 			_upgradeText.LocalizationID = rewardInfo.GetLocalizationID();
 			// Counts the levels from 1 to the current level whose reward is a costume. With
 			// costume rewards at levels 3 and 7, reaching level 7 gives index 2.
-			var j = Enumerable.Range(1, Singleton<SaveManager>.Instance.GetHeroLevel(hero)).Sum(x => hero.GetLevelUpReward(x) == LevelUpRewardType.Costume ? 1 : 0);
-			Debug.Log("unlocked costume, setting new costume index to " + j);
-			Singleton<SaveManager>.Instance.SetHeroCostumeIndex(hero, j);
+			var costumeIndex = Enumerable.Range(1, Singleton<SaveManager>.Instance.GetHeroLevel(hero)).Sum(x => hero.GetLevelUpReward(x) == LevelUpRewardType.Costume ? 1 : 0);
+			Debug.Log("unlocked costume, setting new costume index to " + costumeIndex);
+			Singleton<SaveManager>.Instance.SetHeroCostumeIndex(hero, costumeIndex);
 			hero.RefreshMeshAnimators();
 		}
 		else {
