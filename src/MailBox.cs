@@ -76,9 +76,9 @@ public class MailBox : MonoBehaviour, IPoolableComponent
         // Each activation adds one to the counter. The mailbox is offered only from the third
         // activation after the last opening.
         Singleton<SaveManager>.Instance.Stats.HandleQuestEvent(new QuestEvent(QuestEventType._OpenMailBox));
-        int n = Singleton<SaveManager>.Instance.Stats.GetStatAmount(QuestEventType._OpenMailBox);
+        int activations = Singleton<SaveManager>.Instance.Stats.GetStatAmount(QuestEventType._OpenMailBox);
 
-        if (n > 2)
+        if (activations > 2)
         {
             CoAnimator.CallbackAtEndOfFrame(() =>
             {
