@@ -448,7 +448,7 @@ public class PlayerManager : Singleton<PlayerManager>
 
     public int GetTotalScore(ExperienceRewardType type)
     {
-        return Enumerable.Where(ExperiencedEarned, x => x == type).Count() * GetBaseScoreForType(type);
+        return ExperiencedEarned.Where(x => x == type).Count() * GetBaseScoreForType(type);
     }
 
     /// <summary>
@@ -656,14 +656,13 @@ public class PlayerManager : Singleton<PlayerManager>
             }
         }
         TriggerPlayerCompletedRoom(CurrentPlayer.room);
-        float duration = DURATION_DOOR_SKIP;
         float t = 0;
         // With DURATION_DOOR_SKIP at 0.5 s and 60 frames per second, t grows by about 0.033 per
         // frame, so this takes about 30 frames. The clamp stops t at exactly 1, which ends the
         // loop.
         while (t < 1)
         {
-            t = (t += Time.unscaledDeltaTime / duration);
+            t += Time.unscaledDeltaTime / DURATION_DOOR_SKIP;
             t = Mathf.Clamp01(t);
             yield return null;
         }
