@@ -118,7 +118,7 @@ public class PlayerManager : Singleton<PlayerManager>
         !TutorialManager.IsTutorialInProgress &&
         !SecretHeroBlockerSpawnedThisRun;
 
-    public List<ExperienceRewardType> ExperiencedEarned { get; protected set; }
+    public List<ExperienceRewardType> ExperienceEarned { get; protected set; }
     public List<GridObject> MonstersDefeated { get; protected set; }
 
     #endregion
@@ -131,7 +131,7 @@ public class PlayerManager : Singleton<PlayerManager>
 
         // These lists are created before the duplicate check, so they exist even on an instance
         // that is about to be destroyed.
-        ExperiencedEarned = new List<ExperienceRewardType>();
+        ExperienceEarned = new List<ExperienceRewardType>();
         MonstersDefeated = new List<GridObject>();
 
         // Singleton
@@ -220,7 +220,7 @@ public class PlayerManager : Singleton<PlayerManager>
         {
             Debug.Log("Clearing earned experience because we spawned a player (and it wasn't a respawn)");
 
-            ExperiencedEarned.Clear();
+            ExperienceEarned.Clear();
             MonstersDefeated.Clear();
             Singleton<InterfaceManager>.Instance.RefreshScore();
         }
@@ -401,7 +401,7 @@ public class PlayerManager : Singleton<PlayerManager>
         if (type == ExperienceRewardType.None)
             return;
 
-        ExperiencedEarned.Add(type);
+        ExperienceEarned.Add(type);
         Singleton<InterfaceManager>.Instance.RefreshScore();
     }
 
@@ -448,7 +448,7 @@ public class PlayerManager : Singleton<PlayerManager>
 
     public int GetTotalScore(ExperienceRewardType type)
     {
-        return ExperiencedEarned.Where(x => x == type).Count() * GetBaseScoreForType(type);
+        return ExperienceEarned.Where(x => x == type).Count() * GetBaseScoreForType(type);
     }
 
     /// <summary>
@@ -459,7 +459,7 @@ public class PlayerManager : Singleton<PlayerManager>
     /// </summary>
     public int GetTotalScoreForAllTypes()
     {
-        var score = ExperiencedEarned.Sum(x => GetBaseScoreForType(x));
+        var score = ExperienceEarned.Sum(x => GetBaseScoreForType(x));
 
         var result = score - _lastScore;
 
