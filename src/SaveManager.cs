@@ -1480,10 +1480,10 @@ public class SaveManager : Singleton<SaveManager>
 
         if (this.charactersSaveData.ContainsKey(id) && !this.charactersSaveData[id].unlocked)
         {
-            var v = this.charactersSaveData[id];
-            v.unlocked = true;
-            v.state = CharacterPlayState.InfoUpdated;
-            this.charactersSaveData[id] = v;
+            var characterData = this.charactersSaveData[id];
+            characterData.unlocked = true;
+            characterData.state = CharacterPlayState.InfoUpdated;
+            this.charactersSaveData[id] = characterData;
 			newUnlock = true;
         }
         else if (!this.charactersSaveData.ContainsKey(id))
