@@ -26,7 +26,7 @@ public class PowerFX : MonoBehaviour
   {
     // Skips all ring updates while time is scaled, which freezes the ring during pause or slow
     // motion.
-    if (!(bool) (Object) this._player || (double) Time.timeScale != 1.0)
+    if (!this._player || Time.timeScale != 1f)
       return;
     Vector3 position = this._player.transform.position;
     // Follows the player on the ground plane only; height is pinned to zero.
@@ -51,7 +51,7 @@ public class PowerFX : MonoBehaviour
     this._chargeAmountDisplayed = this._player.PowerActivateProgress;
     // Unchanged or non-finite progress leaves the ring as it is, so a NaN never reaches the curve
     // or the lerps.
-    if ((double) this._chargeAmountDisplayed == (double) amountDisplayed || float.IsNaN(this._chargeAmountDisplayed) || float.IsInfinity(this._chargeAmountDisplayed))
+    if (this._chargeAmountDisplayed == amountDisplayed || float.IsNaN(this._chargeAmountDisplayed) || float.IsInfinity(this._chargeAmountDisplayed))
       return;
     // Progress is clamped to 0..1 before the curve, so overshoot from the player cannot grow the
     // ring past its charged look.
@@ -65,8 +65,8 @@ public class PowerFX : MonoBehaviour
     // Eases toward zero by a fraction of the gap each frame; at 60 fps that is about a third, so
     // the ring fades within a few frames.
     this._chargeAmountDisplayed = Mathf.Lerp(this._chargeAmountDisplayed, 0.0f, Time.deltaTime * 20f);
-    // Lerp never reaches zero exactly, so below 0.05 it snaps to zero and charging resumes.
-    if ((double) this._chargeAmountDisplayed < 0.0500000007450581)
+    // Lerp never reaches zero exactly, so at 0.05 or below it snaps to zero and charging resumes.
+    if (this._chargeAmountDisplayed <= 0.05f)
     {
       this._chargeAmountDisplayed = 0.0f;
       this._state = PowerFX.State.CHARGING;
@@ -90,7 +90,7 @@ public class PowerFX : MonoBehaviour
   public void SetPlayerForPowerFX( Player player )
   {
     // Unhooks the previous player first so its events cannot drive this ring after a respawn.
-    if ((Object) this._player != (Object) null)
+    if (this._player != null)
     {
       this._player.OnReadyPower -= new Player.ReadyPowerHandler(this.OnPlayerReadyPower);
       this._player.OnExecutePower -= new Player.ExecutePowerHandler(this.OnPlayerExecutePower);
@@ -98,7 +98,7 @@ public class PowerFX : MonoBehaviour
       this._player.movement.onMovementEnd -= new Movement.EndMovementHandler(this.OnPlayerMovementEnd);
     }
     // A null player keeps the old reference but with its handlers removed, so the ring stays put.
-    if ((Object) player == (Object) null)
+    if (player == null)
       return;
     this._player = player;
     this._player.OnReadyPower += new Player.ReadyPowerHandler(this.OnPlayerReadyPower);
