@@ -47,11 +47,11 @@ public class PowerFX : MonoBehaviour
 
   private void UpdateCharging()
   {
-    float amountDisplayed = this._chargeAmountDisplayed;
+    float lastAmountDisplayed = this._chargeAmountDisplayed;
     this._chargeAmountDisplayed = this._player.PowerActivateProgress;
     // Unchanged or non-finite progress leaves the ring as it is, so a NaN never reaches the curve
     // or the lerps.
-    if (this._chargeAmountDisplayed == amountDisplayed || float.IsNaN(this._chargeAmountDisplayed) || float.IsInfinity(this._chargeAmountDisplayed))
+    if (this._chargeAmountDisplayed == lastAmountDisplayed || float.IsNaN(this._chargeAmountDisplayed) || float.IsInfinity(this._chargeAmountDisplayed))
       return;
     // Progress is clamped to 0..1 before the curve, so overshoot from the player cannot grow the
     // ring past its charged look.
