@@ -57,7 +57,7 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 	private void Awake()
 	{
 		gridObject = GetComponent<GridObject>();
-		Projectile component = GetComponent<Projectile>();
+		Projectile projectile = GetComponent<Projectile>();
 
 		if (gridObject == null)
 		{
@@ -69,12 +69,12 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 			UnityEngine.Debug.LogError("Movement was null for SpawnOnMove! (Also not supported for projectiles) " + this, transform);
 		}
 
-		if (spawnOnEvent == SpawnEvent.Death && gridObject.health == null && component == null)
+		if (spawnOnEvent == SpawnEvent.Death && gridObject.health == null && projectile == null)
 		{
 			UnityEngine.Debug.LogError("Health/Projectile was null for SpawnOnDie! " + this, transform);
 		}
 
-		if (spawnOnEvent == SpawnEvent.ProjectileDiedWithoutHittingAnything && component == null)
+		if (spawnOnEvent == SpawnEvent.ProjectileDiedWithoutHittingAnything && projectile == null)
 		{
 			UnityEngine.Debug.LogError("Projectile was null for SpawnOnProjectileNotHitAnything! " + this, this);
 		}
