@@ -181,17 +181,17 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 		}
 		else if (spawnMonster)
 		{
-			GridObject result2 = Singleton<LevelDirector>.Instance.SpawnMonsterFrom(gridObject, gridObject.room.roomNumber);
+			GridObject monster = Singleton<LevelDirector>.Instance.SpawnMonsterFrom(gridObject, gridObject.room.roomNumber);
 			if (onSpawnCheck != null)
 			{
-				onSpawnCheck(true, result2);
+				onSpawnCheck(true, monster);
 			}
 		}
 		else if (vfxToSpawn)
 		{
-			VFXObject vFXObject = ResourcesManager.InstantiatePoolable(vfxToSpawn, layer: "Default");
+			VFXObject vfx = ResourcesManager.InstantiatePoolable(vfxToSpawn, layer: "Default");
 			// Without an override the VFX is placed at this object, where it stands as the event fires.
-			vFXObject.transform.position = overridePosition ?? transform.position;
+			vfx.transform.position = overridePosition ?? transform.position;
 		}
 		else
 		{
@@ -246,24 +246,24 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 	/// </summary>
 	public void Spawn(IntVector2 gridPos)
 	{
-		GridObject gridObject = null;
+		GridObject spawned = null;
 		if (this.gridObject != null && this.gridObject.room != null)
 		{
-			gridObject = this.gridObject.room.AddGridObject(objectToSpawn, gridPos, true, this.gridObject);
-			if (gridObject != null)
+			spawned = this.gridObject.room.AddGridObject(objectToSpawn, gridPos, true, this.gridObject);
+			if (spawned != null)
 			{
-				MitabexHelper.SetLayerRecursively(gridObject, base.gameObject.layer);
+				MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
 			}
 		}
 		else
 		{
-			gridObject = MitabexHelper.Instantiate(objectToSpawn, Singleton<ProjectileHolder>.Instance.transform);
-			gridObject.transform.position = new Vector3(Mathf.RoundToInt(base.transform.position.x), Mathf.FloorToInt(base.transform.position.y), Mathf.RoundToInt(base.transform.position.z));
-			MitabexHelper.SetLayerRecursively(gridObject, base.gameObject.layer);
+			spawned = MitabexHelper.Instantiate(objectToSpawn, Singleton<ProjectileHolder>.Instance.transform);
+			spawned.transform.position = new Vector3(Mathf.RoundToInt(base.transform.position.x), Mathf.FloorToInt(base.transform.position.y), Mathf.RoundToInt(base.transform.position.z));
+			MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
 		}
 		if (onSpawnCheck != null)
 		{
-			onSpawnCheck(true, gridObject);
+			onSpawnCheck(true, spawned);
 		}
 	}
 
