@@ -206,7 +206,7 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 				// ProjectileHolder instead.
 				if (gameObject.layer == LayerMask.NameToLayer("Default"))
 				{
-					UnityEngine.Debug.LogWarning("SpawnOnEvent: something was null, object to spawn: " + objectToSpawn + ", gridObject: " + gridObject + ", gridObject's room: " + ((!(gridObject != null)) ? null : gridObject.room));
+					UnityEngine.Debug.LogWarning("SpawnOnEvent: something was null, object to spawn: " + objectToSpawn + ", gridObject: " + gridObject + ", gridObject's room: " + (gridObject != null ? gridObject.room : null));
 					return;
 				}
 			}
