@@ -81,9 +81,9 @@ public class GridObjectHunter : MonoBehaviour, IPoolableComponent
                 if (gridObject.room == null || gridObject.room.gridObjects == null)
                     return;
                 // get monsters that are detectable only
-                List<GridObject> gridObjects = (from x in gridObject.room.gridObjects where x.CanBeHunted && x.Detectable select x
-                                                            into x where x != gridObject select x into x
-                                                            where IntVector2.GridDistance(gridObject.gridPos, x.gridPos) <= sightRange select x).ToList();
+                List<GridObject> gridObjects = gridObject.room.gridObjects
+                    .Where(x => x.CanBeHunted && x.Detectable && x != gridObject && IntVector2.GridDistance(gridObject.gridPos, x.gridPos) <= sightRange)
+                    .ToList();
                 if (gridObjects.Count > 0)
                 {
                     _target = gridObjects.First();
