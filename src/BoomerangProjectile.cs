@@ -60,9 +60,9 @@ public class BoomerangProjectile : Projectile
 			return;
 		}
 
-		var otherAxe = other.GetComponent<ProjectileLauncher>();
+		var otherLauncher = other.GetComponent<ProjectileLauncher>();
 		// Ignores the launcher and its parent so the return trip never hits the thrower.
-		if( otherAxe == launcher || other.gameObject == launcher.transform.parent.gameObject )
+		if( otherLauncher == launcher || other.gameObject == launcher.transform.parent.gameObject )
 			return;
 
 		var gridObject = other.GetComponent<GridObject>();
