@@ -26,8 +26,8 @@ public class AttackTimer : MonoBehaviour, IPoolableComponent
         originalDelayDuration = delayDuration;
         originalRandomDelayAmount = randomDelayAmount;
 
-        var attackObject = GetComponentsInChildren<ProjectileLauncher>();
-        foreach (var launcher in attackObject)
+        var childLaunchers = GetComponentsInChildren<ProjectileLauncher>();
+        foreach (var launcher in childLaunchers)
         {
             launchers.Add(launcher);
         }
