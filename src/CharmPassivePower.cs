@@ -48,9 +48,9 @@ public class CharmPassivePower : MonoBehaviour, IPoolableComponent, IUsesAudioRe
 		}
 
 		// Find the hunter closest to the caster
-		GridObjectHunter findHunter = hunters.OrderBy( x => Mathf.Abs( x.gridObject.gridPos.y - caster.gridPos.y ) ).First();
+		GridObjectHunter closestHunter = hunters.OrderBy( x => Mathf.Abs( x.gridObject.gridPos.y - caster.gridPos.y ) ).First();
 
-		CharmSpell.Cast(findHunter, GetComponent<Player>(), _charmSettings);
+		CharmSpell.Cast(closestHunter, GetComponent<Player>(), _charmSettings);
 	}
 	
 
