@@ -27,15 +27,15 @@ public class CustomAttackTimerData {
             return;
         }
 
-        AttackTimer at = go.GetComponent<AttackTimer>();
-        if (at == null)
+        AttackTimer attackTimer = go.GetComponent<AttackTimer>();
+        if (attackTimer == null)
         {
             return;
         }
         
-        at.initialDelay = initialDelay;
-        at.delayDuration = delayDuration;
-        at.randomDelayAmount = randomDelayAmount;
+        attackTimer.initialDelay = initialDelay;
+        attackTimer.delayDuration = delayDuration;
+        attackTimer.randomDelayAmount = randomDelayAmount;
     }
 
 }
