@@ -67,9 +67,9 @@ public class InspectHealthPower : MonoBehaviour, IPoolableComponent
 
 	private void OnTrackedObjectPooled( PoolableObject poolable )
 	{
-		GridObject g = poolable as GridObject;
-		if( g )
-			StopTracking( g );
+		GridObject gridObject = poolable as GridObject;
+		if( gridObject )
+			StopTracking( gridObject );
 	}
 
 	private bool TryTrackGridObject( GridObject gridObject )
