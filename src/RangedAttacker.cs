@@ -97,9 +97,9 @@ public class RangedAttacker : GridObjectHunter
             Vector3 roomDoor = roomPos + gridObject.room.door.gridObject.gridPos.ToVector3X0Z();
             // Compares world-space distances, with both exits offset by the room's position.
             bool isCloserToEntrance = Vector3.Distance(transform.position, roomEntrance) < Vector3.Distance(transform.position, roomDoor);
-            PathResult positions = gridObject.room.GetPathToGridPos(gridObject.gridPos, isCloserToEntrance ? gridObject.room.entrance : gridObject.room.door.gridObject.gridPos, gridObject);
-            if (positions.IsSuccessful(true) && positions.positions.Count > 0)
-                gridObject.movement.TryMoveTo(positions.positions.First());
+            PathResult exitPath = gridObject.room.GetPathToGridPos(gridObject.gridPos, isCloserToEntrance ? gridObject.room.entrance : gridObject.room.door.gridObject.gridPos, gridObject);
+            if (exitPath.IsSuccessful(true) && exitPath.positions.Count > 0)
+                gridObject.movement.TryMoveTo(exitPath.positions.First());
         }
     }
 
