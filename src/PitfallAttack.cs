@@ -18,7 +18,7 @@ public class PitfallAttack : Attack {
     /// Damages whoever is in the triggers right now, without any fall; with no triggers it does
     /// nothing.
     /// </summary>
-    public override void DoAttack(bool normalAttackState = true) {
+    public override void DoAttack(bool triggerAttackState = true) {
     	// you dont need to fall to damage
     	if (attackTriggers.Count > 0) {
     		foreach (AttackTrigger attackTrigger in attackTriggers) {
