@@ -334,7 +334,7 @@ public class Projectile : GridObject, IPoolable, IUsesAudioResource
 				vfxPosTransform = VFXPositioner;
 			}
 
-				VFXObject hitVfx = ResourcesManager.InstantiatePoolable<VFXObject>(HitVFX).SetPosition(vfxPosTransform, false);
+			VFXObject hitVfx = ResourcesManager.InstantiatePoolable<VFXObject>(HitVFX).SetPosition(vfxPosTransform, false);
             hitVfx.SetLayerTemporarily(gameObject.layer);
         }
     }

@@ -30,14 +30,14 @@ public class ShieldPower : PlayerPower
 
 	public override void Ready()
 	{
-	if( BlockMeleeFront )
-		Health.InvincibleFromFront = true;
-	if( BlockMeleeRight )
-		Health.InvincibleFromRight = true;
-	if( BlockMeleeLeft )
-		Health.InvincibleFromLeft = true;
-	if( BlockMeleeBack )
-		Health.InvincibleFromBack = true;
+		if( BlockMeleeFront )
+			Health.InvincibleFromFront = true;
+		if( BlockMeleeRight )
+			Health.InvincibleFromRight = true;
+		if( BlockMeleeLeft )
+			Health.InvincibleFromLeft = true;
+		if( BlockMeleeBack )
+			Health.InvincibleFromBack = true;
 	}
 
 	/// <summary>
@@ -53,7 +53,7 @@ public class ShieldPower : PlayerPower
 			Health.InvincibleFromLeft = false;
 		if( BlockMeleeBack )
 			Health.InvincibleFromBack = false;
-		}
+	}
 
 	public override void Interrupt()
 	{
