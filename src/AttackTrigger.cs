@@ -7,7 +7,7 @@ public class AttackTrigger : MonoBehaviour, IPoolableComponent
     /// The box starts 1 cm low and sweeps 1 cm up, so an overlap test can be done as a cast that
     /// still reports colliders the box already touches.
     /// </summary>
-    private static readonly Vector3 down1mm = Vector3.down * 0.01f;
+    private static readonly Vector3 down1cm = Vector3.down * 0.01f;
 
     // Read-only member fields
     public Bounds WorldHitBox { get { return new Bounds(transform.position + _hitBox.center, _hitBox.size); } }
@@ -44,7 +44,7 @@ public class AttackTrigger : MonoBehaviour, IPoolableComponent
     public virtual HashSet<Health> GetVictimsNow()
     {
         // Only looking at our own layer, ignoring trigger colliders.
-        var touchingColliders = Physics.BoxCastAll(WorldHitBox.center + down1mm, WorldHitBox.extents, Vector3.up, Quaternion.identity, down1mm.magnitude, LayerMask.GetMask(LayerMask.LayerToName(gameObject.layer)), QueryTriggerInteraction.Ignore);
+        var touchingColliders = Physics.BoxCastAll(WorldHitBox.center + down1cm, WorldHitBox.extents, Vector3.up, Quaternion.identity, down1cm.magnitude, LayerMask.GetMask(LayerMask.LayerToName(gameObject.layer)), QueryTriggerInteraction.Ignore);
 
         // A HashSet lets a victim with several colliders be counted only once.
         var victims = new HashSet<Health>();
