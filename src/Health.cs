@@ -121,7 +121,7 @@ public class Health : TieredComponent, IPoolableComponent
         return canBeAttacked;
     }
 
-    public bool IsInvicibleFromDirection(IntVector2 attackDir)
+    public bool IsInvincibleFromDirection(IntVector2 attackDir)
     {
         // Negating attackDir and expressing it relative to facing maps up to front, right to
         // right, left to left and down to back. Any other result, such as a zero vector, is never
