@@ -177,7 +177,7 @@ public class Attack : TieredComponent, IPoolableComponent, IUsesAudioResource
 		{
 			DoAttack();
 			attackResult = AttackResult.Success;
-			if( gridObject && gridObject.movement ) { gridObject.movement.Cooldown.Reset(); };
+			if( gridObject && gridObject.movement ) { gridObject.movement.Cooldown.Reset(); }
 		}
 
 		return attackResult;
@@ -214,7 +214,7 @@ public class Attack : TieredComponent, IPoolableComponent, IUsesAudioResource
 		// OnAttackFinished still see InProgress true.
 		ResetCooldown();
 
-		//* Trigger OnAttackFinihsed event
+		//* Trigger OnAttackFinished event
 		if( OnAttackFinished != null ) { OnAttackFinished( this ); }
 
 		InProgress = false;
