@@ -38,7 +38,7 @@ public class EnragePassivePower : MonoBehaviour, IPoolableComponent
 	{
 		// No change in rage means buff and effect already match, so nothing is rebuilt.
 		if( _rage == damageTaken )
-				return;
+			return;
 		_rage = damageTaken;
 
 		// The old buff is always removed first so buffs never stack across changes.

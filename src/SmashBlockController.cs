@@ -74,7 +74,7 @@ public class SmashBlockController : MonoBehaviour, IPoolableComponent {
 	IntVector2 GetNewDirection() {
 		Direction currentDir = CardinalDirections.ToDirection(gridObject.facingDirection);
 		var options = PossibleStartDirections.Where(x => x != currentDir);
-        return CardinalDirections.ToIntVector2(options.Random());
+		return CardinalDirections.ToIntVector2(options.Random());
 	}
 
 	public void BecomeActiveFromPool() {
