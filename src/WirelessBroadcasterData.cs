@@ -25,14 +25,14 @@ public class WirelessBroadcasterData {
             return;
         }
 
-        WirelessSignalBroadcaster at = go.GetComponent<WirelessSignalBroadcaster>();
-        if (at == null) {
+        WirelessSignalBroadcaster broadcaster = go.GetComponent<WirelessSignalBroadcaster>();
+        if (broadcaster == null) {
             return;
         }
 
-        at.signalID = signalID;
-        at.listenToQuestEvent = listenToQuestEvent;
-        at.requiresPositionToBeHere = requiresPositionToBeHere;
+        broadcaster.signalID = signalID;
+        broadcaster.listenToQuestEvent = listenToQuestEvent;
+        broadcaster.requiresPositionToBeHere = requiresPositionToBeHere;
     }
 
 }

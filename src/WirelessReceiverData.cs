@@ -23,13 +23,13 @@ public class WirelessReceiverData {
             return;
         }
 
-        WirelessSignalReceiver at = go.GetComponent<WirelessSignalReceiver>();
-        if (at == null) {
+        WirelessSignalReceiver receiver = go.GetComponent<WirelessSignalReceiver>();
+        if (receiver == null) {
             return;
         }
 
-        at.signalID = signalID;
-        at.maxActivateCount = maxActivateCount;
+        receiver.signalID = signalID;
+        receiver.maxActivateCount = maxActivateCount;
     }
 
 }
