@@ -220,12 +220,12 @@ public class GridObjectSpawner : MonoBehaviour {
         CustomAttackTimer cat = GetComponent<CustomAttackTimer>();
         CustomWirelessBroadcaster cwb = GetComponent<CustomWirelessBroadcaster>();
         CustomWirelessReceiver cwr = GetComponent<CustomWirelessReceiver>();
-        CustomAttackTimerData cATD = cat != null ? cat.GetData() : null;
-        WirelessBroadcasterData cBD = cwb != null ? cwb.GetData() : null;
-        WirelessReceiverData cRD = cwr != null ? cwr.GetData() : null;
+        CustomAttackTimerData attackTimerData = cat != null ? cat.GetData() : null;
+        WirelessBroadcasterData broadcasterData = cwb != null ? cwb.GetData() : null;
+        WirelessReceiverData receiverData = cwr != null ? cwr.GetData() : null;
         // Euler angles are rounded to whole degrees, e.g. 89.9997 becomes 90, so float drift
         // doesn't leak into saved data.
         Vector3 rotation = new Vector3(Mathf.RoundToInt(transform.rotation.eulerAngles.x), Mathf.RoundToInt(transform.rotation.eulerAngles.y), Mathf.RoundToInt(transform.rotation.eulerAngles.z));
-        return new GridObjectSpawnerData(id, GetGridPosFromPosition(), rotation, type, isGeneric, spawnableOptions, customSpawnable, cATD, cRD, cBD);
+        return new GridObjectSpawnerData(id, GetGridPosFromPosition(), rotation, type, isGeneric, spawnableOptions, customSpawnable, attackTimerData, receiverData, broadcasterData);
     }
 }
