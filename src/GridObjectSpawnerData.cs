@@ -114,26 +114,26 @@ public class GridObjectSpawnerData
         // Searches by exact name among objects of this spawner's type. For bosses it falls back to
         // monsters and then to all objects.
         List<GridObject> allOfType = ResourcesManager.GetAllGridObjectsOfType(type);
-        for (int I = 0; I < allOfType.Count; I++) {
-            if (allOfType[I].name == customSpawnable) {
-                foundCustomSpawnable = allOfType[I];
+        for (int i = 0; i < allOfType.Count; i++) {
+            if (allOfType[i].name == customSpawnable) {
+                foundCustomSpawnable = allOfType[i];
                 break;
             }
         }
         if (foundCustomSpawnable == null && type == GridObjectType.Boss) {
             allOfType = ResourcesManager.GetAllGridObjectsOfType(GridObjectType.Monster);
-            for (int I = 0; I < allOfType.Count; I++) {
-                if (allOfType[I].name == customSpawnable) {
-                    foundCustomSpawnable = allOfType[I];
+            for (int i = 0; i < allOfType.Count; i++) {
+                if (allOfType[i].name == customSpawnable) {
+                    foundCustomSpawnable = allOfType[i];
                     break;
                 }
             }
             if (foundCustomSpawnable == null) {
                 Debug.LogWarning("Now we have to search everything for " + this + "'s custom spawnable: " + customSpawnable);
                 List<GridObject> everything = ResourcesManager.GetAllGridObjects();
-                for (int I = 0; I < everything.Count; I++) {
-                    if (everything[I].name == customSpawnable) {
-                        foundCustomSpawnable = everything[I];
+                for (int i = 0; i < everything.Count; i++) {
+                    if (everything[i].name == customSpawnable) {
+                        foundCustomSpawnable = everything[i];
                         break;
                     }
                 }
