@@ -92,7 +92,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 		limitMovement = GetComponent<LimitMovement>();
 		if (gridObject == null || animator == null)
 		{
-			Debug.LogError("Gridobject and/or animator was null for movement", base.transform);
+			Debug.LogError("Gridobject and/or animator was null for movement", transform);
 		}
 	}
 
@@ -122,7 +122,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 	public virtual MovementResult TryMoveTo(IntVector2 toPos, bool andRotate = true, bool checkMovementCooldown = true)
 	{
 		// A disabled component reports Cooldown, not Failed.
-		if (!base.enabled)
+		if (!enabled)
 		{
 			return MovementResult.Cooldown;
 		}
@@ -200,7 +200,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 
 	public void MoveTo(IntVector2 gridPos, bool animate = true, IntVector2? rotateDirection = default(IntVector2?), bool triggerCooldown = true)
 	{
-		if (!base.enabled)
+		if (!enabled)
 		{
 			return;
 		}
@@ -235,7 +235,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 			// A move still running is stopped, so only one routine drives the piece.
 			StopMoveRoutine();
 			moveRoutine = AnimateMoveTo(gridPos);
-			if (base.gameObject.activeInHierarchy)
+			if (gameObject.activeInHierarchy)
 			{
 				StartCoroutine(moveRoutine);
 			}
@@ -246,7 +246,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 		}
 		else
 		{
-			base.transform.localPosition = new Vector3(gridPos.x, nextMoveHeightOffset, gridPos.y);
+			transform.localPosition = new Vector3(gridPos.x, nextMoveHeightOffset, gridPos.y);
 			gridObject.gridPos = gridPos;
 		}
 		if (triggerCooldown)
@@ -257,12 +257,12 @@ public class Movement : MonoBehaviour, IPoolableComponent
 
 	protected virtual IEnumerator AnimateMoveTo(IntVector2 targetGridPos)
 	{
-		_startMovePos = base.transform.localPosition;
+		_startMovePos = transform.localPosition;
 		_targetMovePos = targetGridPos.ToVector3X0Z() + new Vector3(0f, nextMoveHeightOffset, 0f);
 		// A zero duration would divide by zero in time / moveAnimDuration.
 		if (moveAnimDuration <= 0f)
 		{
-			Debug.LogWarning("Movement.moveAnimDuration cannot be less than zero.", base.gameObject);
+			Debug.LogWarning("Movement.moveAnimDuration cannot be less than zero.", gameObject);
 			moveAnimDuration = 0.25f;
 		}
 		bool changedGridPos = false;
@@ -274,7 +274,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 			// MoveTowards clamps time to exactly moveAnimDuration. The last frame evaluates the
 			// curve at 1 and the loop ends.
 			time = Mathf.MoveTowards(time, moveAnimDuration, Time.deltaTime);
-			base.transform.localPosition = Vector3.Lerp(_startMovePos, _targetMovePos, moveAnimCurve.Evaluate(time / moveAnimDuration));
+			transform.localPosition = Vector3.Lerp(_startMovePos, _targetMovePos, moveAnimCurve.Evaluate(time / moveAnimDuration));
 			// The tile is claimed partway through the slide. With the defaults that is 0.5 * 0.25
 			// = 0.125 seconds in, so other code sees the new gridPos before the piece arrives.
 			if (!changedGridPos && time >= swapTime)
@@ -307,7 +307,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 
 	public virtual bool TryRotateTo(IntVector2 dir, bool animate = true)
 	{
-		if (!base.enabled)
+		if (!enabled)
 		{
 			return false;
 		}
@@ -343,14 +343,14 @@ public class Movement : MonoBehaviour, IPoolableComponent
 			return false;
 		}
 		StopRotateRoutine();
-		if (animate && base.gameObject.activeInHierarchy)
+		if (animate && gameObject.activeInHierarchy)
 		{
 			rotateRoutine = AnimateRotateTo(dir);
 			StartCoroutine(rotateRoutine);
 		}
 		else
 		{
-			base.transform.rotation = Quaternion.LookRotation(new Vector3(dir.x, 0f, dir.y));
+			transform.rotation = Quaternion.LookRotation(new Vector3(dir.x, 0f, dir.y));
 		}
 		if (rotationCausesMovementCooldown)
 		{
@@ -374,14 +374,14 @@ public class Movement : MonoBehaviour, IPoolableComponent
 	private IEnumerator AnimateRotateTo(Vector2 dir)
 	{
 		float t = 0f;
-		Quaternion startRot = Quaternion.LookRotation(base.transform.forward);
+		Quaternion startRot = Quaternion.LookRotation(transform.forward);
 		Quaternion endRot = Quaternion.LookRotation(new Vector3(dir.x, 0f, dir.y));
 		while (true)
 		{
 			// A zero rotateAnimDuration gives infinity here, clamped to 1, so the turn ends in one
 			// step.
 			t = Mathf.Min(t + Time.deltaTime / rotateAnimDuration, 1f);
-			base.transform.rotation = Quaternion.Lerp(startRot, endRot, rotateAnimCurve.Evaluate(t));
+			transform.rotation = Quaternion.Lerp(startRot, endRot, rotateAnimCurve.Evaluate(t));
 			if (t == 1f)
 			{
 				break;
@@ -418,7 +418,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 	protected void CancelMovement(bool snapToGrid = true)
 	{
 		// The transform test catches a destroyed object.
-		if (!IsMoving || !(bool)base.transform)
+		if (!IsMoving || !(bool)transform)
 		{
 			return;
 		}
@@ -430,16 +430,16 @@ public class Movement : MonoBehaviour, IPoolableComponent
 			{
 				if (TargetGridPos == gridObject.gridPos)
 				{
-					base.transform.localPosition = _targetMovePos;
+					transform.localPosition = _targetMovePos;
 				}
 				else
 				{
-					base.transform.localPosition = _startMovePos;
+					transform.localPosition = _startMovePos;
 				}
 			}
 			else
 			{
-				base.transform.localPosition = _targetMovePos;
+				transform.localPosition = _targetMovePos;
 			}
 		}
 		StopMoveRoutine();
@@ -464,12 +464,12 @@ public class Movement : MonoBehaviour, IPoolableComponent
 
 	public virtual void BecomePoolableAndDisable()
 	{
-		base.enabled = false;
+		enabled = false;
 		CancelMovement();
 	}
 
 	public virtual void BecomeActiveFromPool()
 	{
-		base.enabled = true;
+		enabled = true;
 	}
 }
