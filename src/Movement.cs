@@ -137,8 +137,8 @@ public class Movement : MonoBehaviour, IPoolableComponent
 		{
 			return MovementResult.Failed;
 		}
-		Attack component = GetComponent<Attack>();
-		if (checkMovementCooldown && component != null && component.InProgress)
+		Attack attack = GetComponent<Attack>();
+		if (checkMovementCooldown && attack != null && attack.InProgress)
 		{
 			return MovementResult.Cooldown;
 		}
@@ -149,10 +149,9 @@ public class Movement : MonoBehaviour, IPoolableComponent
 		if (nextBlockedDirections != null && nextBlockedDirections.Length > 0)
 		{
 			Direction direction = CardinalDirections.ToDirection(toPos - gridPos);
-			Direction[] array = nextBlockedDirections;
-			foreach (Direction d in array)
+			foreach (Direction blocked in nextBlockedDirections)
 			{
-				if (d == direction)
+				if (blocked == direction)
 				{
 					return MovementResult.Failed;
 				}
@@ -170,13 +169,13 @@ public class Movement : MonoBehaviour, IPoolableComponent
 			stuckInTile = null;
 			return MovementResult.Failed;
 		}
-		IntVector2 intVector = (toPos - gridObject.gridPos).normalized;
+		IntVector2 moveDirection = (toPos - gridObject.gridPos).normalized;
 		// Turning in place goes through MoveTo with the current position. It sets IsMoving, fires
 		// the start and end events with the same tile, and uses a move cooldown.
-		if (checkMovementCooldown && waitsForRotation && intVector != IntVector2.zero && gridObject.facingDirection != intVector)
+		if (checkMovementCooldown && waitsForRotation && moveDirection != IntVector2.zero && gridObject.facingDirection != moveDirection)
 		{
 			animator.SetTrigger("move");
-			MoveTo(gridObject.gridPos, true, intVector);
+			MoveTo(gridObject.gridPos, true, moveDirection);
 			Cooldown.Reset();
 			return MovementResult.Turned;
 		}
@@ -185,7 +184,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 		if (gridObject.room != null && gridObject.room.CanMoveToPos(toPos, gridObject))
 		{
 			trigger = "move";
-			MoveTo(toPos, true, intVector);
+			MoveTo(toPos, true, moveDirection);
 			Cooldown.Reset();
 			result = MovementResult.Moved;
 		}
@@ -401,7 +400,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 
 	protected void EndMovement()
 	{
-		if ((bool)gridObject.room)
+		if (gridObject.room)
 		{
 			gridObject.room.CheckOutOfBounds(gridObject, false, true);
 		}
@@ -418,7 +417,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 	protected void CancelMovement(bool snapToGrid = true)
 	{
 		// The transform test catches a destroyed object.
-		if (!IsMoving || !(bool)transform)
+		if (!IsMoving || !transform)
 		{
 			return;
 		}
