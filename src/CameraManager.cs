@@ -112,7 +112,7 @@ public class CameraManager : MonoBehaviour
 
 		// Room spans x from 0 to width-1 in cells, so the centre is width*0.5-0.5; e.g. width 10
 		// gives 4.5.
-		Vector3 roomCenter = nextRoom.transform.position + Vector3.right * ((float)nextRoom.dimensions.width * 0.5f - 0.5f);
+		Vector3 roomCenter = nextRoom.transform.position + Vector3.right * (nextRoom.dimensions.width * 0.5f - 0.5f);
 		Vector3 playerPos = roomCenter + Vector3.forward * 2;
 		// First half slides the camera forward out of the old room by transitionDistance.
 		Vector3 oldPos = transform.position + Vector3.forward * transitionDistance;
@@ -232,7 +232,7 @@ public class CameraManager : MonoBehaviour
 				}
 				if (ourZ >= room.dimensions.y - 3)
 				{
-					ourZ = (float)room.dimensions.y - 3;
+					ourZ = room.dimensions.y - 3;
 				}
 				ourZ = room.transform.position.z + ourZ;
 			}
@@ -244,19 +244,19 @@ public class CameraManager : MonoBehaviour
 
 			// As power progress rises the target shifts toward a point one unit ahead of the
 			// player's facing.
-			Vector3 go = Vector3.Lerp(new Vector3(ourX, 0, ourZ), playerPos + player.facingDirection.ToVector3X0Z(), Mathf.Clamp01(this.powerProgressAnimationCurve.Evaluate(Singleton<PlayerManager>.Instance.PlayerPowerProgress)));
+			Vector3 target = Vector3.Lerp(new Vector3(ourX, 0, ourZ), playerPos + player.facingDirection.ToVector3X0Z(), Mathf.Clamp01(this.powerProgressAnimationCurve.Evaluate(Singleton<PlayerManager>.Instance.PlayerPowerProgress)));
 
 			Vector3 currentPos = enforceOurPos.HasValue ? enforceOurPos.Value : transform.position;
 			// Speed scales with distance, floored at 0.5 so small gaps still close.
-			float dist = Mathf.Max(Vector3.Distance(currentPos, go), 0.5f);
+			float dist = Mathf.Max(Vector3.Distance(currentPos, target), 0.5f);
 
 			// Unscaled delta keeps following independent of time scale.
-			Vector3 tr = Vector3.Lerp(currentPos, go, Time.unscaledDeltaTime * dist * 1 * lerpMod);
+			Vector3 newPos = Vector3.Lerp(currentPos, target, Time.unscaledDeltaTime * dist * lerpMod);
 			if (update)
 			{
-				transform.position = tr;
+				transform.position = newPos;
 			}
-			return tr;
+			return newPos;
 		}
 
 		return transform.position;
