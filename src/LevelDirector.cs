@@ -9,19 +9,19 @@ using Random = UnityEngine.Random;
 public partial class LevelDirector : Singleton<LevelDirector>
 {
     public string coinID;
-    private GridObject _cp;
+    private GridObject _coinPrefab;
     public GridObject CoinPrefab
     {
         get
         {
-            if (_cp == null)
+            if (_coinPrefab == null)
             {
                 // First() throws if no treasure prefab has coinID. A successful lookup is cached
-                // in _cp.
+                // in _coinPrefab.
                 var prefabs = ResourcesManager.GetAllGridObjectsOfType(GridObjectType.Treasure).Where(x => x.id == coinID);
-                _cp = prefabs.First();
+                _coinPrefab = prefabs.First();
             }
-            return _cp;
+            return _coinPrefab;
         }
     }
 
