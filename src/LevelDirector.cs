@@ -330,7 +330,7 @@ public partial class LevelDirector : Singleton<LevelDirector>
 
             // Retry
             if (pos == -IntVector2.one)
-                pos = new IntVector2(Random.Range(0, 5), Random.Range(0, length));
+                pos = new IntVector2(Random.Range(0, roomWidth), Random.Range(0, length));
 
             if (takenSpawnLocations.Contains(pos))
                 continue;
@@ -364,7 +364,7 @@ public partial class LevelDirector : Singleton<LevelDirector>
 
             // Retry
             if (pos == -IntVector2.one)
-                pos = new IntVector2(Random.Range(0, 5), Random.Range(0, length));
+                pos = new IntVector2(Random.Range(0, roomWidth), Random.Range(0, length));
 
             if (takenSpawnLocations.Contains(pos))
                 continue;
