@@ -503,9 +503,9 @@ public partial class LevelDirector : Singleton<LevelDirector>
 
             // A penalty is added on every pick and clamped to 0..1. Two generic picks give 0.75
             // and then 1.0; a non-generic pick goes straight to 1.0.
-            float probability = chosenFragment.isGeneric ? 0.75f : 1; // Generic fragments are 25% less penalizing
-            float translatedProb = recentRoomFragments.ContainsKey(chosenFragment) ? recentRoomFragments[chosenFragment] : 0;
-            recentRoomFragments[chosenFragment] = Mathf.Clamp01(translatedProb + probability);
+            float penalty = chosenFragment.isGeneric ? 0.75f : 1; // Generic fragments are 25% less penalizing
+            float currentPenalty = recentRoomFragments.ContainsKey(chosenFragment) ? recentRoomFragments[chosenFragment] : 0;
+            recentRoomFragments[chosenFragment] = Mathf.Clamp01(currentPenalty + penalty);
             yield return null;
         }
         while (room.fragments.Sum(x => x.length) < 5);
