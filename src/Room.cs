@@ -215,10 +215,10 @@ public class Room : MonoBehaviour {
 		if (propsContainer == null) { propsContainer = new GameObject("Props").transform.AttachTo(transform); }
 	}
 	private void SpawnFloorTileAtPosition(IntVector2 position) {
-		GridObject fltile = ResourcesManager.InstantiatePoolable<GridObject>(environmentTheme.floorTiles.RandomGridObject(), floorTilesContainer, true, true);
-		fltile.gridPos = position;
-		mainFloorTiles[position.x, position.y] = fltile;
-		fltile.transform.localPosition = position.ToVector3X0Z();
+		GridObject floorTile = ResourcesManager.InstantiatePoolable<GridObject>(environmentTheme.floorTiles.RandomGridObject(), floorTilesContainer, true, true);
+		floorTile.gridPos = position;
+		mainFloorTiles[position.x, position.y] = floorTile;
+		floorTile.transform.localPosition = position.ToVector3X0Z();
 	}
 	private void AddWall(int x, int y, float rotation) {
 		// Only left (90) and top (180) walls are built. Bottom (0) and right (-90) return here,
@@ -269,10 +269,10 @@ public class Room : MonoBehaviour {
 		prop.transform.parent = propsContainer;
 		prop.transform.position = pos;
 
-		QualityOptionSetting f = Singleton<SaveManager>.Instance.optionSettings.quality;
+		QualityOptionSetting quality = Singleton<SaveManager>.Instance.optionSettings.quality;
 		// Extra quality turns shadows and particles on, and every other setting turns both off.
 		// Inactive children are included.
-		if(f == QualityOptionSetting.Extra) {
+		if(quality == QualityOptionSetting.Extra) {
 			foreach (var renderer in prop.GetComponentsInChildren<MeshRenderer>(true)) {
 				renderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
 				renderer.receiveShadows = true;
@@ -595,7 +595,7 @@ public class Room : MonoBehaviour {
 		costSoFar[startPos] = 0;
 
 
-		int r = 0, r2 = 1000;
+		int iterations = 0, maxIterations = 1000;
 
 		bool reachedGoalPos = false;
 		GridObject offender = null;
@@ -626,10 +626,10 @@ public class Room : MonoBehaviour {
 					cameFrom[neighbor] = cur;
 				}
 			}
-			r++;
+			iterations++;
 			// The cap counts every dequeue, stale duplicates included. After 1000 the search gives
 			// up as impossible with the fixed 100000 cost.
-			if (r > r2) {
+			if (iterations > maxIterations) {
 				Debug.LogError("Pathing error!");
 				return new PathResult(PathResultType.PathImpossible, null, 100000, offender);
 			}
@@ -681,15 +681,15 @@ public class Room : MonoBehaviour {
 	}
 
 	private IntVector2 DequeueLowestPriority(List<PriorityLocation> priorityQueue) {
-		int ret = 0;
+		int lowest = 0;
 		for (int i = 0; i < priorityQueue.Count; i++) {
 			// Linear scan. Strict less-than keeps the earliest entry among equal priorities.
-			if (priorityQueue[i].priority < priorityQueue[ret].priority) {
-				ret = i;
+			if (priorityQueue[i].priority < priorityQueue[lowest].priority) {
+				lowest = i;
 			}
 		}
-		var newLocation = priorityQueue[ret].location;
-		priorityQueue.RemoveAt(ret);
+		var newLocation = priorityQueue[lowest].location;
+		priorityQueue.RemoveAt(lowest);
 
 		return newLocation;
 	}
