@@ -398,8 +398,7 @@ public class Room : MonoBehaviour {
 	}
 
 	public EffectTile GetEffectTileAtPos(IntVector2 pos) {
-		EffectTile eft = gridObjects.Where(x => x.gridPos == pos).SelectNotNull(x => x.GetComponent<EffectTile>()).FirstOrDefault();
-		return eft;
+		return gridObjects.Where(x => x.gridPos == pos).SelectNotNull(x => x.GetComponent<EffectTile>()).FirstOrDefault();
 	}
 
 	public void KillEffectTileAtPos(IntVector2 pos) {
@@ -560,8 +559,7 @@ public class Room : MonoBehaviour {
 	}
 
 	public IntVector2 WorldPosToGridPos(Vector3 worldPos) {
-		Vector3 vector3 = worldPos - transform.position;
-		return vector3.ToIntVector2XZ();
+		return (worldPos - transform.position).ToIntVector2XZ();
 	}
 
 	/// <summary>
