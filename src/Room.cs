@@ -155,8 +155,8 @@ public class Room : MonoBehaviour {
 			}
 			// With pool false, the entrance tile and objects carrying a RoomComponent survive.
 			if (pool || go != entranceFloortile) {
-				var componentsNotToBlame = go.GetComponents<RoomComponent>();
-				if (pool || componentsNotToBlame.Length == 0) {
+				var roomComponents = go.GetComponents<RoomComponent>();
+				if (pool || roomComponents.Length == 0) {
 					go.BecomePoolableAndDisableComponents();
 				}
 			}
@@ -661,9 +661,9 @@ public class Room : MonoBehaviour {
 		}
 		path.Reverse();
 
-		List<IntVector2> pathStop = path;
+		List<IntVector2> uncutPath = path;
 		path = new List<IntVector2>();
-		foreach (var pos in pathStop) {
+		foreach (var pos in uncutPath) {
 			// Costs add up along the path, so once a step crosses a hard blocker (+10000), every
 			// later step also stays above 10000. The path is cut just before that step, and the
 			// blocker there is reported as the offender.
