@@ -95,18 +95,18 @@ public class GridObject : PoolableObject, IPoolable {
     public Movement movement { get; private set; }
     public List<MovementBlocker> movementBlockers { get; private set; }
 
-    private ChanceToSpawn _cts;
+    private ChanceToSpawn _chanceToSpawn;
     public ChanceToSpawn chanceToSpawn {
         get {
-            if (_cts == null) {
-                _cts = GetComponent<ChanceToSpawn>();
+            if (_chanceToSpawn == null) {
+                _chanceToSpawn = GetComponent<ChanceToSpawn>();
             }
             // Logs an error when the component is missing but still returns null, so callers must
             // handle null.
-            if (_cts == null) {
+            if (_chanceToSpawn == null) {
                 Debug.LogError(this + " is missing ChanceToSpawn, despite something trying to check it!", this);
             }
-            return _cts;
+            return _chanceToSpawn;
         }
     }
 
