@@ -237,10 +237,10 @@ public class GridObject : PoolableObject, IPoolable {
 
     #endregion
 
-    public virtual bool BlocksMovementFor(GridObject g) {
+    public virtual bool BlocksMovementFor(GridObject mover) {
         // The object blocks if any one of its blockers does.
         for (int i = 0; i < movementBlockers.Count; i++) {
-            if (movementBlockers[i].TryBlockMovementFor(g)) {
+            if (movementBlockers[i].TryBlockMovementFor(mover)) {
                 return true;
             }
         }

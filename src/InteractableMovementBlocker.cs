@@ -48,10 +48,10 @@ public class InteractableMovementBlocker : MovementBlocker, IPoolableComponent, 
 	/// Runs only for the player, and once unless Repeatable; _interacted resets only on leaving the
 	/// pool.
 	/// </summary>
-	protected override void BlockMovement(GridObject g)
+	protected override void BlockMovement(GridObject mover)
 	{
-		base.BlockMovement(g);
-		if (g is Player)
+		base.BlockMovement(mover);
+		if (mover is Player)
 		{
 			if (_interacted && Repeatable == false)
 			{
@@ -59,7 +59,7 @@ public class InteractableMovementBlocker : MovementBlocker, IPoolableComponent, 
 			}
 			// Facing is turned into a cardinal direction; a diagonal or zero facing gives NONE and
 			// never interacts.
-			Direction directionFromOrientation = CardinalDirections.ToDirection(g.facingDirection);
+			Direction directionFromOrientation = CardinalDirections.ToDirection(mover.facingDirection);
 			if ((directionFromOrientation == Direction.UP && AllowInteractForward) ||
 				(directionFromOrientation == Direction.DOWN && AllowInteractDown) ||
 				(directionFromOrientation == Direction.LEFT && AllowInteractLeft) ||

@@ -66,10 +66,10 @@ public class MovementBlocker : MonoBehaviour
 	/// <summary>
 	/// Block movement for the given GridObject, if applicable
 	/// </summary>
-	protected virtual void BlockMovement(GridObject g)
+	protected virtual void BlockMovement(GridObject mover)
 	{
 		// Do effects for when this is blocked
-		if (g is Player && this.isDynamic)
+		if (mover is Player && this.isDynamic)
 		{
 			SwipeHinter.ResetBadTapMoves();
 		}
