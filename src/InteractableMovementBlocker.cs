@@ -73,7 +73,7 @@ public class InteractableMovementBlocker : MovementBlocker, IPoolableComponent, 
 	protected virtual void Interact()
 	{
 		_interacted = true;
-		if ((bool)animator && animator.isInitialized)
+		if (animator && animator.isInitialized)
 		{
 			animator.SetTrigger("interacted");
 			// Only written when it differs, to avoid setting the parameter on every bump.

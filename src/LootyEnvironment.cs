@@ -20,7 +20,7 @@ public static class LootyEnvironment
 			{
 				return true;
 			}
-			return (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WP8Player) ? true : false;
+			return Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WP8Player;
 		}
 	}
 
@@ -34,7 +34,7 @@ public static class LootyEnvironment
 			}
 			// A desktop or console device counts as using controller input even without a
 			// controller connected.
-			return (Application.platform == RuntimePlatform.tvOS || SystemInfo.deviceType == DeviceType.Desktop || SystemInfo.deviceType == DeviceType.Console) ? true : false;
+			return Application.platform == RuntimePlatform.tvOS || SystemInfo.deviceType == DeviceType.Desktop || SystemInfo.deviceType == DeviceType.Console;
 		}
 	}
 

@@ -32,7 +32,7 @@ public class WirelessSignalReceiver : MonoBehaviour, IPoolableComponent
 		{
 			// Counted even when the animator cannot play, so such signals still use up the limit.
 			timesActivated++;
-			if ((bool)animator && animator.isInitialized)
+			if (animator && animator.isInitialized)
 			{
 				MitabexHelper.SetTriggerIfExists(animator, "activate");
 			}
