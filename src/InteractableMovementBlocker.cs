@@ -116,11 +116,11 @@ public class InteractableMovementBlocker : MovementBlocker, IPoolableComponent, 
 	/// </summary>
 	public bool LoadData()
 	{
-		bool flag = true;
+		bool result = true;
 		if (InteractionSoundEffect != null)
 		{
-			flag = InteractionSoundEffect.LoadData();
+			result = InteractionSoundEffect.LoadData();
 		}
-		return flag;
+		return result;
 	}
 }
