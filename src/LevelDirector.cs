@@ -510,34 +510,34 @@ public partial class LevelDirector : Singleton<LevelDirector>
         }
         while (room.fragments.Sum(x => x.length) < 5);
 
-		int randomValue;
+		int emptyRows;
 
 		// add space between the tiles
-		List<RoomFragmentData> postTiles = room.fragments.ToList();
-		for (int j = 0; j < postTiles.Count; j++)
+		List<RoomFragmentData> pickedFragments = room.fragments.ToList();
+		for (int j = 0; j < pickedFragments.Count; j++)
 		{
-			randomValue = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
+			emptyRows = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
 
-			RoomFragmentData tile = postTiles[j];
-			if (tile == postTiles.Last())
+			RoomFragmentData fragment = pickedFragments[j];
+			if (fragment == pickedFragments.Last())
 				continue;
 
-			for (int i = 0; i < randomValue; i++)
+			for (int i = 0; i < emptyRows; i++)
 			{
-				room.fragments.Insert(room.fragments.IndexOf(tile) + 1, RoomFragmentData.Empty);
+				room.fragments.Insert(room.fragments.IndexOf(fragment) + 1, RoomFragmentData.Empty);
 			}
 		}
 
 		// Insert empty rows at the beginning
-		randomValue = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
-		for (int i = 0; i < randomValue; i++)
+		emptyRows = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
+		for (int i = 0; i < emptyRows; i++)
 		{
 			room.fragments.Insert(0, RoomFragmentData.Empty);
 		}
 
 		// Insert empty rows at the end
-		randomValue = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
-		for (int i = 0; i < randomValue; i++)
+		emptyRows = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
+		for (int i = 0; i < emptyRows; i++)
 		{
 			room.fragments.Add(RoomFragmentData.Empty);
 		}
