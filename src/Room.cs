@@ -95,9 +95,9 @@ public class Room : MonoBehaviour {
 			}
 		}
 
-		var _gridObjectsToActivate = new List<Transform>();
-		if (gridObjectsContainer != null) { _gridObjectsToActivate.AddRange(gridObjectsContainer.GetChildren()); }
-		foreach (var gridObjectTransform in _gridObjectsToActivate) {
+		var gridObjectsToActivate = new List<Transform>();
+		if (gridObjectsContainer != null) { gridObjectsToActivate.AddRange(gridObjectsContainer.GetChildren()); }
+		foreach (var gridObjectTransform in gridObjectsToActivate) {
 			var gridObject = gridObjectTransform.GetComponent<GridObject>();
 			gridObject.BecomeActiveFromPool();
 		}
