@@ -197,7 +197,7 @@ public class Movement : MonoBehaviour, IPoolableComponent
 		return result;
 	}
 
-	public void MoveTo(IntVector2 gridPos, bool animate = true, IntVector2? rotateDirection = default(IntVector2?), bool triggerCooldown = true)
+	public void MoveTo(IntVector2 gridPos, bool animate = true, IntVector2? rotateDirection = null, bool triggerCooldown = true)
 	{
 		if (!enabled)
 		{
