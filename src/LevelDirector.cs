@@ -9,19 +9,19 @@ using Random = UnityEngine.Random;
 public partial class LevelDirector : Singleton<LevelDirector>
 {
     public string coinID;
-    private GridObject _cp;
+    private GridObject _coinPrefab;
     public GridObject CoinPrefab
     {
         get
         {
-            if (_cp == null)
+            if (_coinPrefab == null)
             {
                 // First() throws if no treasure prefab has coinID. A successful lookup is cached
-                // in _cp.
+                // in _coinPrefab.
                 var prefabs = ResourcesManager.GetAllGridObjectsOfType(GridObjectType.Treasure).Where(x => x.id == coinID);
-                _cp = prefabs.First();
+                _coinPrefab = prefabs.First();
             }
-            return _cp;
+            return _coinPrefab;
         }
     }
 
@@ -330,7 +330,7 @@ public partial class LevelDirector : Singleton<LevelDirector>
 
             // Retry
             if (pos == -IntVector2.one)
-                pos = new IntVector2(Random.Range(0, 5), Random.Range(0, length));
+                pos = new IntVector2(Random.Range(0, roomWidth), Random.Range(0, length));
 
             if (takenSpawnLocations.Contains(pos))
                 continue;
@@ -364,7 +364,7 @@ public partial class LevelDirector : Singleton<LevelDirector>
 
             // Retry
             if (pos == -IntVector2.one)
-                pos = new IntVector2(Random.Range(0, 5), Random.Range(0, length));
+                pos = new IntVector2(Random.Range(0, roomWidth), Random.Range(0, length));
 
             if (takenSpawnLocations.Contains(pos))
                 continue;
@@ -503,41 +503,41 @@ public partial class LevelDirector : Singleton<LevelDirector>
 
             // A penalty is added on every pick and clamped to 0..1. Two generic picks give 0.75
             // and then 1.0; a non-generic pick goes straight to 1.0.
-            float probability = chosenFragment.isGeneric ? 0.75f : 1; // Generic fragments are 25% less penalizing
-            float translatedProb = recentRoomFragments.ContainsKey(chosenFragment) ? recentRoomFragments[chosenFragment] : 0;
-            recentRoomFragments[chosenFragment] = Mathf.Clamp01(translatedProb + probability);
+            float penalty = chosenFragment.isGeneric ? 0.75f : 1; // Generic fragments are 25% less penalizing
+            float currentPenalty = recentRoomFragments.ContainsKey(chosenFragment) ? recentRoomFragments[chosenFragment] : 0;
+            recentRoomFragments[chosenFragment] = Mathf.Clamp01(currentPenalty + penalty);
             yield return null;
         }
         while (room.fragments.Sum(x => x.length) < 5);
 
-		int randomValue;
+		int emptyRows;
 
 		// add space between the tiles
-		List<RoomFragmentData> postTiles = room.fragments.ToList();
-		for (int j = 0; j < postTiles.Count; j++)
+		List<RoomFragmentData> pickedFragments = room.fragments.ToList();
+		for (int j = 0; j < pickedFragments.Count; j++)
 		{
-			randomValue = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
+			emptyRows = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
 
-			RoomFragmentData tile = postTiles[j];
-			if (tile == postTiles.Last())
+			RoomFragmentData fragment = pickedFragments[j];
+			if (fragment == pickedFragments.Last())
 				continue;
 
-			for (int i = 0; i < randomValue; i++)
+			for (int i = 0; i < emptyRows; i++)
 			{
-				room.fragments.Insert(room.fragments.IndexOf(tile) + 1, RoomFragmentData.Empty);
+				room.fragments.Insert(room.fragments.IndexOf(fragment) + 1, RoomFragmentData.Empty);
 			}
 		}
 
 		// Insert empty rows at the beginning
-		randomValue = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
-		for (int i = 0; i < randomValue; i++)
+		emptyRows = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
+		for (int i = 0; i < emptyRows; i++)
 		{
 			room.fragments.Insert(0, RoomFragmentData.Empty);
 		}
 
 		// Insert empty rows at the end
-		randomValue = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
-		for (int i = 0; i < randomValue; i++)
+		emptyRows = GetRandomAmountOfEmptyRowsToSpawn(room.roomNumber);
+		for (int i = 0; i < emptyRows; i++)
 		{
 			room.fragments.Add(RoomFragmentData.Empty);
 		}
