@@ -23,9 +23,9 @@ public class AudioSourceGroup
 	/// </summary>
 	public void PlayEffect(SoundEffectBase effect, int row, int specialClipIndex = -1)
 	{
-        for (int I = 0; I < _sources.Count; I++) 
+        for (int i = 0; i < _sources.Count; i++) 
         {
-            AudioSource source = _sources[I];
+            AudioSource source = _sources[i];
 
             if (source.isPlaying == true) { 
                 continue;
@@ -81,9 +81,9 @@ public class AudioSourceGroup
             return;
         }
 
-        for (int I = 0; I < _sources.Count; I++)
+        for (int i = 0; i < _sources.Count; i++)
         {
-            AudioSource source = _sources[I];
+            AudioSource source = _sources[i];
 
             if (source.isPlaying == true)
             {
@@ -133,7 +133,7 @@ public class AudioSourceGroup
         string sourceName = string.Format("source ({0})", AudioMixerGroup.name);
         Transform parent = Singleton<SoundEffectManager>.Instance.transform;
 
-        for (int I = 0; I < MaxAudioSourceCount; I++)
+        for (int i = 0; i < MaxAudioSourceCount; i++)
         {
             var prefab = Singleton<SoundEffectManager>.Instance.AudioSourcePrefab;
             // The group's own override prefab takes precedence over the manager's shared prefab.
