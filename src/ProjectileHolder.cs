@@ -17,7 +17,7 @@ public class ProjectileHolder : Singleton<ProjectileHolder>
 	{
 		// Destroy is deferred to the end of the frame, so the child list stays intact while it is
 		// iterated.
-		foreach (Transform item in base.transform)
+		foreach (Transform item in transform)
 		{
 			Object.Destroy(item.gameObject);
 		}

@@ -15,11 +15,11 @@ public class SingletonManager : MonoBehaviour
 		// loads.
 		if (instance != this)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 		}
-		else if (base.transform.root == base.transform)
+		else if (transform.root == transform)
 		{
-			UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+			UnityEngine.Object.DontDestroyOnLoad(gameObject);
 		}
 	}
 }

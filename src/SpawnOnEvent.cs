@@ -217,7 +217,7 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 				// The room refuses a tile where another may not be replaced.
 				if (spawned != null)
 				{
-					MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
+					MitabexHelper.SetLayerRecursively(spawned, gameObject.layer);
 				}
 			}
 			else
@@ -225,8 +225,8 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 				spawned = MitabexHelper.Instantiate(objectToSpawn, Singleton<ProjectileHolder>.Instance.transform);
 				// Snaps to the grid: x and z rounded, y floored, e.g. (2.6, 1.9, -0.4) becomes (3,
 				// 1, 0).
-				spawned.transform.position = new Vector3(Mathf.RoundToInt(base.transform.position.x), Mathf.FloorToInt(base.transform.position.y), Mathf.RoundToInt(base.transform.position.z));
-				MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
+				spawned.transform.position = new Vector3(Mathf.RoundToInt(transform.position.x), Mathf.FloorToInt(transform.position.y), Mathf.RoundToInt(transform.position.z));
+				MitabexHelper.SetLayerRecursively(spawned, gameObject.layer);
 			}
 			if (onSpawnCheck != null)
 			{
@@ -252,14 +252,14 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 			spawned = this.gridObject.room.AddGridObject(objectToSpawn, gridPos, true, this.gridObject);
 			if (spawned != null)
 			{
-				MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
+				MitabexHelper.SetLayerRecursively(spawned, gameObject.layer);
 			}
 		}
 		else
 		{
 			spawned = MitabexHelper.Instantiate(objectToSpawn, Singleton<ProjectileHolder>.Instance.transform);
-			spawned.transform.position = new Vector3(Mathf.RoundToInt(base.transform.position.x), Mathf.FloorToInt(base.transform.position.y), Mathf.RoundToInt(base.transform.position.z));
-			MitabexHelper.SetLayerRecursively(spawned, base.gameObject.layer);
+			spawned.transform.position = new Vector3(Mathf.RoundToInt(transform.position.x), Mathf.FloorToInt(transform.position.y), Mathf.RoundToInt(transform.position.z));
+			MitabexHelper.SetLayerRecursively(spawned, gameObject.layer);
 		}
 		if (onSpawnCheck != null)
 		{
@@ -277,7 +277,7 @@ public class SpawnOnEvent : MonoBehaviour, IPoolableComponent
 	/// </summary>
 	private void Die(Health health, GridObject attacker)
 	{
-		deathPos = base.transform.position;
+		deathPos = transform.position;
 		if (spawnOnEvent == SpawnEvent.Death)
 		{
 			Spawn();
